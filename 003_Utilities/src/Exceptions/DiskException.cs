@@ -1,0 +1,8 @@
+namespace Utilities.Exceptions
+{
+    public class DiskException : ExceptionBase
+    {
+        public DiskException()
+        { }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Utilities.Exceptions
+{
+    public class WatcherProcessException : ExceptionBase
+    {
+        public WatcherProcessException()
+        { }
+    }
+}

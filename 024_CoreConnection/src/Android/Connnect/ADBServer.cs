@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Diagnostics;
+using System.Threading;
+using System.Text;
+
+namespace Core.Connection.Android.Connnect
+{
+    internal class ADBServer
+    {
+        private string _cmd;
+        private int _timeOut;
+        private DateTime startTime;
+        private Timer timer;
+
+        /// <summary>
+        /// Default timeout is 30 seconds.
+        /// </summary>
+        public string ExcuteWidthResult(string cmd, bool writeLog)
+        {
+            return ExcuteWidthResult(cmd, writeLog, 30);
+        }
+
+        public string ExcuteWidthResult(string cmd, bool writeLog, int timeOut)
+        {
+            _cmd = cmd;
+            _timeOut = timeOut;
+            Process process = new Process();
+            bool isADB = cmd.TrimStart().StartsWith("adb ", System.StringComparison.OrdinalIgnoreCase);
+            if (isADB)
+            {
+                process.StartInfo.FileName = "adb.exe";
+                // Everything after the first "adb " is passed to adb.exe; other commands go
+                // through cmd.exe via standard input.
+                process.StartInfo.Arguments = cmd.Substring(cmd.IndexOf("adb ", System.StringComparison.OrdinalIgnoreCase) + 4);
+            }
+            else
+            {
+                process.StartInfo.FileName = "cmd.exe";
+            }
+            process.StartInfo.UseShellExecute = false;
+            process.StartInfo.RedirectStandardInput = !isADB;  // ADB直接执行时不需要标准输入
+            process.StartInfo.RedirectStandardOutput = true;
+            process.StartInfo.RedirectStandardError = true;
+            process.StartInfo.StandardOutputEncoding = Encoding.UTF8;
+            process.StartInfo.StandardErrorEncoding = Encoding.UTF8;
+            process.StartInfo.CreateNoWindow = true;
+            process.StartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            process.Start();
+            if (!isADB)  // 只有cmd.exe需要stdin
+            {
+                // Code page 65001 switches the console to UTF-8 so output matches the UTF-8
+                // decoding set above; "&exit" makes cmd.exe quit after the command so ReadToEnd
+                // can finish.
+                process.StandardInput.WriteLine("chcp 65001");
+                process.StandardInput.WriteLine(cmd + "&exit");
+                process.StandardInput.AutoFlush = true;
+            }
+            // The timer is the only timeout: the reads below block until the process closes its
+            // output.
+            OpenTimer(process, timeOut);
+            startTime = process.StartTime;
+            string result = process.StandardOutput.ReadToEnd();
+            if (writeLog)
+            {
+                Trace.TraceInformation("\"" + cmd + "\" output: " + result);
+            }
+            // Standard error is read only after standard output closes, so a process filling the
+            // error pipe first can block until the timer kills adb.
+            string text2 = process.StandardError.ReadToEnd();
+            if (!string.IsNullOrEmpty(text2) && writeLog)
+            {
+                Trace.TraceInformation("\"" + cmd + "\" error: " + text2);
+            }
+            process.WaitForExit();
+            process.Close();
+            timer.Change(-1, -1);
+            timer.Dispose();
+            return result + text2;
+        }
+
+        private void OpenTimer(Process process, int timeOutSeconds)
+        {
+            timer = new Timer(new TimerCallback(OnTimeOut), process, -1, -1);
+            // Times are in seconds, multiplied to milliseconds; 30 becomes 30000.
+            timer.Change(timeOutSeconds * 1000, timeOutSeconds * 1000);
+        }
+
+        private void OnTimeOut(object state)
+        {
+            // On timeout only adb.exe processes from the application folder are killed, including
+            // any started elsewhere; a cmd.exe command that is not adb is not ended.
+            timer.Change(-1, -1);
+            Trace.TraceWarning($"excute <{_cmd}> time out({_timeOut}s)");
+            Process process = (Process)state;
+            try
+            {
+                Process[] array = Process.GetProcessesByName("adb");
+                foreach (Process process2 in array)
+                {
+                    // Reading MainModule can throw for processes without access, which the empty
+                    // catch below swallows and stops the loop.
+                    if (!process2.HasExited && process2.MainModule != null)
+                    {
+                        _ = Directory.GetParent(process2.MainModule.FileName).FullName;
+                        if (process2.MainModule.FileName.Equals(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "adb.exe"), System.StringComparison.OrdinalIgnoreCase))
+                        {
+                            process2.Kill();
+                        }
+                    }
+                }
+            }
+            catch { }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core.Connection.Apple.Enum
+{
+    public enum ServiceCheckResult
+    {
+        Success,
+        ServiceError,
+        NotInstall,
+    }
+}

@@ -1,0 +1,11 @@
+using Core.Connection.Apple.NativeMethods;
+
+namespace Core.Connection.Apple.Managers
+{
+    public enum DeviceChangeType
+    {
+        Added,
+        Removed,
+        Updated,
+    }
+}

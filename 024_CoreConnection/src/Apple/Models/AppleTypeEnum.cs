@@ -1,0 +1,9 @@
+namespace Core.Connection.Apple.Models
+{
+    public enum AppleTypeEnum
+    {
+        iPhone,
+        iPad,
+        iOS,
+    }
+}

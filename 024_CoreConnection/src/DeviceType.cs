@@ -1,0 +1,8 @@
+namespace Core.Connection
+{
+    public enum DeviceType
+    {
+        IOS = 0,
+        Android = 1,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Project.Structure.SEnum
+{
+    /// <summary>
+    /// None is 0 and is the default value.
+    /// </summary>
+    public enum OptionalTrackType
+    {
+        None,
+        shortcutKey,
+        layout,
+        annotation
+    }
+}
