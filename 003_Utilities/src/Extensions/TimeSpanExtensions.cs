@@ -142,5 +142,13 @@ namespace Utilities.Extensions
             msx = Math.Min(59, Math.Max(0, msx));
             return new TimeSpan(source.Days, source.Hours, source.Minutes, source.Seconds, msx);
         }
+
+        /// <summary>
+        /// "m" gives whole minutes and seconds, such as "3m7s"; any other unit gives seconds.
+        /// </summary>
+        public static string ToStringEX(this TimeSpan source, string unit)
+        {
+            return unit == "m" ? $"{(int)source.TotalMinutes}m{source.Seconds}s" : $"{(int)source.TotalSeconds}s";
+        }
     }
 }

@@ -4,8 +4,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using Utilities.Exceptions;
 using Utilities.Extensions;
-using Utilities.Logs;
-using Utilities.WIN.ExtensionMethods;
 
 namespace Utilities.ProcessOperation
 {

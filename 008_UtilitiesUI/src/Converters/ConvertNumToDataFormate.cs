@@ -35,7 +35,7 @@ namespace Utilities.UI.Converters
 				else
 				{
 					UnitType unit = UnitType.B;
-					var sizeString = UnitTool.GetFileSizeString(sizeInBytes, nameInt, out unit);
+					var sizeString = UnitTool.GetFileSizeString(sizeInBytes, nameInt, ref unit);
 					// The unit letter is appended with no space. An unlisted unit leaves
 					// value.ToString() as the result.
 					switch (unit)

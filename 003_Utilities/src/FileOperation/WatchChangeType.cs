@@ -1,0 +1,11 @@
+namespace Utilities.FileOperation
+{
+    public enum WatchChangeType
+    {
+        Created,
+        Changed,
+        Deleted,
+        Rename,
+        Error,
+    }
+}
