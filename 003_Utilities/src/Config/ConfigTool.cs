@@ -294,6 +294,11 @@ namespace Utilities.Config
         }
 
 
+        public void SetValueOfSecondNode<T>(CRootKey rootKey, CSecondNodeKey nodeKey, T value, bool isSave = true)
+        {
+            SetValueOfSecondNode(rootKey, nodeKey, (object)value, isSave);
+        }
+
         public void RemoveValueOfNode(CRootKey key, bool isSave = true)
         {
             if (!_settings.ContainsKey(EnctyptKey(key)))
