@@ -1134,7 +1134,15 @@ namespace Core.GFFmpegLib
         RBG565,
 
         // D3D11 纹理格式，用于硬件加速的帧数据
-        D3D11_HW_TEXTURE
+        D3D11_HW_TEXTURE,
+
+        // Names the media players give the same formats.
+        nv12 = NV12,
+        COLOR_SPACE_NV12 = NV12,
+        d3d11 = D3D11_HW_TEXTURE,
+        COLOR_SPACE_HW_VIDEO_ACCELERATE = D3D11_HW_TEXTURE,
+        yuv = YV12,
+        COLOR_SPACE_YUV420 = YV12
     }
 
     /// <summary>
@@ -1235,6 +1243,10 @@ namespace Core.GFFmpegLib
         Text,
         TextKey,
         Watermark,
+        // Names callers use for the same commands: the screen video, the webcam image, the subtitle text.
+        Video = Screen,
+        Image = Webcam,
+        Subtitle = Text,
     }
 
     public enum D2DDrawCursorEffectType

@@ -1,4 +1,3 @@
-using Project.Structure.SCollection;
 using Project.Structure.SEnum;
 using Service.GFFMediaPlayer;
 using Service.HotKeyRegister;

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
-using Project.Structure.SCommon;
-using Project.Structure.SConverter;
 using Project.Structure.SEnum;
 using Project.Structure.SModel;
 using Resource.Utilities;

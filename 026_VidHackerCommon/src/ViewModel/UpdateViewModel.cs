@@ -1,4 +1,3 @@
-using Project.Structure.SDK;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

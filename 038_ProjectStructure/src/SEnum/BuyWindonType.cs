@@ -9,5 +9,9 @@ namespace Project.Structure.SEnum
         Buy = 2,
         AiPointsNo = 3,
         Expired = 4,
+        LimitTime,
+        PointPurchase,
+        ExportLimit720P,
+        PurchaseExpireWindon,
     }
 }

@@ -6,6 +6,15 @@ namespace Project.Structure.SEnum
     public enum DialogTitleFlags
     {
         Icon,
-        Title
+        Title,
+        // Callers combine these with |, so each is its own bit.
+        DialogTitleText = 2,
+        DialogTitleIconSource = 4,
+        Display = 8,
+        CheckOpenFileLocation = 16,
+        Error = 32,
+        CloseButton = 64,
+        IsClearIcon = 128,
+        Warning_Icon = 256
     }
 }

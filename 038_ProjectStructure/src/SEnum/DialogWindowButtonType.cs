@@ -11,6 +11,25 @@ namespace Project.Structure.SEnum
         Yes,
         No,
         YesNo,
-        Custom
+        Custom,
+        CustomYesNo,
+        // Names the dialog callers use: one OK button, OK and Cancel, or the caller's own texts.
+        YesOnly = Ok,
+        NoOnly = Cancel,
+        CustomYesOnly = Yes,
+        CustomNoOnly = No,
+        OK = Ok,
+        Confirm = Ok,
+        OneButton = Ok,
+        SingleConfirmButton = Ok,
+        confirm_and_cancel = YesNo,
+        BottomConfirmCancel = YesNo,
+        ConfirmCancel = Custom,
+        ConfirmAndCancel = Custom,
+        OkCancel = Custom,
+        OKCancelButton = Custom,
+        TwoButton = Custom,
+        YesNo_NoTips = Custom,
+        CustomOK = Custom
     }
 }

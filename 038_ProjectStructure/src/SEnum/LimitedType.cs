@@ -8,6 +8,8 @@ namespace Project.Structure.SEnum
         none,
         export,
         share,
-        plan_expired
+        plan_expired,
+        ExpiredTime,
+        None = none
     }
 }

@@ -8,6 +8,12 @@ namespace Project.Structure.SEnum
         None,
         shortcutKey,
         layout,
-        annotation
+        annotation,
+        Mic,
+        System,
+        Use,
+        NoUse,
+        SingleTrackOptional,
+        MultipleTracks
     }
 }

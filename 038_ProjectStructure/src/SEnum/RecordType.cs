@@ -10,5 +10,11 @@ namespace Project.Structure.SEnum
         Window,
         Device_Android,
         Device_IOS,
+        Touch,
+        FullScreen = Full,
+        Fullscreen = Full,
+        Windows = Window,
+        Android = Device_Android,
+        iOS = Device_IOS,
     }
 }

@@ -7,7 +7,8 @@ namespace Project.Structure.SModel
     {
         weak = 0,
         strong = 1,
-        normal = 2
+        normal = 2,
+        medium = normal
     }
 
 }

@@ -107,7 +107,7 @@ namespace Project.Structure.SModel
         /// <param name="isPublishEvent">是否发布选择更改事件</param>
         /// <param name="isAddectChild">是否影响子节点状态</param>
         /// <param name="isAffectParent">是否影响父节点状态</param>
-        public void SetSelected(bool isSelected, bool isPublishEvent, bool isAddectChild, bool isAffectParent,bool isUndo=false)
+        public void SetSelected(bool isSelected = true, bool isPublishEvent = true, bool isAddectChild = true, bool isAffectParent = true,bool isUndo=false)
         {
             // These flags apply to this one assignment only and are then reset to the defaults:
             // events on, both directions on, not undo.
@@ -125,7 +125,7 @@ namespace Project.Structure.SModel
         /// id tags every event of one operation; -1 or 0 means none. SetChecked leaves the undo
         /// flag unchanged.
         /// </summary>
-        public void SetChecked(bool? isChecked, bool isPublishEvent, bool isAddectChild, bool isAffectParent,int id =-1)
+        public void SetChecked(bool? isChecked, bool isPublishEvent = true, bool isAddectChild = true, bool isAffectParent = true,int id =-1)
         {
             _operateID = id;
             IsCanTriggerCheckedChangeEvent = isPublishEvent;

@@ -1,6 +1,3 @@
-using Core.Modules;
-using Project.Enums;
-
 namespace Project.Structure.SModel
 {
     /// <summary>

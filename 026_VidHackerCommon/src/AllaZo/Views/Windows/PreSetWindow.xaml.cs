@@ -6,7 +6,6 @@ using VidHacker_Common.Utilities.Const;
 using UI.Controls.Controls;
 using Core.GA4Tracing;
 using Utilities.AppTool;
-using Project.Structure.Utility.Code;
 using VidHacker_Common.Utilities.Files;
 using UI.Controls.Controls.Material;
 using Project.Structure.SPrism;
