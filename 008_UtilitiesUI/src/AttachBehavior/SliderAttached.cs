@@ -17,7 +17,7 @@ namespace Utilities.UI.AttachBehavior
         /// 是否开启滑块滑动滞后更新
         /// </summary>
         public static readonly DependencyProperty IsLazyUpdateProperty
-            = DependencyProperty.RegisterAttached(nameof(IsLazyUpdate), typeof(bool), typeof(SliderAttached), new PropertyMetadata(false, OnIsLazyUpdateChanged));
+            = DependencyProperty.RegisterAttached("IsLazyUpdate", typeof(bool), typeof(SliderAttached), new PropertyMetadata(false, OnIsLazyUpdateChanged));
 
         public static bool GetIsLazyUpdate(DependencyObject obj)
         {
@@ -62,7 +62,7 @@ namespace Utilities.UI.AttachBehavior
         /// 延迟设置的值的触发的命令
         /// </summary>
         public static readonly DependencyProperty LazyValueChangedCommandProperty =
-            DependencyProperty.RegisterAttached(nameof(LazyValueChangedCommand), typeof(ICommand), typeof(SliderAttached), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("LazyValueChangedCommand", typeof(ICommand), typeof(SliderAttached), new PropertyMetadata(null));
 
         /// <summary>
         /// 获取延迟设置的值的触发的命令
@@ -88,7 +88,7 @@ namespace Utilities.UI.AttachBehavior
         /// 设置转发出来的值
         /// </summary>
         public static readonly DependencyProperty LazyValueProperty
-            = DependencyProperty.RegisterAttached(nameof(LazyValue), typeof(double), typeof(SliderAttached), new FrameworkPropertyMetadata(0D, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnLazyValueChanged));
+            = DependencyProperty.RegisterAttached("LazyValue", typeof(double), typeof(SliderAttached), new FrameworkPropertyMetadata(0D, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnLazyValueChanged));
 
         /// <summary>
         /// 获取转发出来的值

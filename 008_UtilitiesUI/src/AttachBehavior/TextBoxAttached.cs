@@ -21,7 +21,7 @@ namespace Utilities.UI.AttachBehavior
         /// 鼠标悬浮背景边框状态颜色
         /// </summary>
         public static readonly DependencyProperty MouseHoverBackgroundBorderBrushProperty
-            = DependencyProperty.RegisterAttached(nameof(MouseHoverBackgroundBorderBrush), typeof(Brush), typeof(TextBoxAttached), new FrameworkPropertyMetadata(Brushes.Transparent, FrameworkPropertyMetadataOptions.Inherits));
+            = DependencyProperty.RegisterAttached("MouseHoverBackgroundBorderBrush", typeof(Brush), typeof(TextBoxAttached), new FrameworkPropertyMetadata(Brushes.Transparent, FrameworkPropertyMetadataOptions.Inherits));
 
         /// <summary>
         /// 获取鼠标悬浮背景边框状态颜色
@@ -47,7 +47,7 @@ namespace Utilities.UI.AttachBehavior
         /// 鼠标悬浮背景边框状态透明度
         /// </summary>
         public static readonly DependencyProperty MouseHoverBackgroundBorderOpacityProperty
-            = DependencyProperty.RegisterAttached(nameof(MouseHoverBackgroundBorderOpacity), typeof(double), typeof(TextBoxAttached), new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.Inherits));
+            = DependencyProperty.RegisterAttached("MouseHoverBackgroundBorderOpacity", typeof(double), typeof(TextBoxAttached), new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.Inherits));
 
         /// <summary>
         /// 获取鼠标悬浮背景边框状态颜色透明度
@@ -73,7 +73,7 @@ namespace Utilities.UI.AttachBehavior
         /// 鼠标悬浮背景边框状态厚度
         /// </summary>
         public static readonly DependencyProperty MouseHoverBackgroundBorderThicknessProperty
-            = DependencyProperty.RegisterAttached(nameof(MouseHoverBackgroundBorderThickness), typeof(Thickness), typeof(TextBoxAttached), new FrameworkPropertyMetadata(new Thickness(0), FrameworkPropertyMetadataOptions.Inherits));
+            = DependencyProperty.RegisterAttached("MouseHoverBackgroundBorderThickness", typeof(Thickness), typeof(TextBoxAttached), new FrameworkPropertyMetadata(new Thickness(0), FrameworkPropertyMetadataOptions.Inherits));
 
         /// <summary>
         /// 获取鼠标悬浮背景边框状态厚度
@@ -99,7 +99,7 @@ namespace Utilities.UI.AttachBehavior
         /// 是否允许背景鼠标悬浮状态
         /// </summary>
         public static readonly DependencyProperty EnableMouseHoverThemeProperty
-            = DependencyProperty.RegisterAttached(nameof(EnableMouseHoverTheme), typeof(bool), typeof(TextBoxAttached), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.Inherits));
+            = DependencyProperty.RegisterAttached("EnableMouseHoverTheme", typeof(bool), typeof(TextBoxAttached), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.Inherits));
 
         /// <summary>
         /// 获取是否允许背景鼠标悬浮状态
@@ -125,7 +125,7 @@ namespace Utilities.UI.AttachBehavior
         /// 设置鼠标悬浮颜色
         /// </summary>
         public static readonly DependencyProperty MouseHoverBackgroundProperty
-            = DependencyProperty.RegisterAttached(nameof(MouseHoverBackground), typeof(Brush), typeof(TextBoxAttached), new FrameworkPropertyMetadata(Brushes.Transparent, FrameworkPropertyMetadataOptions.Journal));
+            = DependencyProperty.RegisterAttached("MouseHoverBackground", typeof(Brush), typeof(TextBoxAttached), new FrameworkPropertyMetadata(Brushes.Transparent, FrameworkPropertyMetadataOptions.Journal));
 
         /// <summary>
         /// 获取鼠标悬浮颜色
@@ -151,7 +151,7 @@ namespace Utilities.UI.AttachBehavior
         /// 鼠标悬浮背景角半径
         /// </summary>
         public static readonly DependencyProperty MouseHoverBackgroundCornerRadiusProperty
-            = DependencyProperty.RegisterAttached(nameof(MouseHoverBackgroundCornerRadius), typeof(CornerRadius), typeof(TextBoxAttached), new FrameworkPropertyMetadata(new CornerRadius(0), FrameworkPropertyMetadataOptions.Inherits));
+            = DependencyProperty.RegisterAttached("MouseHoverBackgroundCornerRadius", typeof(CornerRadius), typeof(TextBoxAttached), new FrameworkPropertyMetadata(new CornerRadius(0), FrameworkPropertyMetadataOptions.Inherits));
 
         /// <summary>
         /// 获取鼠标悬浮背景角半径
@@ -177,7 +177,7 @@ namespace Utilities.UI.AttachBehavior
         /// 鼠标悬浮背景透明度
         /// </summary>
         public static readonly DependencyProperty MouseHoverBackgroundOpacityProperty
-            = DependencyProperty.RegisterAttached(nameof(MouseHoverBackgroundOpacity), typeof(double), typeof(TextBoxAttached), new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.Inherits));
+            = DependencyProperty.RegisterAttached("MouseHoverBackgroundOpacity", typeof(double), typeof(TextBoxAttached), new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.Inherits));
 
         /// <summary>
         /// 获取鼠标悬浮背景透明度
@@ -203,7 +203,7 @@ namespace Utilities.UI.AttachBehavior
         /// 鼠标悬浮字体颜色
         /// </summary>
         public static readonly DependencyProperty MouseHoverForegroundProperty
-            = DependencyProperty.RegisterAttached(nameof(MouseHoverForeground), typeof(Brush), typeof(TextBoxAttached), new FrameworkPropertyMetadata(Brushes.Transparent, FrameworkPropertyMetadataOptions.Inherits));
+            = DependencyProperty.RegisterAttached("MouseHoverForeground", typeof(Brush), typeof(TextBoxAttached), new FrameworkPropertyMetadata(Brushes.Transparent, FrameworkPropertyMetadataOptions.Inherits));
 
         /// <summary>
         /// 获取鼠标悬浮字体颜色
@@ -284,7 +284,7 @@ namespace Utilities.UI.AttachBehavior
         /// 按下回车键事件的默认命令参数属性
         /// </summary>
         public static readonly DependencyProperty DefaultReturnCommandParameterProperty
-            = DependencyProperty.RegisterAttached(nameof(DefaultReturnCommandParameter), typeof(object), typeof(TextBoxAttached), new PropertyMetadata(null));
+            = DependencyProperty.RegisterAttached("DefaultReturnCommandParameter", typeof(object), typeof(TextBoxAttached), new PropertyMetadata(null));
 
         /// <summary>
         /// 获取按下回车键事件的默认命令参数属性
@@ -310,7 +310,7 @@ namespace Utilities.UI.AttachBehavior
         /// 按下回车键事件的默认命令属性
         /// </summary>
         public static readonly DependencyProperty DefaultReturnCommandProperty
-            = DependencyProperty.RegisterAttached(nameof(DefaultReturnCommand), typeof(ICommand), typeof(TextBoxAttached), new FrameworkPropertyMetadata(null));
+            = DependencyProperty.RegisterAttached("DefaultReturnCommand", typeof(ICommand), typeof(TextBoxAttached), new FrameworkPropertyMetadata(null));
 
         /// <summary>
         /// 获取按下回车键事件的默认命令属性
@@ -336,7 +336,7 @@ namespace Utilities.UI.AttachBehavior
         /// 允许换行响应键
         /// </summary>
         public static readonly DependencyProperty ReturnModifierKeyProperty
-            = DependencyProperty.RegisterAttached(nameof(ReturnModifierKey), typeof(ModifierKeys), typeof(TextBoxAttached), new FrameworkPropertyMetadata(ModifierKeys.None));
+            = DependencyProperty.RegisterAttached("ReturnModifierKey", typeof(ModifierKeys), typeof(TextBoxAttached), new FrameworkPropertyMetadata(ModifierKeys.None));
 
         /// <summary>
         /// 获取允许换行响应键
@@ -362,7 +362,7 @@ namespace Utilities.UI.AttachBehavior
         /// 允许换行响应键
         /// </summary>
         public static readonly DependencyProperty ModifiersReturnProperty
-            = DependencyProperty.RegisterAttached(nameof(ModifiersReturn), typeof(bool), typeof(TextBoxAttached), new FrameworkPropertyMetadata(false, OnApplyNewLineActionsPropertyChangedCallBack));
+            = DependencyProperty.RegisterAttached("ModifiersReturn", typeof(bool), typeof(TextBoxAttached), new FrameworkPropertyMetadata(false, OnApplyNewLineActionsPropertyChangedCallBack));
 
         /// <summary>
         /// 获取允许换行响应键

@@ -81,7 +81,7 @@ namespace Utilities.UI.DragManager
 			{
 				if (_dragdropWindow != null)
 				{
-					bool isSucceed = Win32.NativeSharedMethods.GetCursorPos(ref lpPoint);
+					bool isSucceed = Win32.NativeSharedMethods.GetCursorPos(out lpPoint);
 					if (!isSucceed)
 					{
 						return;
