@@ -191,7 +191,7 @@ namespace VidHacker_Recorder
             string[] args = e.Args;
             // The system UI culture is only used when no language has been saved in the config.
             string language = Thread.CurrentThread.CurrentUICulture.Name.ToString();
-            string languageConfig = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.AppInfo, CSecondNodeKey.AppInfo_Language);
+            string languageConfig = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.Config, CSecondNodeKey.Language);
             if (String.IsNullOrEmpty(languageConfig) == true)
             {
                 Resource.Utilities.LanguageSwitchTool.Instance.SetLanguage(language, true);

@@ -8,7 +8,6 @@ using Microsoft.Win32;
 using Project.Structure.SEnum;
 using Project.Structure.SPrism;
 using Resource.Utilities;
-using Resource.View.Utilities;
 using Service.Background;
 using Service.FontService;
 using Service.GPUImage;

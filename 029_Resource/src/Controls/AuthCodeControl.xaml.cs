@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Resource.Properties;
 using UI.Controls.Controls.IElement;
 
 namespace Resource.Controls

@@ -59,17 +59,17 @@ namespace Resource.Controls
 
         private static void OnDrawBorderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            UpdateDependencyProperty<ClipBoxVisual, bool>(d, e, (self, newValue) => self.RefreshClipBox());
+            d.UpdateDependencyProperty<ClipBoxVisual, bool>(e, (self, newValue) => self.RefreshClipBox());
         }
 
         private static void OnShadeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            UpdateDependencyProperty<ClipBoxVisual, int>(d, e, (self, newValue) => self.RefreshClipBox());
+            d.UpdateDependencyProperty<ClipBoxVisual, int>(e, (self, newValue) => self.RefreshClipBox());
         }
 
         private static void OnCornerRadiusChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            UpdateDependencyProperty<ClipBoxVisual, CornerRadius>(d, e, (self, newValue) => self.RefreshClipBox());
+            d.UpdateDependencyProperty<ClipBoxVisual, CornerRadius>(e, (self, newValue) => self.RefreshClipBox());
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Resource.Controls
         /// </summary>
         private static void OnRectProxyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            UpdateDependencyProperty<ClipBoxVisual, RectFProxy>(d, e, (self, newValue) =>
+            d.UpdateDependencyProperty<ClipBoxVisual, RectFProxy>(e, (self, newValue) =>
             {
                 // This draws once straight away, so a newly assigned rectangle shows up without
                 // waiting for its first RectChanged event.
@@ -98,7 +98,7 @@ namespace Resource.Controls
 
         private static void OnMonitorInfoChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            UpdateDependencyProperty<ClipBoxVisual, PointProxy>(d, e, (self, newValue) =>
+            d.UpdateDependencyProperty<ClipBoxVisual, PointProxy>(e, (self, newValue) =>
             {
                 // The proxy's current values are not read here. The pen only changes when the
                 // proxy next reports a change.

@@ -91,10 +91,8 @@ namespace Resource.Controls
 
         public double IAdditionValue
         {
-            // The getter casts the stored value to float before widening to double, so the
-            // property registered on ElementButtonProperty must hold a float; the setter passes a
-            // double through unchanged.
-            get => (float)this.GetValue(IAdditionValueProperty);
+            // The property registered on ElementButtonProperty holds a double.
+            get => (double)this.GetValue(IAdditionValueProperty);
             set => this.SetValue(IAdditionValueProperty, value);
         }
 

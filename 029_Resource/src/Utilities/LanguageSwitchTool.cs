@@ -367,8 +367,7 @@ namespace Resource.Utilities
         {
             try
             {
-                // Loading from bytes leaves the file unlocked, but the assembly has no Location,
-                // which ReadAssemably uses for the image resource name.
+                // Loading from bytes leaves the file unlocked; the assembly has no Location.
                 var assembly = Assembly.Load(File.ReadAllBytes(path));
                 this.ReadAssemably(assembly, path);
             }
@@ -408,9 +407,9 @@ namespace Resource.Utilities
                                     case "languageimagename":
                                         languageModel.LImageName = fieldInfo.GetValue(null)?.ToString();
                                         // The manifest resource name is built from the assembly
-                                        // file name, e.g. "Lang.fr.dll" plus "flag.png" gives
+                                        // name, e.g. "Lang.fr" plus "flag.png" gives
                                         // "Lang.fr.flag.png".
-                                        this.ReadLanguageImage(languageModel, assembly.GetManifestResourceStream(Path.GetFileNameWithoutExtension(assembly.Location) + "." + languageModel.LImageName));
+                                        this.ReadLanguageImage(languageModel, assembly.GetManifestResourceStream(assembly.GetName().Name + "." + languageModel.LImageName));
                                         // The dictionary is only created in this branch, so a
                                         // Config without LanguageImageName leaves LResource null.
                                         this.ReadLanguageResource(languageModel, $"/{Path.GetFileNameWithoutExtension(assembly.ManifestModule.ScopeName)};component/Language.xaml");

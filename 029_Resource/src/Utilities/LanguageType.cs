@@ -64,7 +64,9 @@ public enum LanguageType
 public enum SkinType//皮肤
 {
     White = 0,//白色皮肤（草绿色）
-    WhiteWin11 = 1//白色皮肤（灰色 - Win11）
+    WhiteWin11 = 1,//白色皮肤（灰色 - Win11）
+    Skin = White,
+    Win11 = WhiteWin11
 }
 
 /// <summary>
@@ -100,5 +102,14 @@ public enum SwidType//不同弹窗的类型
     ShareSpaceNot = 32,
     BlackFriday = 33,
     Retention_2606 = 40,  // 挽留营销2606弹窗
-    Invite_2606 = 41      // 分享营销2606弹窗
+    Invite_2606 = 41,     // 分享营销2606弹窗
+    Edit = EditMain,
+    Cloud = 42,
+    AIPoint = 43,
+    VipCenter = 44,
+    Vidhacker_Topup_Button = 45,
+    Vidhacker2_Swid = 46,
+    AllaZo = 47,
+    BlackFridayInvitationBuyButtonInBuyWindow = 48,
+    send_thanks_to_invite = 49
 }

@@ -82,6 +82,8 @@ namespace Resource.Utilities
             return bmap;
         }
 
+        public static T GetImageSourceValue<T>(string rescourceKey) where T : ImageSource => GetResourceObject(rescourceKey) as T;
+
         /// <summary>
         /// get ImageSource
         /// </summary>

@@ -51,11 +51,11 @@ namespace Resource.Utilities
         }
 
         /// <summary>
-        /// Looks only in skinList; GetSkinList is never called here, so skinList must be filled
-        /// before this, otherwise nothing happens.
+        /// Skins are discovered on the first call; a type with no skin changes nothing.
         /// </summary>
         public void SetTheme(SkinType skinType = SkinType.White)
         {
+            if (this.skinList.Count == 0) this.GetSkinList();
             var currentSkin = this.skinList.FirstOrDefault(p => p.SkinType == skinType);
 
             if (currentSkin != null)
@@ -124,9 +124,8 @@ namespace Resource.Utilities
         /// </summary>
         private void LoadDefaultLanguage()
         {
-            // Unlike the language version, ExportedTypes is read without a guard, so an assembly
-            // that throws aborts the whole scan, which GetSkinList then traces.
-            var assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(p => p.ExportedTypes.FirstOrDefault(q => q.FullName.Contains("Theme.Default")) != null);
+            // Dynamic assemblies (which throw on ExportedTypes) are skipped.
+            var assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(p => !p.IsDynamic && p.ExportedTypes.FirstOrDefault(q => q.FullName.Contains("Theme.Editor.Default")) != null);
 
             if (assembly != null)
             {

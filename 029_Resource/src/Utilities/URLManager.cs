@@ -1,6 +1,4 @@
 using Microsoft.Win32;
-using Resource.Utilities.Plugins;
-using Resource.Utilities.Plugins.Uninstall;
 using System;
 using System.Text;
 

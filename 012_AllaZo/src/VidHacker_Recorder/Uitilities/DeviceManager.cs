@@ -1,5 +1,4 @@
 using Project.Structure;
-using Resource.Resource.Lang;
 using Service.CameraCapture;
 using Service.MultiMediaRecord;
 using System;
