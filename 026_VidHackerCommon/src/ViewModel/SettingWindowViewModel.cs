@@ -19,7 +19,6 @@ using Prism.Commands;
 using System;
 using Utilities.UI;
 using Utilities.UI.UI;
-using Core.UMS.HotKey.Bean;
 using Utilities.Win32;
 using System.Windows.Controls;
 using System.Diagnostics;

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Core.UMS;
-using Core.UMS.Core;
 using Core.UMS.Model.ShareModels;
 using Newtonsoft.Json;
 using Project.Structure.SEnum;

@@ -17,7 +17,6 @@ using Project.Structure;
 using Project.Structure.SPrism;
 using Project.Structure.SModel;
 using Core.UMS;
-using Core.UMS.View;
 using Service.CameraCapture;
 using Service.ProjectManager;
 using Utilities.Win32;
