@@ -124,9 +124,9 @@ namespace Service.Mirroring
             AndroidScrcpyConnection.Instance.StopConnect();
         }
 
-        public void DisconnectApple(string uUID, ref bool success)
+        public void DisconnectApple(string uUID, out bool success)
         {
-            AppleUSBConnection.Instance.StopConnect(uUID, ref success);
+            AppleUSBConnection.Instance.StopConnect(uUID, out success);
         }
 
         public bool CheckAudioDriver()

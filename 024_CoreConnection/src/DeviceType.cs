@@ -4,5 +4,7 @@ namespace Core.Connection
     {
         IOS = 0,
         Android = 1,
+        Apple = IOS,
+        iPhone = IOS,
     }
 }

@@ -46,7 +46,7 @@ shell.Log("[RecordShell] pipe closed, exiting");
 
 class Shell(Action<string> send)
 {
-    private string _session = "idle", _camera = "idle", _apple = "idle", _savePath, _logPath;
+    private string _session = "idle", _camera = "idle", _apple = "idle", _android = "idle", _savePath, _logPath;
     private readonly Stopwatch _recorded = new Stopwatch();
     private Timer _diskTimer;
     private int _spaceLevel = -1;
@@ -101,6 +101,9 @@ class Shell(Action<string> send)
             case "Apple.Init": Move(ref _apple, "Apple", "idle|inited", "inited"); return null;
             case "Apple.StartPreview": Move(ref _apple, "Apple", "inited", "previewing"); return null;
             case "Apple.StopPreview": Move(ref _apple, "Apple", "previewing", "inited"); return null;
+            case "Android.Init": Move(ref _android, "Android", "idle|inited", "inited"); return null;
+            case "Android.StartPreview": Move(ref _android, "Android", "inited", "previewing"); return null;
+            case "Android.StopPreview": Move(ref _android, "Android", "previewing", "inited"); return null;
             case "AudioCapture.GetMicDevices": return AudioList(DeviceClass.AudioCapture);
             case "AudioCapture.GetSpkDevices": return AudioList(DeviceClass.AudioRender);
             default: throw new NotSupportedException("Unknown action " + action);

@@ -1,4 +1,3 @@
-using Core.Connection.Contracts;
 using Core.MD.Render;
 using Core.MD.Render.Model;
 using System;

@@ -1,4 +1,3 @@
-using Core.Connection.Contracts;
 using NamePipe.Core.IPC;
 using Project.Structure.SPrism;
 using System;

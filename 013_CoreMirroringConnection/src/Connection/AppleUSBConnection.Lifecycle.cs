@@ -157,7 +157,7 @@ namespace Core.MirroringConnection.Connection {
             });
         }
 
-        public void StopConnect(string uUID, ref bool success) {
+        public void StopConnect(string uUID, out bool success) {
             success = false;
             // Only a live session that is not already stopping can be stopped; success tells the
             // caller whether a stop was started.
@@ -195,7 +195,7 @@ namespace Core.MirroringConnection.Connection {
             }
             foreach (var key in keys) {
                 bool success = false;
-                StopConnect(key, ref success);
+                StopConnect(key, out success);
             }
         }
     }

@@ -111,7 +111,7 @@ namespace Core.Connection.Apple.Managers
                         await CheckInfo(services, added);
                         // PairStatus stays null when CheckInfo skipped the report, so this read
                         // assumes a report was made.
-                        if (added.flag == DriverState.OK && added.PairStatus.DevicePaired)
+                        if (added.flag == DriverState.Success && added.PairStatus.DevicePaired)
                         {
                             hasUsable = true;
                         }
@@ -171,7 +171,7 @@ namespace Core.Connection.Apple.Managers
                 }
 
             }
-            if (services != ServiceCheckResult.OK)
+            if (services != ServiceCheckResult.Success)
             {
                 added.flag |= DriverState.NotDeviceSupport;
             }
