@@ -133,7 +133,7 @@ namespace Service.Database
             if (innerException != null)
             {
                 // 兼容不同 ADO.NET Provider (如 System.Data.SQLite, Microsoft.Data.Sqlite)
-                var prop = innerException.GetType().GetProperty("ErrorCode") ?? innerException.GetType().GetProperty("SqliteErrorCode");
+                var prop = innerException.GetType().GetProperty("SqliteErrorCode") ?? innerException.GetType().GetProperty("ErrorCode");
                 // If the provider exposes neither property, the code stays null and the error is
                 // only logged.
                 if (prop != null)

@@ -60,6 +60,7 @@ namespace Service.Database.Entity
     /// Layout of a project row from before Z_OptionalTrackType existed. Used only to read old
     /// files, and it is not among the tables that get created.
     /// </summary>
+    [SugarTable("ZProject")]
     public class ZProject_Old
     {
         [SugarColumn(IsPrimaryKey = true, IsIdentity = true)]

@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Utilities.Config.Service;
 
 namespace Service.Background.Entity
 {

@@ -1,13 +1,8 @@
 using System.Data.Common;
 using Service.Background.DataBase;
 using Service.Background.Entity;
-using Service.Background.Http;
 using Service.Database.Entity;
 using Utilities.Config;
-using Utilities.Config.Http;
-using Utilities.Config.Http.HTTPAPI;
-using Utilities.Config.Service;
-using Utilities.Config.Util;
 
 namespace Service.Background.HttpService
 {

@@ -17,13 +17,18 @@ namespace Service.Background.HttpService
 
         public static readonly string Host = "content.example";
 
-        public static readonly string url_materials = $"https://{Host}/api/allazo/materials";
+        /// <summary>
+        /// Scheme and host of the catalogue server; a test points it at a server on this machine.
+        /// </summary>
+        public static string BaseUrl { get; set; } = $"https://{Host}";
 
-        public static readonly string url_materials_version = $"https://{Host}/api/allazo/material/version";
+        public static string url_materials => $"{BaseUrl}/api/allazo/materials";
 
-        public static readonly string url_music = $"https://{Host}/api/allazo/music";
+        public static string url_materials_version => $"{BaseUrl}/api/allazo/material/version";
 
-        public static readonly string url_music_version = $"https://{Host}/api/allazo/music/version";
+        public static string url_music => $"{BaseUrl}/api/allazo/music";
+
+        public static string url_music_version => $"{BaseUrl}/api/allazo/music/version";
 
         /// <summary>
         /// 请求素材列表
