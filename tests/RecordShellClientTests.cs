@@ -9,6 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>RecordShellClient driving the helper stand-in (stubs/RecordShell) over its named pipe.</summary>
+    [Collection("RecordShell")]
     public class RecordShellClientTests : IDisposable
     {
         private readonly string saveDir = Path.Combine(Path.GetTempPath(), "rec-" + Guid.NewGuid().ToString("N"));

@@ -1,5 +1,6 @@
 using Core.Contracts.JsonContracts;
 using Project.Structure;
+using SEnum = Project.Structure.SEnum;
 using Newtonsoft.Json;
 using NamePipe.Core.IPC;
 using Service.Encoding.Capture;
@@ -15,7 +16,7 @@ using Utilities.ThreadInvoke;
 using System.Collections.Generic;
 using Utilities.Config;
 using Core.MirroringConnection.Connection;
-using TalveVo_Common.Model;
+using VidHacker_Common.Model;
 using Project.Structure.SModel;
 
 namespace Service.Encoding

@@ -1,4 +1,3 @@
-using Project.DirectXCapture;
 using System;
 using System.Drawing.Imaging;
 using System.IO;
@@ -10,7 +9,6 @@ using System.Runtime.InteropServices;
 using System.Timers;
 using System.Drawing;
 using Utilities.Win32;
-using Utilities.Win32.Structures;
 
 namespace Service.InputDeviceCapture
 {

@@ -1,6 +1,5 @@
 using Core.Contracts.JsonContracts;
 using Core.MD.Render.Model;
-using Core.MD.Render.Uc;
 using Core.MirroringConnection.Connection;
 using Project.Structure.SModel;
 using System.Diagnostics;

@@ -69,12 +69,12 @@ namespace Service.HotKeyRegister
                     var dic = Utilities.Plist.PlistReadWrite.readPlist(configPath) as Dictionary<string, object>;
                     if (dic != null)
                     {
-                        foreach (HotKeyEnum key in Enum.GetValues(typeof(HotKeyEnum)))
+                        foreach (HotKeyEnum key in Enum.GetValues(typeof(HotKeyEnum)).Cast<HotKeyEnum>().Distinct())
                         {
-                            // Values below SHORTCUT_Zoom are system-wide recording keys and go to
+                            // Values below FS_Split are system-wide recording keys and go to
                             // hotKeys; all others are editor shortcuts, so the split depends on
                             // the enum order.
-                            if (key < HotKeyEnum.SHORTCUT_Zoom)
+                            if (key < HotKeyEnum.FS_Split)
                             {
                                 // The plist key is the enum's integer value as text, matching what
                                 // SaveConfig writes; entries that fail to parse are skipped and
@@ -122,9 +122,9 @@ namespace Service.HotKeyRegister
                 var dic = Utilities.Plist.PlistReadWrite.readPlist(configPath) as Dictionary<string, object>;
                 if (dic != null)
                 {
-                    foreach (HotKeyEnum key in Enum.GetValues(typeof(HotKeyEnum)))
+                    foreach (HotKeyEnum key in Enum.GetValues(typeof(HotKeyEnum)).Cast<HotKeyEnum>().Distinct())
                     {
-                        if (key < HotKeyEnum.SHORTCUT_Zoom)
+                        if (key < HotKeyEnum.FS_Split)
                         {
                             if (dic.ContainsKey(key.GetHashCode().ToString()))
                             {
@@ -372,7 +372,7 @@ namespace Service.HotKeyRegister
         /// <returns></returns>
         public Dictionary<HotKeyEnum, HKModel> GetAllHotKeys()
         {
-            // Add throws if the same enum sits in both maps, which the split by SHORTCUT_Zoom
+            // Add throws if the same enum sits in both maps, which the split by FS_Split
             // normally prevents.
             var allHotKeys = new Dictionary<HotKeyEnum, HKModel>();
             foreach (var hotKey in this.hotKeys)

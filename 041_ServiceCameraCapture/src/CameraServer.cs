@@ -6,7 +6,6 @@ using NamePipe.Core.IPC;
 using Project.Structure.SModel;
 using System.Collections.Concurrent;
 using Utilities;
-using Utilities.Logs;
 using System.Runtime.InteropServices;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,6 @@
 using Core.Contracts.JsonContracts;
 using Project.Structure;
+using SEnum = Project.Structure.SEnum;
 using Project.Structure.SModel;
 using System.Collections.Generic;
 

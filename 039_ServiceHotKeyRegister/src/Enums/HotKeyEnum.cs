@@ -35,6 +35,23 @@ namespace Service.HotKeyRegister.Enums
         FS_Undo = 23,
         FS_Redo = 24,
 
+        // Names the newer callers (012, 026) use for the same actions; the values above stay, as
+        // hotKey.plist stores them.
+        HomeFull = FS_CallRecordScreen, FullScreenKey = FS_CallRecordScreen,
+        HomeCustom = FS_CallRecordCustom, CustomRecord = FS_CallRecordCustom,
+        HomeWindow = FS_CallRecordWindow, WindowRecord = FS_CallRecordWindow,
+        RecordingPause = FS_RecordingPauseResume, PauseAndContinueRecord = FS_RecordingPauseResume, start_pause = FS_RecordingPauseResume,
+        RecordingStop = FS_RecordingStop, StopRecord = FS_RecordingStop, stop = FS_RecordingStop,
+        HomeOpen = FS_NewRecord, EditNewRecord = FS_NewRecord,
+        HomeDevice = FS_CallRecordDevice, DetectDevice = FS_CallRecordDevice,
+        SplitRecord = FS_Split, Crop = FS_Crop, ZoomRecord = FS_AddZoom,
+        ExtractSave = SAVE, ExtractSaveAs = SAVEAS,
+        FitFrame = FS_TimelineStart, GoLast = FS_TimelineEnd,
+        TimeLineZoomIn = FS_TimelineZoomIn, TimeLineZoomOut = FS_TimelineZoomOut,
+        Copy = FS_CopyStyle, Paste = FS_PasteStyle,
+        HistoryOpen = FS_OpenHistory, OpenHistoryRecord = FS_OpenHistory,
+        Undo = FS_Undo, Redo = FS_Redo,
+
 
     }
 }
