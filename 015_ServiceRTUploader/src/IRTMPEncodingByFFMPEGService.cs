@@ -1,5 +1,4 @@
 using Core.Contracts.JsonContracts;
-using Core.Contracts.PostModels;
 using Core.GFFmpegLib;
 using Core.UMS;
 using Core.UMS.Model.ShareModels;

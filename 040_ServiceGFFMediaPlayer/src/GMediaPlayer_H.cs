@@ -20,12 +20,10 @@ using Size = System.Windows.Size;
 using Point = System.Windows.Point;
 using Image = System.Windows.Controls.Image;
 using System.Text;
-using SharpDX.Direct3D9;
 
 using Color = System.Windows.Media.Color;
 using Core.GFFmpegLib;
 using Timer = System.Timers.Timer;
-using Rectangle = SharpDX.Rectangle;
 using System.Threading.Tasks;
 namespace Service.GFFMediaPlayer
 {

@@ -175,7 +175,7 @@ namespace AllaZo.ColorPicker
 
         internal void RefreshMouse(Size size)
         {
-            NativeSharedMethods.GetCursorPos(ref Mouse);
+            NativeSharedMethods.GetCursorPos(out Mouse);
 
             // Edges are inclusive on both sides, so a point on a shared border matches the first
             // screen listed.
