@@ -4,7 +4,6 @@ using System;
 using Prism.Regions;
 using CommonServiceLocator;
 using View = Module.AnyQuestionnaire.Views.QuestionnaireView;
-using ViewModel= Module.AnyQuestionnaire.ViewModels.QuestionSingleViewModel;
 
 namespace Module.AnyQuestionnaire
 {

@@ -1,5 +1,4 @@
 namespace Service.AudioToText;
-using Core.Downloader.Business.Tasks;
 using Service.AudioToText.Models;
 using System;
 using System.Threading.Tasks;

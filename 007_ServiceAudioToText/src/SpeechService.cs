@@ -1,3 +1,4 @@
+using Core.Http;
 using Core.Json;
 using Core.UMS;
 using Core.UMS.Model;

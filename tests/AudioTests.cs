@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Core.UMS;
+using Core.UMS.Model;
+using Service.AudioToText;
+using Service.AudioToText.Models;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Speech to subtitles and sound clean-up (007) through the account stand-in.</summary>
+    public class AudioTests : IDisposable
+    {
+        private readonly string dir = Directory.CreateTempSubdirectory("audio-").FullName;
+        private readonly string xdg = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+        // The stand-in keeps its accounts and uploads in the config folder, pointed at the test folder.
+        public AudioTests() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", xdg);
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public async Task JobsAreRefusedWithoutCreditsAndGiveResultsWithThem()
+        {
+            var audio = Path.Combine(dir, "voice.wav");
+            var cleaned = Path.Combine(dir, "clean.wav");
+            File.WriteAllBytes(audio, new byte[5000]);
+            Assert.True(UMSCenter.Instance.UMSRegister("audio@example.com", "pw", "pw", "Audio", true));
+            var speech = new SpeechService();
+            var parameter = new GanerateSpeechTextParameter { AudioFile = audio, SavePath = dir, Duration = 90, Language = new SpeechLanguageModel("en", "Audio_Language_English") };
+
+            Assert.Equal(SpeechAPIResult.AiPointNot, await speech.GanerateSpeechText(parameter));
+            Assert.Equal(4100, await new SoundService().ProcessSound(audio, cleaned, 90, CancellationToken.None));
+            Assert.False(File.Exists(Path.Combine(dir, "audio_recognition.json")));
+
+            UMSCenter.SetAccountPlan("audio@example.com", UserType.Paid, 0, 10);
+            Assert.Equal(SpeechAPIResult.Success, await speech.GanerateSpeechText(parameter));
+            var reloaded = new SpeechService();
+            reloaded.Init(dir);
+            Assert.True(reloaded.CheckState());
+            Assert.Equal("english", reloaded.GetLanguageStr());
+            Assert.Equal(0, await new SoundService().ProcessSound(audio, cleaned, 90, CancellationToken.None));
+            Assert.Equal(File.ReadAllBytes(audio), File.ReadAllBytes(cleaned));
+            // 90 s costs two credits per job.
+            Assert.Equal(6, UMSCenter.PointsInfo.remain);
+        }
+    }
+}
