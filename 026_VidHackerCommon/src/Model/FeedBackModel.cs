@@ -66,26 +66,26 @@ public class FeedBackModel : ModelBase
         set
         {
             this.fileSize = value;
-            Utilities.UnitConversion.UnitType unit = Utilities.UnitConversion.UnitType.B;
+            global::Utilities.UnitConversion.UnitType unit = global::Utilities.UnitConversion.UnitType.B;
             // The helper picks the unit through the ref argument, and the suffix below is chosen
             // from it; the value starts at B so an unchanged unit reads as bytes.
-            this.FileSizeText = Utilities.UnitConversion.UnitTool.GetFileSizeString(value, 2, ref unit);
+            this.FileSizeText = global::Utilities.UnitConversion.UnitTool.GetFileSizeString(value, 2, ref unit);
             switch (unit)
             {
                 // Any unit not listed, including B, falls back to the byte suffix.
                 default:
                     this.FileSizeText += " B";
                     break;
-                case Utilities.UnitConversion.UnitType.KB:
+                case global::Utilities.UnitConversion.UnitType.KB:
                     this.FileSizeText += " KB";
                     break;
-                case Utilities.UnitConversion.UnitType.MB:
+                case global::Utilities.UnitConversion.UnitType.MB:
                     this.FileSizeText += " MB";
                     break;
-                case Utilities.UnitConversion.UnitType.GB:
+                case global::Utilities.UnitConversion.UnitType.GB:
                     this.FileSizeText += " GB";
                     break;
-                case Utilities.UnitConversion.UnitType.TB:
+                case global::Utilities.UnitConversion.UnitType.TB:
                     this.FileSizeText += " TB";
                     break;
             }

@@ -41,7 +41,7 @@ namespace VidHacker_Common.UpdateConfig
         #endregion
 
         #region Public Member
-        string _configUrl = "https://dl.vendor.example/config/allazo-v2.xml";
+        internal static string _configUrl = "https://dl.vendor.example/config/allazo-v2.xml";
         private AutoUpdate()
         {
         }
@@ -82,7 +82,7 @@ namespace VidHacker_Common.UpdateConfig
         #endregion
 
         #region Private Member
-        void QueryServerUpdateInfo(UpdateInfo updateInfo)
+        internal void QueryServerUpdateInfo(UpdateInfo updateInfo)
         {
             //配置文件保存路径
             string configSavePath = Path.Combine(GetUpdateCachePath(), "config-update.plist");

@@ -15,7 +15,6 @@ using Utilities.TWeb;
 using Utilities.UI.UI;
 using Utilities.Win32;
 using VidHacker_Common.Model;
-using VidHacker_Common.Service;
 using VidHacker_Common.View;
 using VidHacker_Common.View.Account;
 using VidHacker_Common.ViewModel;

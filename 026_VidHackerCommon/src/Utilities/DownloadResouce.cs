@@ -8,8 +8,6 @@ using Utilities.UI;
 
 using Utilities.AppTool;
 using Utilities.Extensions;
-using Utilities.Net;
-using Utilities.Util;
 using Utilities.ZIP;
 
 namespace VidHacker_Common.Utilities

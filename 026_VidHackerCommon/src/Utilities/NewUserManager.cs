@@ -132,7 +132,7 @@ namespace VidHacker_Common.Utilities
         /// <summary>
         /// 弹框邀请码结束活动弹框
         /// </summary>
-        public void CheckBeEnd(Window parent, Action<WebViewWindow> NeedLogin)
+        public void CheckBeEnd(Window parent, Action<WebViewWindow> NeedLogin = null)
         {
             _NeedLogin = NeedLogin;
             var url = GetUrlBeInvitedEnd();

@@ -6,15 +6,11 @@ using VidHacker_Common.Model;
 
 using System.IO;
 using Utilities.AppTool;
-using Utilities.Info;
 using Utilities.Win32;
 using Utilities.Extensions;
 using System;
-using Utilities.Process;
-using Utilities.Install;
 using Utilities.UI;
 using Core.Json;
-using Utilities.Util;
 
 namespace VidHacker_Common.Utilities
 {

@@ -11,7 +11,6 @@ using Service.ProjectManager;
 using Service.ProjectManager.Model;
 using Project.Structure.SPrism;
 using Project.Structure.SEnum;
-using Microsoft.WindowsAPICodePack.Shell;
 using Newtonsoft.Json.Linq;
 using System.Text.RegularExpressions;
 using Utilities.ThreadInvoke;

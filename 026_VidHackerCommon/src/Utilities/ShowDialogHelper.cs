@@ -19,7 +19,7 @@ namespace VidHacker_Common.Utilities
         /// </summary>
         private static Dictionary<int, nint> AllaZonableHwnds = new Dictionary<int,nint>();
 
-        public static bool? ShowDialogEX(Window window)
+        public static bool? ShowDialogEX(this Window window)
         {
             if (window != null)
             {

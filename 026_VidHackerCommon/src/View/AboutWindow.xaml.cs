@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using VidHacker_Common.Utilities.Files;
 using UI.Controls.Controls;
 using VidHacker_Common.Properties;
 using Utilities.AppTool;

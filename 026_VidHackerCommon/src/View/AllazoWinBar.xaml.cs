@@ -13,7 +13,6 @@ using Service.FontService;
 using Service.GPUImage;
 using Service.HotKeyRegister;
 using Service.ProjectManager;
-using Service.ProjectManager.Models;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -31,12 +30,10 @@ using System.Windows.Threading;
 using UI.Controls.Controls.CommonUserControl;
 using UI.Controls.Controls.CommonUserControl.PopUpWindow;
 using Utilities;
-using Utilities.AES;
+using Utilities.EncryptAndDecrypt;
 using Utilities.AppTool;
 using Utilities.Config;
-using Utilities.DesignPattern;
 using Utilities.Extensions;
-using Utilities.Http;
 using Utilities.TWeb;
 using Utilities.UI;
 using VidHacker_Common.Utilities;
@@ -280,7 +277,7 @@ namespace VidHacker_Common.View
             string[] all = File.ReadLines(path).ToArray();
             if (all.Length == 3)
             {
-                if (long.TryParse(AESManage.AESDecrypt(all[0]), out long dateTickets))
+                if (long.TryParse(AESManage.AESDecrypt(all[0], false), out long dateTickets))
                 {
                     // The token is adopted only when the current time is later than the decrypted
                     // tick value. A timestamp that fails to decrypt or parse skips the whole
@@ -569,6 +566,7 @@ namespace VidHacker_Common.View
         /// </summary>
         private void Instance_UpdateUserInfoEvent(User obj)
         {
+            IsLoging = true;
             if (UMSCenter.ActivityInfo.Activation != null)
             {
                 _gA4.SetPlan(UMSCenter.ActivityInfo.Activation.PlanVersion);

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Core.GA4Tracing;
-using Project.Structure;
+using SPrism = Project.Structure.SPrism;
 using VidHacker_Common.ViewModel;
 
 namespace VidHacker_Common.View

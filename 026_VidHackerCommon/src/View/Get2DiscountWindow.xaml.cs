@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Utilities.TWeb;
-using VidHacker_Common.Resource;
 using VidHacker_Common.Utilities;
 using VidHacker_Common.View.Buy;
 using VidHacker_Common.ViewModel;

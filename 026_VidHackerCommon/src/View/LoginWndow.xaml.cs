@@ -8,7 +8,6 @@ using Module.AnyQuestionnaire.Bindable;
 using Project.Structure.SModel;
 using Project.Structure.SPrism;
 using UI.Controls.Controls;
-using Utilities.Code;
 using Utilities.Config;
 using Utilities.AppTool;
 

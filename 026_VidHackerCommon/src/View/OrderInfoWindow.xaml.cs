@@ -5,7 +5,6 @@ using Resource.Utilities;
 using System;
 using System.Windows;
 using Utilities.TWeb;
-using VidHacker_Common.Resource;
 using VidHacker_Common.Utilities;
 
 namespace VidHacker_Common.View

@@ -61,6 +61,6 @@ public partial class Welcome2 : CustomWindow
 
     private void ReadMore_Click(object sender, RoutedEventArgs e)
     {
-        Utilities.TWeb.WebTool.OpenWebPage(Resource.Utilities.ResourceManager.GetResourceValue("Guide_Read_Map_Url"));
+        global::Utilities.TWeb.WebTool.OpenWebPage(Resource.Utilities.ResourceManager.GetResourceValue("Guide_Read_Map_Url"));
     }
 }

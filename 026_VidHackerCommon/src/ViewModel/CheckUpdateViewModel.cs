@@ -336,7 +336,7 @@ namespace VidHacker_Common.ViewModel
             // Passing true means UpdateData is already set; on the query path a null result makes
             // the next line throw.
             if (!isAtuoUpdate)
-                UpdateData = AutoUpdate.Instance.QuerySoftwareUpate();
+                UpdateData = AutoUpdate.Instance.QuerySoftwareUpate(false);
             if (this.UpdateData.IsHasUpdate)
             {
                 var detail = new UpdateDetailViewModel(this.UpdateData, LanguageSwitchTool.Instance.CultureName);
@@ -403,11 +403,7 @@ namespace VidHacker_Common.ViewModel
                 {
                     // Failures of the check show a failure message; every other state without an
                     // update is shown as already up to date.
-                    case UpdateStatueEnum.Networkerror:
-                    case UpdateStatueEnum.ApiError:
-                    case UpdateStatueEnum.ConfigFileDecryptionError:
-                    case UpdateStatueEnum.XMLSerializationError:
-                    case UpdateStatueEnum.RequestException:
+                    case UpdateStatueEnum.Failed:
                         this.UpdateTip = string.Format(ResourceManager.GetResourceValue("Update_Checking_Failed"), ResourceManager.GetResourceValue("Software_Name"));
                         break;
                     default:

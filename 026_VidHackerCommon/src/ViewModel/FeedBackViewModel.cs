@@ -15,32 +15,23 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using Core.GA4Tracing;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using Module.AnyQuestionnaire.Utilities;
 using Module.FeedBack.Uitilites;
-using Module.LicenseActive.Utilites;
-using Project.Common.Managers;
 using Project.Structure.SEnum;
 using Project.Structure.SModel;
 using Resource.Utilities;
 using Service.Background;
-using Service.NetworkMonitor;
-using UI.Control.Animation;
 using Utilities;
 using Utilities.AppTool;
 using Utilities.Exceptions;
 using Utilities.Extensions;
 using Utilities.FileOperation;
-using Utilities.NetworkMonitor;
 using Utilities.ThreadInvoke;
 using Utilities.TWeb;
-using Utilities.UI.Window;
 using Utilities.ZIP;
-using VidHacker_Common.Layout;
 using VidHacker_Common.Model;
 using VidHacker_Common.Utilities;
 using VidHacker_Common.View;
-using VidHacker_Common.Views.HomeView;
 
 namespace VidHacker_Common.ViewModel
 {

@@ -1,3 +1,4 @@
+using Service.HotKeyRegister;
 using Service.HotKeyRegister.Enums;
 using Service.HotKeyRegister.Model;
 using Project.Structure.SModel;

@@ -11,14 +11,12 @@ using System.Windows.Media;
 using Utilities;
 using Utilities.Config;
 using Utilities.FileOperation;
-using Utilities.Http.WebService;
 using Utilities.ThreadInvoke;
 using VidHacker_Common.Model;
 using VidHacker_Common.Utilities;
 using VidHacker_Common.Utilities.EventClass;
 using VidHacker_Common.Utilities.Events;
 using VidHacker_Common.View;
-using VidHacker_Common.ViewModel.ConfirmModel;
 
 namespace VidHacker_Common.ViewModel
 {

@@ -170,7 +170,7 @@ namespace VidHacker_Common.ViewModel
             HotKeyItemsEdit = new List<HotKeyItem>();
             // Enum order controls the row order: StopRecord and EditNewRecord move to the top, and
             // DetectDevice goes just before the last item added so far.
-            Array arr = Enum.GetValues(typeof(HotKeyEnum));
+            var arr = Enum.GetValues(typeof(HotKeyEnum)).Cast<HotKeyEnum>().Distinct();
             foreach (var item in arr)
             {
                 HotKeyEnum t = (HotKeyEnum)Enum.Parse(typeof(HotKeyEnum), item.ToString());

@@ -21,7 +21,6 @@ using VidHacker_Common.Model;
 using VidHacker_Common.Utilities.EventClass;
 using VidHacker_Common.Utilities.Event;
 using VidHacker_Common.View;
-using UIControls;
 using VidHacker_Common.Utilities.InterProcessCommunicate;
 using Utilities.UI.UI;
 using System.Windows.Controls;

@@ -20,13 +20,11 @@ using Utilities.ThreadInvoke;
 using Core.Downloader.Business;
 using Utilities.ProcessOperation;
 using Utilities.Exceptions;
-using Utilities.Unzip;
 using System.Management;
 using Utilities.Extensions;
 using VidHacker_Common.Utilities;
 using VidHacker_Common.Utilities.EventClass;
 using VidHacker_Common.Utilities.Events;
-using Utilities.ZM;
 using Project.Structure.SEnum;
 
 namespace VidHacker_Common.ViewModel

@@ -344,11 +344,11 @@ namespace VidHacker_Common.ViewModel
         {
             proPath = null;
             recordingPath = null;
-            var savePath = Utilities.Config.ConfigTool.Instance.GetValueOfNode<string>(Constant.Constant.RootNode_Common, Constant.Constant.Snode_SavePath);
+            var savePath = global::Utilities.Config.ConfigTool.Instance.GetValueOfNode<string>(global::Utilities.Config.CRootKey.BaseSetting, global::Utilities.Config.CSecondNodeKey.WorkPlace);
             if (!savePath.IsExistsFolder())
             {
                 savePath = Path.Combine(DirectoryTool.GetMaximumDiskSpaceBackupPath("AllaZo"), "AllaZo Projects");
-                Utilities.Config.ConfigTool.Instance.SetValueOfSecondNode(Constant.Constant.RootNode_Common, Constant.Constant.Snode_SavePath, savePath);
+                global::Utilities.Config.ConfigTool.Instance.SetValueOfSecondNode(global::Utilities.Config.CRootKey.BaseSetting, global::Utilities.Config.CSecondNodeKey.WorkPlace, savePath);
             }
 
             (proPath, var _) = DirectoryTool.ValidateAndAdjustPath(savePath, "AllaZo Project");
@@ -531,7 +531,7 @@ namespace VidHacker_Common.ViewModel
                 model.ModifyData = ConvertDateTime.GetTimeStamp;
                 this.projectManager = ServiceLocator.GetInstance<IProjectManager>();
                 this.projectManager.InsertProject(model);
-                Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(
+                FunctionInvoke.InvokeByMainThread(
                     () =>
                     {
                         _loading.SetPath(proPath);
@@ -544,7 +544,7 @@ namespace VidHacker_Common.ViewModel
 
         private void _loading_Closed(object? sender, EventArgs e)
         {
-            Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+            FunctionInvoke.InvokeByMainThread(() =>
             {
                 ShowNotification?.Invoke($"Import success", nameof(NotificationType.ImportSuccess), NotificationType.ImportSuccess);
             });
@@ -552,7 +552,7 @@ namespace VidHacker_Common.ViewModel
 
         private void EditorProc_Exited(object? sender, EventArgs e)
         {
-            Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+            FunctionInvoke.InvokeByMainThread(() =>
             {
                 _loading.Close();
             });
@@ -565,7 +565,7 @@ namespace VidHacker_Common.ViewModel
             {
                 (sender as Process).Exited -= EditorProc_Exited;
                 (sender as Process).OutputDataReceived -= EditorProc_OutputDataReceived;
-                Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+                FunctionInvoke.InvokeByMainThread(() =>
                 {
                     ShowNotification?.Invoke($"Import success", nameof(NotificationType.ImportSuccess), NotificationType.ImportSuccess);
                 });

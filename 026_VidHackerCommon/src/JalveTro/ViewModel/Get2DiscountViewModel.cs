@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Utilities.TWeb;
 using Utilities.ThreadInvoke;
 
-namespace JalveTro.ViewModel
+namespace VidHacker_Common.ViewModel
 {
     internal class Get2DiscountViewModel : ModuleBase
     {

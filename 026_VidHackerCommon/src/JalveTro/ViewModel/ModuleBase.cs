@@ -12,11 +12,10 @@ using Project.Structure.SPrism;
 using Resource.Utilities;
 using Utilities.ThreadInvoke;
 using Utilities.Win32;
-using JalveTro.Model;
-using JalveTro.Utilities;
-using JalveTro.View;
+using VidHacker_Common.Utilities;
+using VidHacker_Common.View;
 
-namespace JalveTro.ViewModel
+namespace VidHacker_Common.ViewModel
 {
     /// <summary>
     /// 所有模块的模块基类
@@ -236,8 +235,17 @@ namespace JalveTro.ViewModel
         /// <param name="owner"></param>
         /// <param name="topmost"></param>
         /// <returns></returns>
-        public static bool? OpenConfirm(string title, string descri, DialogWindowButtonType buttonType = DialogWindowButtonType.confirm_and_cancel, string leftcontent = "", string rightcontent = "", Window owner = null, bool topmost = false, bool forceSuspend = false, WindowStartupLocation? location = null,bool showCloseButton=true, DialogTitleFlags titleFlag= DialogTitleFlags.DialogTitleText,string iconResourceKey ="fs_general_tipspage_remindDrawingImage")
+        public static bool? OpenConfirm(string title, string descri, DialogWindowButtonType buttonType = DialogWindowButtonType.confirm_and_cancel, string leftcontent = "", string rightcontent = "", Window owner = null, bool topmost = false, bool forceSuspend = false, WindowStartupLocation? location = null,bool showCloseButton=true, DialogTitleFlags titleFlag= DialogTitleFlags.DialogTitleText,string iconResourceKey ="fs_general_tipspage_remindDrawingImage",
+            bool showIcon = false, DialogTitleFlags showIconFlag = DialogTitleFlags.Warning_Icon, string titileIcon = null, bool topMost = false, DialogTitleFlags titleFlags = DialogTitleFlags.DialogTitleText, string helpTag = null, bool HideCloseButton = false, bool Troubleshooting = false)
         {
+            // Other names the callers give the same options: an icon key shows the icon title.
+            topmost |= topMost;
+            showCloseButton &= !HideCloseButton;
+            if (showIcon || helpTag != null)
+            {
+                titleFlag = DialogTitleFlags.DialogTitleIconSource;
+                iconResourceKey = titileIcon ?? helpTag ?? iconResourceKey;
+            }
             bool? ret = false;
             FunctionInvoke.InvokeByMainThread(() =>
             {

@@ -11,9 +11,8 @@ using Core.UMS.Model;
 using Prism.Commands;
 using Resource.Utilities;
 using Utilities.ThreadInvoke;
-using JalveTro.Model;
 
-namespace JalveTro.ViewModel
+namespace VidHacker_Common.ViewModel
 {
     internal class OrderInfoCnViewModel : ModuleBase
     {

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Utilities.AppTool;
-using Utilities.Encode;
 using Utilities.FileOperation;
 using System.IO;
 using VidHacker_Common.Model.Active;

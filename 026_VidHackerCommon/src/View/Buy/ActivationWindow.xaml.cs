@@ -41,6 +41,6 @@ public partial class ActivationWindow : CustomWindow
     private void ActiveCode_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
     {   
         // 激活码输入改变，取消错误提示
-        ((((ActivationWindowViewModel)this.DataContext)).HasError = false);
+        ((ActivationWindowViewModel)this.DataContext).HasError = false;
     }
 }

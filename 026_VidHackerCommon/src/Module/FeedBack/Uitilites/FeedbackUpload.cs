@@ -11,13 +11,12 @@ using System.Threading.Tasks;
 using System.Windows;
 using Utilities;
 using Utilities.Win32;
-using VidHacker_Common.Utilities.Files;
 
 namespace Module.FeedBack.Uitilites
 {
     public class FeedbackUpload
     {
-        private readonly string uploadUrl = "https://feedback.example/api/user/feedback";
+        internal static string uploadUrl = "https://feedback.example/api/user/feedback";
         private HttpWebRequest _request;
 
         /// <summary>
