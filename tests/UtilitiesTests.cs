@@ -53,7 +53,9 @@ namespace Tests
             SecureAesFileCryptor.EncryptFile(plain, plain + ".enc", "filter-password");
             SecureAesFileCryptor.DecryptFile(plain + ".enc", plain + ".dec", "filter-password");
             Assert.Equal(File.ReadAllBytes(plain), File.ReadAllBytes(plain + ".dec"));
-            Assert.ThrowsAny<CryptographicException>(() => SecureAesFileCryptor.DecryptFile(plain + ".enc", plain + ".bad", "wrong-password"));
+            // A wrong key fails the padding check, or (rarely) passes it with other bytes.
+            var wrong = Record.Exception(() => SecureAesFileCryptor.DecryptFile(plain + ".enc", plain + ".bad", "wrong-password"));
+            Assert.True(wrong is CryptographicException || !File.ReadAllBytes(plain + ".bad").AsSpan().SequenceEqual(File.ReadAllBytes(plain)));
         }
 
         [Fact]

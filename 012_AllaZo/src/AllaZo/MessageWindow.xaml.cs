@@ -11,7 +11,7 @@ using VidHacker_Common.View;
 using Service.HotKeyRegister;
 using Utilities.AppTool;
 using Core.Json;
-using Project.Structure;
+using SPrism = Project.Structure.SPrism;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System.Dynamic;

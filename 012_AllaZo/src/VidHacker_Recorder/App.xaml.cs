@@ -11,6 +11,7 @@ using Microsoft.Win32;
 using NamePipe.Core.IPC;
 using Newtonsoft.Json;
 using Project.Structure;
+using SPrism = Project.Structure.SPrism;
 using Sentry;
 using Service.Background;
 using Service.Background.DataBase;
@@ -59,7 +60,6 @@ using VidHacker_Common.Utilities.EventClass;
 using VidHacker_Common.Utilities.InterProcessCommunicate;
 using VidHacker_Common.View;
 using VidHacker_Common.View.Active;
-using WinRT;
 
 namespace VidHacker_Recorder
 {
@@ -335,7 +335,8 @@ namespace VidHacker_Recorder
             // startup are not captured by them.
             SentrySdk.Init(o =>
             {
-                o.Dsn = "YOUR_SENTRY_DSN";
+                // The project's DSN comes from the SENTRY_DSN setting; without one, reporting is off.
+                o.Dsn = Environment.GetEnvironmentVariable("SENTRY_DSN") ?? "";
                 o.Release = $"{this.GetType().Assembly.GetName().Version}";
                 o.Environment = env;
                 o.Debug = false; // 调试期间可调回 true
@@ -422,7 +423,7 @@ namespace VidHacker_Recorder
             }
             else
             {
-                int releaseDate = ConfigTool.Instance.GetValveOfNode<int>(CRootKey.UserInfo);
+                int releaseDate = (int)ConfigTool.Instance.GetValveOfNode<long>(CRootKey.UserInfo);
                 _gA.SetNewUserParam(releaseDate);
             }
             _gA.Tracing("Open_Close", "OOC_Open", "1");
@@ -510,7 +511,7 @@ namespace VidHacker_Recorder
                 FunctionInvoke.InvokeByMainThread(() =>
                 {
                     Utilities.Win32.Native.POINT pt = new Utilities.Win32.Native.POINT();
-                    NativeSharedMethods.GetCursorPos(ref pt);
+                    NativeSharedMethods.GetCursorPos(out pt);
                     MainWindow dialog = SPrism.ServiceLocator.GetInstance<MainWindow>();
 
                     System.Windows.Forms.Screen desktop = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point(pt.X, pt.Y));
@@ -895,15 +896,17 @@ namespace VidHacker_Recorder
         void Init()
         {
             ConfigureServices();
+            // Created here so input counting runs before RecorderTools reads the counts at stop.
+            SPrism.ServiceLocator.GetInstance<IInputCaptureService>();
 
             // The autostart registration is rewritten on every launch to match the saved setting.
             if (ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.AppInfo, CSecondNodeKey.AppInfo_BGInstallState))
             {
-                Win32.AutoStartupTool.SetMeAutoStart(true);
+                AutoStartupTool.SetMeAutoStart(true);
             }
             else
             {
-                Win32.AutoStartupTool.SetMeAutoStart(false);
+                AutoStartupTool.SetMeAutoStart(false);
             }
 
             string trackPath = Path.Combine(ApplicationTool.GetAppConfigSaveFolderPath(), "{8DF67EAC-4341-4D07-87F3-605ASDASD123}.dat");
@@ -1027,7 +1030,7 @@ namespace VidHacker_Recorder
             builder.RegisterType<EditorProcessService>().As<IEditorProcessService>().PropertiesAutowired().InstancePerLifetimeScope();
             builder.RegisterType<CameraServer>().As<ICameraServer>().PropertiesAutowired().InstancePerLifetimeScope();
             builder.RegisterType<RawInputCaptureService>().As<IInputCaptureService>().PropertiesAutowired().InstancePerLifetimeScope();
-            builder.RegisterType<VideoCaptureServer>().As<IVideoCaptureServiceInit>().Keyed<IVideoCaptureServiceInit>("VideoCapture").PropertiesAutowired().InstancePerLifetimeScope();
+            builder.RegisterType<BltbitCapture>().As<IVideoCaptureService>().Keyed<IVideoCaptureService>("VideoCapture").PropertiesAutowired().InstancePerLifetimeScope();
             builder.RegisterType<DeviceCaptureServer>().As<IDeviceCaptureService>().Keyed<IDeviceCaptureService>("DeviceCapture").PropertiesAutowired().InstancePerLifetimeScope();
             builder.RegisterType<CaptureDataWriteService>().As<ICaptureDataWriteService>().PropertiesAutowired().InstancePerLifetimeScope();
             // The same encoder type is registered under three keys. Each key gives its own

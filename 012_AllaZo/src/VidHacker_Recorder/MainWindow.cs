@@ -28,13 +28,10 @@ using Utilities.Exceptions;
 using Utilities.Extensions;
 using Utilities.FileOperation;
 using Utilities.Log;
-using Utilities.Log.ServerCollect;
 using Utilities.ProcessOperation;
 using Utilities.ThreadInvoke;
 using Utilities.UI.UI;
 using Utilities.ZIP;
-using VidHacker_Common.Operate;
-using VidHacker_Common.Operate.HotKeyRegister;
 using VidHacker_Common.Utilities;
 using VidHacker_Common.Utilities.EventClass;
 using VidHacker_Common.Utilities.Events;
@@ -210,7 +207,7 @@ namespace VidHacker_Recorder
             // the record tool.
             if (obj.Contains("E_ACCESSDENIED"))
             {
-                DeviceManager.Instance.OpenFailedType |= DeviceEnum.camera;
+                DeviceManager.Instance.OpenFailedType |= DeviceEnum.Camera;
                 return;
             }
             if (obj.Contains("E_NOFRAME"))
@@ -357,10 +354,10 @@ namespace VidHacker_Recorder
                     bool hasErrorRecord = false;
                     double errorSpace = 0;
                     bool isEmptyRecord = false;
-                    // The results come back through ref arguments. An empty interrupted project is
+                    // The results come back through ref and out arguments. An empty interrupted project is
                     // dropped silently. A project with content asks the user whether to restore it
                     // or delete it.
-                    RecordErrorRecoveryUtil.CheckRecordErrorSpace(ref hasErrorRecord, ref errorSpace, ref project, ref isEmptyRecord, false);
+                    RecordErrorRecoveryUtil.CheckRecordErrorSpace(ref hasErrorRecord, ref errorSpace, out project, out isEmptyRecord, false);
                     var projectManager = Project.Structure.SPrism.ServiceLocator.GetInstance<Service.ProjectManager.IProjectManager>();
                     if (isEmptyRecord && project != null)
                     {
@@ -658,7 +655,7 @@ namespace VidHacker_Recorder
             if (temp.IsConstant)
             {
                 IMG_Camara.IsChecked = true;
-                DeviceManager.Instance.OpenFailedType &= ~DeviceEnum.camera;
+                DeviceManager.Instance.OpenFailedType &= ~DeviceEnum.Camera;
             }
             else
             {
@@ -704,7 +701,7 @@ namespace VidHacker_Recorder
             {
                 DeviceData.MicSwitchChecked = true;
                 await multiMedia.CloseMicrophone();
-                DeviceManager.Instance.OpenFailedType = DeviceManager.Instance.OpenFailedType & ~DeviceEnum.microphone;
+                DeviceManager.Instance.OpenFailedType = DeviceManager.Instance.OpenFailedType & ~DeviceEnum.Microphone;
             }
             else
             {
@@ -715,11 +712,11 @@ namespace VidHacker_Recorder
                 {
                     if (!await multiMedia.OpenMicrophone(temp.ID))
                     {
-                        DeviceManager.Instance.OpenFailedType |= DeviceEnum.microphone;
+                        DeviceManager.Instance.OpenFailedType |= DeviceEnum.Microphone;
                     }
                     else
                     {
-                        DeviceManager.Instance.OpenFailedType = DeviceManager.Instance.OpenFailedType & ~DeviceEnum.microphone;
+                        DeviceManager.Instance.OpenFailedType = DeviceManager.Instance.OpenFailedType & ~DeviceEnum.Microphone;
                     }
                 }
             }
@@ -1306,11 +1303,11 @@ namespace VidHacker_Recorder
             {
                 if (await multiMedia.OpenMicrophone(DeviceData.SelectedMicrophone.ID))
                 {
-                    DeviceManager.Instance.OpenFailedType &= ~DeviceEnum.microphone;
+                    DeviceManager.Instance.OpenFailedType &= ~DeviceEnum.Microphone;
                 }
                 else
                 {
-                    DeviceManager.Instance.OpenFailedType |= DeviceEnum.microphone;
+                    DeviceManager.Instance.OpenFailedType |= DeviceEnum.Microphone;
                 }
             }
             DeviceData.OnAudioChanged();
@@ -1503,7 +1500,7 @@ namespace VidHacker_Recorder
                             Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
                             {
                                 // 视频录制2.6新版弹窗
-                                NewUserManager.Instance.CheckBeEnd(this);
+                                NewUserManager.Instance.CheckBeEnd(this, null);
                             });
                         });
                     }

@@ -1,4 +1,5 @@
 using Project.Structure;
+using SPrism = Project.Structure.SPrism;
 using Service.CameraCapture;
 using Service.MultiMediaRecord;
 using System;

@@ -89,7 +89,7 @@ namespace VidHacker_Recorder.Uitilities
 
 
                 Native.RECT lpClinet = default;
-                Win32API.GetClientRect(hwnd, ref lpClinet);
+                Win32API.GetClientRect(hwnd, out lpClinet);
                 
                 return true;
             }, IntPtr.Zero);

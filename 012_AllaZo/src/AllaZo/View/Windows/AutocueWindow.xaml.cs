@@ -16,6 +16,7 @@ using Utilities.Extensions;
 using UI.Controls.Controls;
 using Utilities.Win32;
 using Core.Json;
+using Newtonsoft.Json;
 using Utilities.Win32.Enums;
 
 namespace AllaZo.View.Windows;

@@ -1,6 +1,5 @@
 using Core.GA4Tracing;
 using Core.Json;
-using AllaZo.Model;
 using Newtonsoft.Json;
 using Prism.Events;
 using Project.Structure.SPrism;
@@ -21,7 +20,7 @@ using Utilities.Extensions;
 using Utilities.UI.AttachBehavior;
 using Utilities.Win32;
 using Utilities.Win32.Enums;
-using Utilities.Win32.Native;
+using static Utilities.Win32.Native;
 
 namespace AllaZo.View.Windows
 {
@@ -586,7 +585,7 @@ namespace AllaZo.View.Windows
                 // the start and end of a resize, because it is left-aligned and would otherwise
                 // size itself to its content.
                 ContentScrollViewer.Width = this.Width - 45;
-                NativeSharedMethods.GetCursorPos(ref pos);
+                NativeSharedMethods.GetCursorPos(out pos);
                 initialMousePosition = pos;
                 initialWidth = this.Width;
                 initialHeight = this.Height;
@@ -610,7 +609,7 @@ namespace AllaZo.View.Windows
             }
 
             POINT mousePos2 = new POINT();
-            NativeSharedMethods.GetCursorPos(ref mousePos2);
+            NativeSharedMethods.GetCursorPos(out mousePos2);
 
             // Deltas are taken from screen cursor positions against the point where the press
             // happened. This keeps them stable while the window itself moves under the cursor.

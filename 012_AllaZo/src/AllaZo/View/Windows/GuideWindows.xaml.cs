@@ -8,6 +8,7 @@ using UI.Controls.Controls;
 using Project.Structure;
 using Core.GA4Tracing;
 using Service.GFFMediaPlayer;
+using NamePipe.Core.IPC;
 using Utilities.TWeb;
 using Resource.Utilities;
 using Microsoft.Win32;

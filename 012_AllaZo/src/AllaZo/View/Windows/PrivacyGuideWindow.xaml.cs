@@ -1,4 +1,4 @@
-using Project.Structure;
+using SPrism = Project.Structure.SPrism;
 
 using Core.GA4Tracing;
 
@@ -32,8 +32,6 @@ using VidHacker_Common.Utilities;
 using VidHacker_Common.View;
 using VidHacker_Common.ViewModel;
 
-using MirroringEventArgs = Service.Mirroring.MirroringEventArgs;
-
 namespace AllaZo.View.Windows
 {
     /// <summary>
@@ -46,7 +44,7 @@ namespace AllaZo.View.Windows
         /// help links by which devices failed.
         /// </summary>
         private DeviceEnum openFailedType;
-        private DeviceEnum _deviceType = DeviceEnum.AudioInput;
+        private DeviceEnum _deviceType = DeviceEnum.Microphone;
         private bool IsMic = true;
 
         private RecorderTools recorderTools;
@@ -68,9 +66,9 @@ namespace AllaZo.View.Windows
         {
             // Microphone takes precedence: camera-only text is shown only when the audio flag is
             // absent.
-            if (_deviceType.HasFlag(DeviceEnum.AudioInput))
+            if (_deviceType.HasFlag(DeviceEnum.Microphone))
             {
-                if (_deviceType.HasFlag(DeviceEnum.VideoCapture))
+                if (_deviceType.HasFlag(DeviceEnum.Camera))
                 {
                     BottomTip.Content = UITool.CreateClickTextBlock(Resource.Utilities.ResourceManager.GetResourceValue("Guide_Access_Cam_Mic_Bottom"), Resource.Utilities.ResourceManager.GetBrushValue("Brush_Foreground_cc"), "{0}", Resource.Utilities.ResourceManager.GetResourceValue("Guide_Access_Mic_Bottom_ButtonText"), new DelegateCommand(OnConnactUS), "StyleFontButton");
                 }
@@ -87,7 +85,7 @@ namespace AllaZo.View.Windows
 
         private void Button_ViewDetail_Click(object sender, RoutedEventArgs e)
         {
-            if (_deviceType.HasFlag(DeviceEnum.AudioInput))
+            if (_deviceType.HasFlag(DeviceEnum.Microphone))
             {
                 WebTool.OpenWebPage(Resource.Utilities.ResourceManager.GetResourceValue("Gudie_Access_Mic_Turorial_Url"));
             }
@@ -113,7 +111,7 @@ namespace AllaZo.View.Windows
             // The overlay covers the Retry button while the check runs, blocking repeat clicks.
             RetryLoading.Visibility = Visibility.Visible;
             DeviceEnum dType = await recorderTools.RetryDevice();
-            if (dType != DeviceEnum.None)
+            if (dType != 0)
             {
                 // The same failure again shows the notice bar so the user sees the retry had no
                 // effect.
@@ -170,7 +168,7 @@ namespace AllaZo.View.Windows
         {
             // Reports NO for each device whose flag is set, i.e. each device that failed, and Yes
             // otherwise.
-            _gA4.Tracing("CV_REC", "CV_Enable_Win", "Camera:{0}".Format(_deviceType.HasFlag(DeviceEnum.VideoCapture) ? "NO" : "Yes") + ";" + "Microphone:{0}".Format(_deviceType.HasFlag(DeviceEnum.AudioInput) ? "NO" : "Yes") + ";", false, "");
+            _gA4.Tracing("CV_REC", "CV_Enable_Win", "Camera:{0}".Format(_deviceType.HasFlag(DeviceEnum.Camera) ? "NO" : "Yes") + ";" + "Microphone:{0}".Format(_deviceType.HasFlag(DeviceEnum.Microphone) ? "NO" : "Yes") + ";", false, "");
 
             InitUI(_deviceType);
         }
@@ -179,14 +177,14 @@ namespace AllaZo.View.Windows
         {
             // Sets title, three step lines, image and bottom tip for microphone, camera, or both;
             // the arrows are shown only when both failed.
-            if (type.HasFlag(DeviceEnum.AudioInput))
+            if (type.HasFlag(DeviceEnum.Microphone))
             {
                 var img = new DynamicResourceExtension("IMG_Reminder_Mic").ProvideValue(null);
                 // Sets Image.SourceProperty here while the arrow handlers set
                 // ThemeImageSourceProperty.
                 Guide_IMG.SetValue(Image.SourceProperty, img);
 
-                if (type.HasFlag(DeviceEnum.VideoCapture))
+                if (type.HasFlag(DeviceEnum.Camera))
                 {
                     PreviewBtn.Visibility = Visibility.Visible;
                     NextBtn.Visibility = Visibility.Visible;
@@ -258,11 +256,11 @@ namespace AllaZo.View.Windows
         {
             // Opens the Windows privacy page for the first failing device, microphone first; with
             // neither flag set the link does nothing.
-            if (_deviceType.HasFlag(DeviceEnum.AudioInput))
+            if (_deviceType.HasFlag(DeviceEnum.Microphone))
             {
                 System.Diagnostics.Process.Start("explorer.exe", "ms-settings:privacy-microphone");
             }
-            else if (_deviceType.HasFlag(DeviceEnum.VideoCapture))
+            else if (_deviceType.HasFlag(DeviceEnum.Camera))
             {
                 System.Diagnostics.Process.Start("explorer.exe", "ms-settings:privacy-webcam");
             }

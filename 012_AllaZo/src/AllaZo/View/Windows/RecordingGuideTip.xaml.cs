@@ -30,7 +30,7 @@ namespace AllaZo.View.Windows
             }
 
             Native.RECT lprect = new Native.RECT();
-            Win32API.GetClientRect(hwnd, ref lprect);
+            Win32API.GetClientRect(hwnd, out lprect);
             // Rounds the corners with a 5-pixel ellipse; width and height are the WPF size times
             // the DPI scale, e.g. 200 x 1.5 = 300.
             var hrgn = GDI.CreateRoundRectRgn(0, 0, (int)(ActualWidth * dpi), (int)(ActualHeight * dpi), 5, 5);

@@ -19,11 +19,8 @@ using Service.MultiMediaRecord;
 using Service.MultiMediaRecord.Models;
 using Utilities.Config;
 using Utilities.ThreadInvoke;
-using Utilities.Tools;
 using VidHacker_Common.Utilities;
 using VidHacker_Common.ViewModel;
-using VidHacker_CommonModel.MultimediaDevice.Audio;
-using VidHacker_CommonModel.Recorder;
 using VidHacker_Recorder;
 using VidHacker_Recorder.Models;
 using VidHacker_Recorder.Uitilities;
@@ -607,7 +604,7 @@ namespace AllaZo.ViewModel.UserControls
             await Task.Run(() =>
             {
 
-                _multiMedia.RefreshDevice(DeviceEnum.Microphone | DeviceEnum.Speaker);
+                _multiMedia.RefreshDevice(DeviceEnum.Microphone | DeviceEnum.SystemAudio);
             });
 
             /// load Camera
@@ -871,7 +868,7 @@ namespace AllaZo.ViewModel.UserControls
             {
                 await Task.Run(() =>
                 {
-                    _multiMedia.RefreshDevice(DeviceEnum.Speaker);
+                    _multiMedia.RefreshDevice(DeviceEnum.SystemAudio);
                 });
             }
 

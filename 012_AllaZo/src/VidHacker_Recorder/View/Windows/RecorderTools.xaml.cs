@@ -44,7 +44,7 @@ using Utilities.FileOperation;
 using Utilities.ThreadInvoke;
 using Utilities.Win32;
 using Utilities.Win32.Enums;
-using Utilities.Win32.Native;
+using static Utilities.Win32.Native;
 using VidHacker_Common.Utilities;
 using VidHacker_Common.View;
 using VidHacker_Common.ViewModel;
@@ -191,21 +191,21 @@ namespace VidHacker_Recorder.View.Windows
 
         /// <summary>
         /// Capture-service callbacks can arrive off the UI thread, so handling is posted to the
-        /// application dispatcher. Only start errors, stops with an error and stops without any
-        /// frame end the recording here. Any other state is ignored.
+        /// application dispatcher. Only a stop for lack of disk space and a crash of the recording
+        /// helper end the recording here. Any other state is ignored.
         /// </summary>
         private void CaptureDataWriteService_RecordingEvent(Service.Encoding.Capture.RecordingState obj)
         {
             App.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (obj.state == RecordingStateEnum.StartError || obj.state == RecordingStateEnum.StoppedWithError || obj.state == RecordingStateEnum.StoppedWithoutFrame)
+                if (obj.state == RecordingStateEnum.SpaceCritical || obj.state == RecordingStateEnum.CrashStop)
                 {
                     // Stop Capture
                     if (PreEnding)
                     {
                         return;
                     }
-                    if (obj.state == RecordingStateEnum.StoppedWithoutFrame)
+                    if (obj.state == RecordingStateEnum.CrashStop)
                     {
                         gA.Tracing("CV_REC", "CV_record_error_reason", "Reason:{0}".Format("CrashStop"));
                     }
@@ -228,9 +228,9 @@ namespace VidHacker_Recorder.View.Windows
                     // blocking dialog is up.
                     Service.HotKeyRegister.HKService.Instance.EventHotKeyTriggered -= Instance_EventHotKeyTriggered;
                     this.Visibility = Visibility.Hidden;
-                    // A stop with no frame is reported as a device disconnect. Every other error
+                    // A crash stop is reported as a device disconnect. Every other error
                     // is reported as a lack of disk space.
-                    if (obj.state == RecordingStateEnum.StoppedWithoutFrame)
+                    if (obj.state == RecordingStateEnum.CrashStop)
                     {
                         ModuleBase.OpenConfirm(ResourceManager.GetResourceValue("Alert_Record_Exception_Title"), ResourceManager.GetResourceValue("Recording_Illegal_Device_DisConnected"), Project.Structure.SEnum.DialogWindowButtonType.Ok, "", "", this.Owner, false, false, showIcon: true, showIconFlag: Project.Structure.SEnum.DialogTitleFlags.Warning_Icon, titileIcon: "fs_general_tipspage_remindDrawingImage");
                     }
@@ -575,7 +575,7 @@ namespace VidHacker_Recorder.View.Windows
             // If any device failed to open, the guide dialog is shown. The owner loses Topmost
             // while it is open, so the guide is not hidden behind it. If the user goes on, each
             // failed microphone or camera falls back to its first usable "none" entry.
-            if (DeviceManager.Instance.OpenFailedType != DeviceEnum.None)
+            if (DeviceManager.Instance.OpenFailedType != 0)
             {
                 this.Owner.Topmost = false;
                 bool? bt = new AllaZo.View.Windows.PrivacyGuideWindow(DeviceManager.Instance.OpenFailedType, this)

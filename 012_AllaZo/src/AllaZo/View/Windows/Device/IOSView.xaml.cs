@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using AllaZo.View.Windows.Device.ConnectionGuide;
 
 namespace AllaZo.View.Windows.Device
 {

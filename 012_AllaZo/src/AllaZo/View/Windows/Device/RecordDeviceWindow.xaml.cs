@@ -17,9 +17,8 @@ using Core.MD.Render;
 using Core.MD.Render.Model;
 using Core.MirroringConnection.Connection;
 using AllaZo.ViewModel.Windows.Device;
-using Hardcodet.Wpf.TaskbarNotification;
 using NamePipe.Core.IPC;
-using Project.Structure;
+using SPrism = Project.Structure.SPrism;
 using Project.Structure.SEnum;
 using Resource.Utilities;
 using UI.Controls.Controls;
@@ -28,7 +27,7 @@ using Utilities.Config;
 using Utilities.Extensions;
 using Utilities.ThreadInvoke;
 using Utilities.Win32;
-using Utilities.Win32.Native;
+using static Utilities.Win32.Native;
 using VidHacker_Common;
 using VidHacker_Common.Model;
 using VidHacker_Common.View;
@@ -421,21 +420,21 @@ namespace AllaZo.View.Windows.Device
         {
             CloseTip();
 
-            var qualityValue = ConfigTool.Instance.GetValueOfNode<long>(CRootKey.RecoderSetting, CSecondNodeKey.RecodingQualitySetting);
+            var qualityValue = ConfigTool.Instance.GetValueOfNode<long>(CRootKey.UserSetting, CSecondNodeKey.SelectedRecoding);
 
             switch ((VidHacker_Common.Model.EnumRecodingQuality)qualityValue)
             {   
-                case VidHacker_Common.Model.EnumRecodingQuality.high:
+                case VidHacker_Common.Model.EnumRecodingQuality.High:
                     {
                         quality = VideoQuality.P1VPhoto;
                         break;
                     }
-                case VidHacker_Common.Model.EnumRecodingQuality.ultra:
+                case VidHacker_Common.Model.EnumRecodingQuality.Original:
                     {
                         quality = VideoQuality.follower4x;
                         break;
                     }
-                case VidHacker_Common.Model.EnumRecodingQuality.regular:
+                case VidHacker_Common.Model.EnumRecodingQuality.Medium:
                     {
                         quality = VideoQuality.follower6x;
                         break;
@@ -446,17 +445,17 @@ namespace AllaZo.View.Windows.Device
                         break;
                     }
             }
-            var countdownValue = ConfigTool.Instance.GetValueOfNode<long>(CRootKey.RecoderSetting, CSecondNodeKey.RecorderCountdownSetting);
+            var countdownValue = ConfigTool.Instance.GetValueOfNode<long>(CRootKey.BaseSetting, CSecondNodeKey.CountDownType);
 
             switch ((VidHacker_Common.Model.EnumCountdown)countdownValue)
             {
-                case VidHacker_Common.Model.EnumCountdown.no_count_down:
+                case VidHacker_Common.Model.EnumCountdown.Zero:
                     count = 0;
                     break;
-                case VidHacker_Common.Model.EnumCountdown.three_seconds:
+                case VidHacker_Common.Model.EnumCountdown.Three:
                     count = 3;
                     break;
-                case VidHacker_Common.Model.EnumCountdown.five_seconds:
+                case VidHacker_Common.Model.EnumCountdown.Five:
                     count = 5;
                     break;
                 default:

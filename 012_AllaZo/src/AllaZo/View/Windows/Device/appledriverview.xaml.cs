@@ -49,7 +49,7 @@ namespace AllaZo.View.Windows.Device
         // 公共方法：开始旋转
         public void StartRotation()
         {
-            _rotationStoryboard.Begin(BoxGearImage, holdEnd: true);
+            _rotationStoryboard.Begin(BoxGearImage, isControllable: true);
             _isRotating = true;
         }
 

@@ -6,10 +6,8 @@ using Core.MD.Render.Model;
 using Core.MD.Transit;
 using Core.MD.Transit.Model;
 using Core.MirroringConnection.Connection;
-using AllaZo.Function.RecordDevice;
 using AllaZo.Models;
 using AllaZo.View.Windows.Device;
-using Microsoft.WindowsAPICodePack.Shell;
 using Prism.Commands;
 using Resource.Utilities;
 using Service.Android.Connection;
@@ -161,7 +159,7 @@ namespace AllaZo.ViewModel.Windows.Device
                         {
                             OpenConfirm(
                                 ResourceManager.GetResourceValue("Alert_Device_iOS_Restart_Title"),
-                                ResourceManager.GetResourceValue("Alert_Device_iOS_Restart_Desc"), window: window, iconResName: "fs_general_tipspage_remindDrawingImage");
+                                ResourceManager.GetResourceValue("Alert_Device_iOS_Restart_Desc"), owner: window, helpTag: "fs_general_tipspage_remindDrawingImage");
                             SelectedDevice = null;
                             ShowConnection();
                         });
@@ -182,7 +180,7 @@ namespace AllaZo.ViewModel.Windows.Device
                     FunctionInvoke.InvokeByMainThread(() => {
                         OpenConfirm(
                             ResourceManager.GetResourceValue("Alert_Device_iOS_Restart_Title"),
-                            ResourceManager.GetResourceValue("Alert_Device_iOS_Reboot_Desc"), window: window, iconResName: "fs_general_tipspage_remindDrawingImage");
+                            ResourceManager.GetResourceValue("Alert_Device_iOS_Reboot_Desc"), owner: window, helpTag: "fs_general_tipspage_remindDrawingImage");
                         SelectedDevice = null;
                         ShowConnection();
                     });
@@ -201,7 +199,7 @@ namespace AllaZo.ViewModel.Windows.Device
                     FunctionInvoke.InvokeByMainThread(() => {
                         OpenConfirm(
                             ResourceManager.GetResourceValue("Alert_Device_iOS_Restart_Title"),
-                            ResourceManager.GetResourceValue("Alert_Device_iOS_Restart_Desc"), window: window, iconResName: "fs_general_tipspage_remindDrawingImage");
+                            ResourceManager.GetResourceValue("Alert_Device_iOS_Restart_Desc"), owner: window, helpTag: "fs_general_tipspage_remindDrawingImage");
                         SelectedDevice = null;
                         ShowConnection();
                     });
@@ -964,7 +962,7 @@ namespace AllaZo.ViewModel.Windows.Device
                             {
                                 OpenConfirm(
                             ResourceManager.GetResourceValue("Alert_Device_iOS_Replugin_Title"),
-                            ResourceManager.GetResourceValue("Alert_Device_iOS_Replugin_Desc"), window: window, iconResName: "fs_general_tipspage_remindDrawingImage");
+                            ResourceManager.GetResourceValue("Alert_Device_iOS_Replugin_Desc"), owner: window, helpTag: "fs_general_tipspage_remindDrawingImage");
                                 shownReplugin = true;
                             });
                         }
@@ -1031,7 +1029,7 @@ namespace AllaZo.ViewModel.Windows.Device
                         {
                             OpenConfirm(
                                 "需要卸载驱动",
-                                "检测到存在独占驱动需要手动卸载，请手动卸载后再尝试连接。", window: window, iconResName: "fs_general_tipspage_remindDrawingImage");
+                                "检测到存在独占驱动需要手动卸载，请手动卸载后再尝试连接。", owner: window, helpTag: "fs_general_tipspage_remindDrawingImage");
 
                             try
                             {
