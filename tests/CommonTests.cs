@@ -23,7 +23,7 @@ namespace Tests
     {
         private readonly string dir = Directory.CreateTempSubdirectory("common-").FullName;
         private readonly string xdg = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LocalServer server;
         private readonly string url;
         private int status = 200;
         private string answer = "";
@@ -32,31 +32,20 @@ namespace Tests
         public CommonTests()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            Task.Run(async () =>
+            server = new LocalServer(ctx =>
             {
-                while (listener.IsListening)
-                {
-                    var ctx = await listener.GetContextAsync();
-                    var ms = new MemoryStream();
-                    ctx.Request.InputStream.CopyTo(ms);
-                    body = ms.ToArray();
-                    ctx.Response.StatusCode = status;
-                    var bytes = Encoding.UTF8.GetBytes(answer);
-                    ctx.Response.OutputStream.Write(bytes);
-                    ctx.Response.Close();
-                }
+                var ms = new MemoryStream();
+                ctx.Request.InputStream.CopyTo(ms);
+                body = ms.ToArray();
+                ctx.Response.StatusCode = status;
+                ctx.Response.OutputStream.Write(Encoding.UTF8.GetBytes(answer));
             });
+            url = server.Url;
         }
 
         public void Dispose()
         {
-            listener.Close();
+            server.Dispose();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", xdg);
         }
 

@@ -26,7 +26,7 @@ namespace Tests
         private static readonly string dir = Directory.CreateTempSubdirectory("data-").FullName;
         private static readonly string dbPath = Path.Combine(dir, "FProject.db");
         private static readonly ProjectDbClient client;
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LocalServer server;
         private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
         private readonly List<string> hits = new List<string>();
 
@@ -45,36 +45,18 @@ namespace Tests
 
         public DataTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            HttpBK.BaseUrl = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}";
-            probe.Stop();
-            listener.Prefixes.Add(HttpBK.BaseUrl + "/");
-            listener.Start();
-            Task.Run(Serve);
-        }
-
-        public void Dispose() => listener.Close();
-
-        private async Task Serve()
-        {
-            while (listener.IsListening)
+            server = new LocalServer(ctx =>
             {
-                try
-                {
-                    var ctx = await listener.GetContextAsync();
-                    string path = ctx.Request.Url.AbsolutePath;
-                    lock (hits) hits.Add(path);
-                    var body = Encoding.UTF8.GetBytes(answers.TryGetValue(path, out var text) ? text : "");
-                    ctx.Response.StatusCode = text == null ? 404 : 200;
-                    ctx.Response.OutputStream.Write(body);
-                    ctx.Response.Close();
-                }
-                catch (Exception)
-                {
-                }
-            }
+                string path = ctx.Request.Url.AbsolutePath;
+                lock (hits) hits.Add(path);
+                var body = Encoding.UTF8.GetBytes(answers.TryGetValue(path, out var text) ? text : "");
+                ctx.Response.StatusCode = text == null ? 404 : 200;
+                ctx.Response.OutputStream.Write(body);
+            });
+            HttpBK.BaseUrl = server.Url.TrimEnd('/');
         }
+
+        public void Dispose() => server.Dispose();
 
         private static string Materials(string version, params int[] ids) =>
             "{\"code\":0,\"data\":{\"version\":\"" + version + "\",\"materials\":[{\"type\":\"image\",\"langs\":{\"en-us\":\"Nature\"},\"data\":[" +

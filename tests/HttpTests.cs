@@ -15,7 +15,7 @@ namespace Tests
     public class HttpTests : IDisposable
     {
         private readonly string dir = Directory.CreateTempSubdirectory("http-").FullName;
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LocalServer server;
         private readonly ManualResetEventSlim release = new ManualResetEventSlim();
         private readonly byte[] data = new byte[300000];
         private readonly string url;
@@ -24,58 +24,42 @@ namespace Tests
         public HttpTests()
         {
             new Random(1).NextBytes(data);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            Task.Run(Serve);
+            server = new LocalServer(Serve);
+            url = server.Url;
         }
 
         public void Dispose()
         {
             release.Set();
-            listener.Close();
+            server.Dispose();
             Directory.Delete(dir, true);
         }
 
-        private async Task Serve()
+        private void Serve(HttpListenerContext ctx)
         {
-            while (listener.IsListening)
+            var res = ctx.Response;
+            switch (ctx.Request.Url.AbsolutePath)
             {
-                try
-                {
-                    var ctx = await listener.GetContextAsync();
-                    var res = ctx.Response;
-                    switch (ctx.Request.Url.AbsolutePath)
-                    {
-                        case "/file":
-                            res.ContentLength64 = data.Length;
-                            res.OutputStream.Write(data);
-                            break;
-                        case "/slow":
-                            // Sends a first part, then the rest only when the test ends.
-                            res.ContentLength64 = data.Length;
-                            res.OutputStream.Write(data, 0, 1000);
-                            res.OutputStream.Flush();
-                            release.Wait(10000);
-                            res.OutputStream.Write(data, 1000, data.Length - 1000);
-                            break;
-                        case "/put":
-                            var body = new MemoryStream();
-                            ctx.Request.InputStream.CopyTo(body);
-                            received = body.ToArray();
-                            break;
-                        default:
-                            res.StatusCode = 404;
-                            break;
-                    }
-                    res.Close();
-                }
-                catch (Exception)
-                {
-                }
+                case "/file":
+                    res.ContentLength64 = data.Length;
+                    res.OutputStream.Write(data);
+                    break;
+                case "/slow":
+                    // Sends a first part, then the rest only when the test ends.
+                    res.ContentLength64 = data.Length;
+                    res.OutputStream.Write(data, 0, 1000);
+                    res.OutputStream.Flush();
+                    release.Wait(10000);
+                    res.OutputStream.Write(data, 1000, data.Length - 1000);
+                    break;
+                case "/put":
+                    var body = new MemoryStream();
+                    ctx.Request.InputStream.CopyTo(body);
+                    received = body.ToArray();
+                    break;
+                default:
+                    res.StatusCode = 404;
+                    break;
             }
         }
 

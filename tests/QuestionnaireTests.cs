@@ -37,32 +37,21 @@ namespace Tests
         [Fact]
         public async Task SubmitPostsThePayloadAndTellsTheOutcome()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            ServiceAPI.SubmitUrl = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            using var listener = new HttpListener();
-            listener.Prefixes.Add(ServiceAPI.SubmitUrl);
-            listener.Start();
             string body = null;
             var status = 200;
-            _ = Task.Run(async () =>
+            using var server = new LocalServer(c =>
             {
-                while (true)
-                {
-                    var c = await listener.GetContextAsync();
-                    body = c.Request.HttpMethod + " " + new StreamReader(c.Request.InputStream).ReadToEnd();
-                    c.Response.StatusCode = status;
-                    c.Response.Close();
-                }
+                body = c.Request.HttpMethod + " " + new StreamReader(c.Request.InputStream).ReadToEnd();
+                c.Response.StatusCode = status;
             });
+            ServiceAPI.SubmitUrl = server.Url;
             var payload = calriVioJsonConvert.SerializeObject(new questionsendmodel { answer = "[{\"user\":\"hi\"}]", lang = "en", topic = "survey" });
 
             Assert.True(await ServiceAPI.Submit(payload));
             Assert.Equal("POST " + payload, body);
             status = 500;
             Assert.False(await ServiceAPI.Submit(payload));
-            listener.Stop();
+            server.Stop();
             Assert.False(await ServiceAPI.Submit(payload));
         }
     }
