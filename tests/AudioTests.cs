@@ -14,16 +14,8 @@ namespace Tests
     public class AudioTests : IDisposable
     {
         private readonly string dir = Directory.CreateTempSubdirectory("audio-").FullName;
-        private readonly string xdg = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
-        // The stand-in keeps its accounts and uploads in the config folder, pointed at the test folder.
-        public AudioTests() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", xdg);
-            Directory.Delete(dir, true);
-        }
+        public void Dispose() => Directory.Delete(dir, true);
 
         [Fact]
         public async Task JobsAreRefusedWithoutCreditsAndGiveResultsWithThem()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -8,7 +9,6 @@ using System.Threading.Tasks;
 using Module.FeedBack.Uitilites;
 using Utilities.AppTool;
 using Utilities.Config;
-using Utilities.Plist;
 using VidHacker_Common.Model;
 using VidHacker_Common.UpdateConfig;
 using VidHacker_Common.Utilities;
@@ -22,32 +22,26 @@ namespace Tests
     public class CommonTests : IDisposable
     {
         private readonly string dir = Directory.CreateTempSubdirectory("common-").FullName;
-        private readonly string xdg = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private readonly LocalServer server;
         private readonly string url;
         private int status = 200;
         private string answer = "";
-        private byte[] body;
+        private byte[] body, file;
 
         public CommonTests()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
             server = new LocalServer(ctx =>
             {
                 var ms = new MemoryStream();
                 ctx.Request.InputStream.CopyTo(ms);
                 body = ms.ToArray();
                 ctx.Response.StatusCode = status;
-                ctx.Response.OutputStream.Write(Encoding.UTF8.GetBytes(answer));
+                ctx.Response.OutputStream.Write(file ?? Encoding.UTF8.GetBytes(answer));
             });
             url = server.Url;
         }
 
-        public void Dispose()
-        {
-            server.Dispose();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", xdg);
-        }
+        public void Dispose() => server.Dispose();
 
         [Fact]
         public void UpdateCheckReadsTheServedPlistOrFails()
@@ -76,9 +70,6 @@ namespace Tests
         [Fact]
         public void RecoveryIsOfferedOnlyForAnUnfinishedRecordingWithSegments()
         {
-            // ConfigTool's defaults need WPF; a config written first is loaded instead.
-            PlistReadWrite.writeBinary(new Dictionary<string, object> { ["appConfig"] = new Dictionary<string, object>() },
-                Path.Combine(ApplicationTool.GetAppConfigSaveFolderPath(), "config"));
             string project = Path.Combine(dir, "Project1"), recording = Path.Combine(project, "recording");
             Directory.CreateDirectory(recording);
             ConfigTool.Instance.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.AllaZoProjectCacheFolder, project);
@@ -100,6 +91,22 @@ namespace Tests
             RecordErrorRecoveryUtil.CheckRecordErrorSpace(ref repair, ref size, out model, out noCache);
             Assert.False(repair);
             Assert.Null(model);
+        }
+
+        [Fact]
+        public void WelcomeResourceIsUnpackedOnceDownloadedAndFetchedAgainAfterAFailure()
+        {
+            var zip = new MemoryStream();
+            using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            using (var writer = new StreamWriter(archive.CreateEntry("res/intro.txt").Open()))
+                writer.Write("hello");
+            var welcome = new DownloadResouce();
+
+            status = 404;
+            Assert.False(welcome.DownLoadFile(url + "res.zip"));
+            (status, file) = (200, zip.ToArray());
+            Assert.True(welcome.DownLoadFile(url + "res.zip"));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(ApplicationTool.GetAppDataTempPath(), "welcome", "res", "intro.txt")));
         }
 
         [Fact]

@@ -13,9 +13,7 @@ using Service.Database;
 using Service.Database.Entity;
 using Service.ProjectManager;
 using Service.ProjectManager.Model;
-using Utilities.AppTool;
 using Utilities.Config;
-using Utilities.Plist;
 using Xunit;
 
 namespace Tests
@@ -24,24 +22,12 @@ namespace Tests
     public class DataTests : IDisposable
     {
         private static readonly string dir = Directory.CreateTempSubdirectory("data-").FullName;
-        private static readonly string dbPath = Path.Combine(dir, "FProject.db");
-        private static readonly ProjectDbClient client;
+        private static readonly ProjectDbClient client = new ProjectDbClient();
+        // The database lies in the run's config folder (TestFolders), where ProjectDbClient puts it.
+        private static readonly string dbPath = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.appConfig, CSecondNodeKey.Log);
         private readonly LocalServer server;
         private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
         private readonly List<string> hits = new List<string>();
-
-        static DataTests()
-        {
-            // ConfigTool's defaults read WPF's SystemParameters, which fail here; a config file written
-            // first is loaded instead, and its Log key points the database into the test folder.
-            var xdg = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
-            PlistReadWrite.writeBinary(new Dictionary<string, object> { ["appConfig"] = new Dictionary<string, object> { ["Log"] = dbPath } },
-                Path.Combine(ApplicationTool.GetAppConfigSaveFolderPath(), "config"));
-            _ = ConfigTool.Instance;
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", xdg);
-            client = new ProjectDbClient();
-        }
 
         public DataTests()
         {

@@ -17,16 +17,8 @@ namespace Tests
     public class ServicesTests : IDisposable
     {
         private readonly string dir = Directory.CreateTempSubdirectory("services-").FullName;
-        private readonly string xdg = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
-        // The stand-in keeps its accounts and uploads in the config folder, pointed at the test folder.
-        public ServicesTests() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", xdg);
-            Directory.Delete(dir, true);
-        }
+        public void Dispose() => Directory.Delete(dir, true);
 
         [Fact]
         public async Task FailedSegmentsUploadOnceThereIsSpaceAndThePlaylistBecomesAShare()
