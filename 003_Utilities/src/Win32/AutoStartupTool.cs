@@ -23,7 +23,8 @@ namespace Utilities.Win32
                 using RegistryKey key = Registry.CurrentUser.CreateSubKey(RunKey);
                 if (isAutoStart)
                 {
-                    key.SetValue(name, "\"" + exePath + "\"");
+                    // "auto" makes Application_Startup start in the tray, with the window hidden.
+                    key.SetValue(name, "\"" + exePath + "\" auto");
                 }
                 else
                 {

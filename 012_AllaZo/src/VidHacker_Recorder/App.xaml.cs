@@ -189,6 +189,7 @@ namespace VidHacker_Recorder
             }
 
             string[] args = e.Args;
+            Action openProject = null;
             // The system UI culture is only used when no language has been saved in the config.
             string language = Thread.CurrentThread.CurrentUICulture.Name.ToString();
             string languageConfig = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.Config, CSecondNodeKey.Language);
@@ -241,11 +242,16 @@ namespace VidHacker_Recorder
                         folder = Directory.GetParent(projectFilePath).FullName;
                     }
 
+                    // The loading window resolves the editor service, so it is opened once Init has
+                    // built the container.
                     if (ProjectTool.OnOpenProject(folder))
                     {
-                        _loadingWindow = new LoadingWindow();
-                        _loadingWindow.SetPath(folder, projectCmd);
-                        _loadingWindow.Show();
+                        openProject = () =>
+                        {
+                            _loadingWindow = new LoadingWindow();
+                            _loadingWindow.SetPath(folder, projectCmd);
+                            _loadingWindow.Show();
+                        };
                     }
                 }
                 else if (args[0].StartsWith("allazo://"))
@@ -262,6 +268,7 @@ namespace VidHacker_Recorder
             // Init builds the service container. No SPrism.ServiceLocator lookup may run before
             // this, except in LoadNotFoundProject.
             Init();
+            openProject?.Invoke();
 
             //	每日登陆埋点
             if (!ConfigTool.Instance.GetValveOfNode<bool>(CRootKey.ConfigInfo))
@@ -900,7 +907,7 @@ namespace VidHacker_Recorder
             SPrism.ServiceLocator.GetInstance<IInputCaptureService>();
 
             // The autostart registration is rewritten on every launch to match the saved setting.
-            if (ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.AppInfo, CSecondNodeKey.AppInfo_BGInstallState))
+            if (ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.UserSetting, CSecondNodeKey.AutoStartup))
             {
                 AutoStartupTool.SetMeAutoStart(true);
             }
@@ -1014,6 +1021,7 @@ namespace VidHacker_Recorder
         private Dictionary<string, object> _commandDIc;
         private string _instSrc;
         private bool _FirstOpen;
+        private static bool _recordShellStarted;
 
         /// <summary>
         /// Services resolved directly from the root container keep one instance for the whole app,
@@ -1064,6 +1072,7 @@ namespace VidHacker_Recorder
                 // Helper processes left over from earlier runs are killed before a new one starts.
                 // This happens after the single-instance check, so it does not hit a running copy.
                 KillRecordShell();
+                _recordShellStarted = true;
                 var shellClient = SPrism.ServiceLocator.GetInstance<RecordShellClient>();
                 // Start may take up to ten seconds. If it fails or throws, recording runs without
                 // the helper, and startup continues either way.
@@ -1108,7 +1117,9 @@ namespace VidHacker_Recorder
             {
                 Trace.TraceWarning("[App] RecordShellClient dispose error: " + ex.Message);
                 // 正常关闭失败，强制杀死（兜底）
-                KillRecordShell();
+                // A launch that built no container started no helper, so it leaves the running
+                // copy's helper alone.
+                if (_recordShellStarted) KillRecordShell();
             }
 
             // 取消订阅未处理异常

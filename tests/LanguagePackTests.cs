@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Each language pack holds every key of the default pack (023) with its placeholders.</summary>
+    public class LanguagePackTests
+    {
+        private static ILookup<string, string> Strings(string folder)
+        {
+            var root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "Recorder.slnx"))) root = root.Parent;
+            XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
+            return XDocument.Load(Path.Combine(root.FullName, folder, "src", "Language.xaml")).Root
+                .Elements().Where(e => e.Attribute(x + "Key") != null).ToLookup(e => (string)e.Attribute(x + "Key"), e => e.Value);
+        }
+
+        private static string Placeholders(string text) => string.Join(",", Regex.Matches(text, @"\{\d+\}").Select(m => m.Value).OrderBy(p => p));
+
+        [Fact]
+        public void EachPackHoldsEveryDefaultKeyWithItsPlaceholders()
+        {
+            var english = Strings("023_LanguageDefault");
+            foreach (var pack in new[] { "002_LanguageDefault", "006_Languagefr", "025_Languagejp", "032_Languagetc", "033_Languagech" })
+            {
+                var strings = Strings(pack);
+                foreach (var key in english)
+                {
+                    var values = strings[key.Key].ToList();
+                    Assert.True(values.Count == 1 && Placeholders(key.Single()) == Placeholders(values[0]), $"{pack} {key.Key}");
+                }
+            }
+        }
+    }
+}
