@@ -5,8 +5,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using NamePipe.Core.IPC;
 using Newtonsoft.Json;
+using Project.Structure.SModel;
 using Service.Encoding;
 using Service.Encoding.Capture;
+using VidHacker_Common.Utilities;
 using Xunit;
 
 namespace Tests
@@ -30,7 +32,8 @@ namespace Tests
             client.StdOutputReceived += line => { if (helperPid == 0 && line.StartsWith("[RecordShell] pid ")) helperPid = int.Parse(line.Split(' ')[2]); };
             Assert.True(client.Start(timeoutMs: 10000));
             service = new CaptureDataWriteService(client);
-            Assert.True(client.SessionInit(JsonConvert.SerializeObject(new { OutputContaxt = new { SavePath = saveDir } })).Success);
+            // Json.NET writes the WPF Rect of the recorded area as "x,y,width,height".
+            Assert.True(client.SessionInit(JsonConvert.SerializeObject(new { OutputContaxt = new { SavePath = saveDir }, VideoContaxt = new { rect = "10,20,1280,720" } })).Success);
         }
 
         public void Dispose()
@@ -65,6 +68,20 @@ namespace Tests
 
             Assert.False(await service.StartCapture());
             Assert.Equal("Session is inited", client.SessionPause().ErrorMessage);
+        }
+
+        // The start-up recovery check (MainWindow with RecordErrorRecoveryUtil) drops a folder it reads as interrupted.
+        [Fact]
+        public async Task AStoppedRecordingIsReadBackAsFinished()
+        {
+            string metadataPath = Path.Combine(saveDir, "recording", "metadata.json");
+            Assert.True(await service.StartCapture());
+            Assert.True(RecordErrorRecoveryUtil.IsRepairNeeded(saveDir, metadataPath));
+
+            await service.StopCapture(false);
+            Assert.False(RecordErrorRecoveryUtil.IsRepairNeeded(saveDir, metadataPath));
+            var display = JsonConvert.DeserializeObject<metadata>(File.ReadAllText(metadataPath)).GetSession<IDisplaySession>();
+            Assert.Equal((1280.0, 720.0), (display.bounds.width, display.bounds.height));
         }
 
         [Fact]

@@ -25,6 +25,7 @@ namespace Core.MirroringConnection.Connection
         private readonly object _lockSession = new object();
         private AndroidPreviewReader _reader;
         private int _session;
+        private bool _connecting;
         private IntPtr _frameBuffer = IntPtr.Zero;
         private int _frameBufferSize;
 
@@ -94,7 +95,7 @@ namespace Core.MirroringConnection.Connection
             var client = ShellClient;
             string serial = string.IsNullOrEmpty(IPport) ? DeviceNumber : IPport;
             int session;
-            lock (_lockSession) session = ++_session;
+            lock (_lockSession) { session = ++_session; _connecting = true; }
             _ = Task.Run(() =>
             {
                 try
@@ -175,14 +176,18 @@ namespace Core.MirroringConnection.Connection
         public void StopConnect()
         {
             AndroidPreviewReader reader;
+            bool connecting;
             lock (_lockSession)
             {
                 _session++;
                 reader = _reader;
                 _reader = null;
+                connecting = _connecting;
+                _connecting = false;
             }
-            if (reader == null) return;
-            reader.Dispose();
+            // A connect stopped during Init has no reader yet, but the helper may be previewing.
+            if (!connecting) return;
+            reader?.Dispose();
             var client = ShellClient;
             _ = Task.Run(() => client?.SendCommand("Android.StopPreview"));
             lock (RenderEntry.GlobalBufferLock)

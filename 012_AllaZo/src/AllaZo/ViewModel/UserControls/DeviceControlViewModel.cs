@@ -553,7 +553,7 @@ namespace AllaZo.ViewModel.UserControls
                         // here may contain the camera's display string rather than equal it.
                         if (SelectedCamera?.DisplayStr != null&&deviceName.Contains(SelectedCamera.DisplayStr))
                         {
-                            _AutocueParen?.ShowAudioTip(3);
+                            System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => _AutocueParen?.ShowAudioTip(3)));
                         }
                     }
 
@@ -570,7 +570,7 @@ namespace AllaZo.ViewModel.UserControls
                     {
                         if (SelectedMicrophone?.DisplayStr != null && SelectedMicrophone.DisplayStr == deviceName)
                         {
-                            _AutocueParen?.ShowAudioTip(1);
+                            System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => _AutocueParen?.ShowAudioTip(1)));
                         }
                     }
 
@@ -583,7 +583,7 @@ namespace AllaZo.ViewModel.UserControls
                 case WindowsDeviceManager.DeviceClassType.Speaker:
                     if (remove)
                     {
-                        _AutocueParen?.ShowAudioTip(2);
+                        System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => _AutocueParen?.ShowAudioTip(2)));
                     }
 
                     FunctionInvoke.InvokeByWaitHandleTaskFactory(LoadSpeaker(remove), _SpeakerTaskWaiter);

@@ -942,6 +942,8 @@ namespace VidHacker_Recorder.View.Windows
 
             // The hotkeys are hooked before the capture starts, and stay hooked if it fails.
             // B_CounterCancel_Click closes the window, and Window_Closed unhooks them.
+            // Restart runs this again, so the handler is taken off first to stay subscribed once.
+            HKService.Instance.EventHotKeyTriggered -= Instance_EventHotKeyTriggered;
             HKService.Instance.EventHotKeyTriggered += Instance_EventHotKeyTriggered; // 需要放在RecordTool页面去处理
             if (!await captureDataWriteService.StartCapture())
             {

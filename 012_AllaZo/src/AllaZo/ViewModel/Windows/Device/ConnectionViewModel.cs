@@ -213,7 +213,7 @@ namespace AllaZo.ViewModel.Windows.Device
             {
                 FunctionInvoke.InvokeByThread(() =>
                 {
-                    DriverInstaller.Init(appledevice.flag);
+                    DriverInstaller.Init(appledevice.flag, false);
                     DriverState = 1;
 
                     int ret = DriverInstaller.Start((p) => { ProgressValue = p; }); 
