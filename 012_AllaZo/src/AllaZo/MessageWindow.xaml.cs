@@ -34,6 +34,8 @@ namespace AllaZo
         const int WM_COPYDATA = 0x004A;
         string msgname = "toallazo";
         int ipc_msg;
+        // This window is the "Main" entry of the sync file, so data-sync posts arrive here.
+        private readonly IDataSyncIPCManager dataSync = SPrism.ServiceLocator.GetInstance<IDataSyncIPCManager>();
         private LoadingWindow _loadingWindow;
         public MessageWindow()
         {
@@ -102,10 +104,15 @@ namespace AllaZo
         /// </summary>
         IntPtr WndProc1(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
-            if (msg == ipc_msg)
+            if (dataSync.HandleMessage(hwnd.ToInt32(), msg, lParam, wParam))
             {
-                HotkeyIPCManager.Instance.ProcMessage(wParam, lParam);
                 return IntPtr.Zero;
+            }
+            if (HotkeyIPCManager.Instance.IsHotkeyMessage(msg, lParam))
+            {
+                // Handled, so the sender's SendMessage gets the answer and not DefWindowProc's.
+                handled = true;
+                return HotkeyIPCManager.Instance.ProcMessage(wParam, lParam);
             }
             else if (msg == WM_COPYDATA)
             {

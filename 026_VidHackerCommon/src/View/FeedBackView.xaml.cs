@@ -45,7 +45,7 @@ namespace VidHacker_Common.View
         private void themeTBox_GotFocus(object sender, RoutedEventArgs e)
         {
             // Shared by all three text boxes, so focusing any field clears the error message.
-            ErrorText.Text = "";
+            (DataContext as FeedBackViewModel)?.TextBoxGotFocusCommand.Execute(null);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -22,7 +22,7 @@ namespace AllaZo.View.Windows
                 if ((num >= 0.0) && (num < _values.Length))
                 {
                     int index = (int)num;
-                    return _values[index];
+                    return (double)_values[index];
                 }
             }
             return DependencyProperty.UnsetValue;

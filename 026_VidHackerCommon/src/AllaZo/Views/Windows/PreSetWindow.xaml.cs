@@ -8,6 +8,7 @@ using Utilities.AppTool;
 using UI.Controls.Controls.Material;
 using Project.Structure.SPrism;
 using Project.Structure.SModel;
+using VidHacker_Common.ViewModel;
 
 
 namespace AllaZo.Views.Windows
@@ -60,6 +61,14 @@ namespace AllaZo.Views.Windows
                 TB_name.Text= TB_name.Text.Replace(item, "");
             }           
         }
+
+        // Each preset row's name box hands itself to its TemplateModel, which renames the preset
+        // folder when the box loses focus.
+        private void TemplateName_Loaded(object sender, RoutedEventArgs e) => ((TemplateModel)((FrameworkElement)sender).DataContext).TextLoadedCommand.Execute(sender);
+
+        private void TemplateName_GotFocus(object sender, RoutedEventArgs e) => ((TemplateModel)((FrameworkElement)sender).DataContext).GotFocusAction.Execute(sender);
+
+        private void TemplateName_LostFocus(object sender, RoutedEventArgs e) => ((TemplateModel)((FrameworkElement)sender).DataContext).LostFocusAction.Execute(sender);
 
         private void CustomWindow_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
