@@ -68,6 +68,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ASkippedVersionIsNotOfferedAgainUntilANewerOneOrAnUpdate()
+        {
+            // As the update window saves "skip this version" (CheckUpdateViewModel.OnSkipCommand).
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.IsNotAccepetUpdate, true, false);
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.NotAccepetUpdateVersion, "2.5.1", false);
+            Assert.True(AutoUpdate.IsSkippedVersion(new Version(2, 5, 1)));
+            Assert.False(AutoUpdate.IsSkippedVersion(new Version(2, 6, 0)));
+
+            // Choosing to update clears the skip.
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.IsNotAccepetUpdate, false, false);
+            Assert.False(AutoUpdate.IsSkippedVersion(new Version(2, 5, 1)));
+        }
+
+        [Fact]
         public void RecoveryIsOfferedOnlyForAnUnfinishedRecordingWithSegments()
         {
             string project = Path.Combine(dir, "Project1"), recording = Path.Combine(project, "recording");

@@ -18,16 +18,16 @@ namespace Tests
         public void ConfigValuesComeBackFromTheFileWithTheirTypes()
         {
             var config = ConfigTool.Instance;
-            config.SetValueOfSecondNode(CRootKey.Capture, CSecondNodeKey.enable_auto_zoom, 2);
-            config.SetValueOfSecondNode(CRootKey.Capture, CSecondNodeKey.enable_keyboard_zooming, true);
+            config.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.IsOpenZoom, 2);
+            config.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.EnableInputZoom, true);
             config.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.DefaultWidth, 1166.4);
             config.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.Culture, "fr-FR");
 
             config.Refresh();
             // Integers come back from the file as long, as the readers take them.
-            Assert.Equal(2L, config.GetValueOfNode<long>(CRootKey.Capture, CSecondNodeKey.enable_auto_zoom));
-            Assert.Equal(0, config.GetValueOfNode<int>(CRootKey.Capture, CSecondNodeKey.enable_auto_zoom));
-            Assert.True(config.GetValueOfNode<bool>(CRootKey.Capture, CSecondNodeKey.enable_keyboard_zooming));
+            Assert.Equal(2L, config.GetValueOfNode<long>(CRootKey.BaseSetting, CSecondNodeKey.IsOpenZoom));
+            Assert.Equal(0, config.GetValueOfNode<int>(CRootKey.BaseSetting, CSecondNodeKey.IsOpenZoom));
+            Assert.True(config.GetValueOfNode<bool>(CRootKey.BaseSetting, CSecondNodeKey.EnableInputZoom));
             Assert.Equal(1166.4, config.GetValueOfNode<double>(CRootKey.BaseSetting, CSecondNodeKey.DefaultWidth));
             Assert.Equal("fr-FR", config.GetValueOfNode<string>(CRootKey.BaseSetting, CSecondNodeKey.Culture));
         }

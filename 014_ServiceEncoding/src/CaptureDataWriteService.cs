@@ -158,9 +158,9 @@ namespace Service.Encoding
                         // A zero or negative segment time falls back to 5 seconds.
                         initialJson.OutputContaxt.SegmentTime = _context.SegmentTime > 0 ? _context.SegmentTime : 5;
                     }
-                    long autoZoom = ConfigTool.Instance.GetValueOfNode<long>(CRootKey.Capture, CSecondNodeKey.enable_auto_zoom);
+                    long autoZoom = ConfigTool.Instance.GetValueOfNode<long>(CRootKey.BaseSetting, CSecondNodeKey.IsOpenZoom);
                     initialJson.AutoZoomStyle = ((EnumZoom)autoZoom).ToString();
-                    initialJson.EnableTypingZoom = ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.Capture, CSecondNodeKey.enable_keyboard_zooming);
+                    initialJson.EnableTypingZoom = ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.BaseSetting, CSecondNodeKey.EnableInputZoom);
                     initialJson.Version = _context.Version;
                     _recordShellClient.SessionInit(JsonConvert.SerializeObject(initialJson));
                 }

@@ -839,7 +839,7 @@ namespace VidHacker_Recorder
         }
         private bool CheckDisk()
         {
-            var path = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.CAppConfig, CSecondNodeKey.App_CurrentFolder);
+            var path = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.BaseSetting, CSecondNodeKey.WorkPlace);
             if (!string.IsNullOrEmpty(path))
             {
                 var diskSpace = DiskTool.GetDiskFreeSpace(path);
@@ -1189,7 +1189,7 @@ namespace VidHacker_Recorder
             FunctionInvoke.InvokeByTaskFactory(() =>
             {
                 VidHacker_Common.Model.UpdateInfo info = VidHacker_Common.UpdateConfig.AutoUpdate.Instance.QuerySoftwareUpate(true);//强制拿最新的数据,要不然如果检测不到更新，下次继续弹出是否升级
-                if (info.IsMustUpdate || info.IsNotify)
+                if (info.MustUpdate || info.IsNotify)
                 {
                     if (info.IsHasUpdate)
                     {

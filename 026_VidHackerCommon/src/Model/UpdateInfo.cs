@@ -4,9 +4,6 @@ using VidHacker_Common;
 
 namespace VidHacker_Common.Model;
 
-/// <summary>
-/// Holds both IsMustUpdate and MustUpdate; nothing here keeps the two in step.
-/// </summary>
 public class UpdateInfo
 {
     public UpdateConfig.UpdateStatueEnum UpdateState { get; set; }

@@ -315,14 +315,28 @@ namespace VidHacker_Common.UpdateConfig
                 }
             }
             //用户只对此版本（例如：1.0.0.985）不再升级
-            if (IsAutoUpdate && !ret && global::Utilities.Config.ConfigTool.Instance.GetValueOfNode<bool>(global::Utilities.Config.CRootKey.CheckUpdateConfig, global::Utilities.Config.CSecondNodeKey.CheckUpdateIsSkipThisTimeUpdate))
+            if (IsAutoUpdate && !ret && IsSkippedVersion(updateItem.AppVersion))
+            {
+                ret = true;
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// The skip that the update window saves (CheckUpdateViewModel.OnSkipCommand): true when
+        /// the user skipped this version or a later one.
+        /// </summary>
+        internal static bool IsSkippedVersion(Version appVersion)
+        {
+            bool ret = false;
+            if (global::Utilities.Config.ConfigTool.Instance.GetValueOfNode<bool>(global::Utilities.Config.CRootKey.Setting, global::Utilities.Config.CSecondNodeKey.IsNotAccepetUpdate))
             {
                 Version version = null;
-                if (Version.TryParse(global::Utilities.Config.ConfigTool.Instance.GetValueOfNode<string>(global::Utilities.Config.CRootKey.CheckUpdateConfig, global::Utilities.Config.CSecondNodeKey.CheckUpdateLastVersion), out version))
+                if (Version.TryParse(global::Utilities.Config.ConfigTool.Instance.GetValueOfNode<string>(global::Utilities.Config.CRootKey.Setting, global::Utilities.Config.CSecondNodeKey.NotAccepetUpdateVersion), out version))
                 {
                     // A remote version at or below the skipped one stays hidden. If the stored
                     // version cannot be parsed, ret stays false.
-                    if (updateItem.AppVersion <= version)
+                    if (appVersion <= version)
                     {
                         ret = true;
                     }

@@ -27,7 +27,8 @@ namespace VidHacker_Common.ViewModel;
 
 /// <summary>
 /// View model for the settings window. Every setter that goes through SetProperty with a callback
-/// writes the new value to the UserSetting configuration node and sends a tracing event. The
+/// writes the new value to the configuration (the recorder's own values, such as the countdown,
+/// zoom, taskbar and save folder, under its BaseSetting node) and sends a tracing event. The
 /// callback runs only when the value actually changes.
 /// </summary>
 class SettingWindowViewModel : ModuleBase
@@ -140,7 +141,7 @@ class SettingWindowViewModel : ModuleBase
    
         _gA4.Tracing("Setting" , "Setting_Typing_Zoom", strLog);
 
-        ConfigTool.Instance.SetValueOfSecondNode(CRootKey.UserSetting, CSecondNodeKey.IsEnableTypingZoom,
+        ConfigTool.Instance.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.EnableInputZoom,
             IsEnableTypingZoom);
     }
 
@@ -179,7 +180,7 @@ class SettingWindowViewModel : ModuleBase
         _gA4.Tracing("Setting", "Setting_Rec_Taskbar",
             "Switch:{0}".FormatEx(IsHideTaskbar ? "Open" : "Close"));
 
-        ConfigTool.Instance.SetValueOfSecondNode(CRootKey.UserSetting, CSecondNodeKey.IsHideTaskbar, IsHideTaskbar);
+        ConfigTool.Instance.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.IsHideTaskBar, IsHideTaskbar);
     }
 
     private bool _isEnableGpuAcceleration;
@@ -304,7 +305,7 @@ class SettingWindowViewModel : ModuleBase
         // A null selection is ignored. Zoom changes are saved but not traced.
         if (SelectedZoom != null)
         {
-            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.UserSetting, CSecondNodeKey.SelectedZoom,
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.IsOpenZoom,
                 (long)(int)SelectedZoom.Zoom);
         }
     }
@@ -323,7 +324,7 @@ class SettingWindowViewModel : ModuleBase
     {
         if (SelectedCountdown != null)
         {
-            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.UserSetting, CSecondNodeKey.SelectedCountdown,
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.CountDownType,
                 (long)(int)SelectedCountdown.Countdown);
 
             // Only Three and Five map to a number of seconds. Any other countdown member is
@@ -388,14 +389,14 @@ class SettingWindowViewModel : ModuleBase
             _selectedRecoding = _recodingQuality[0];
         }
 
-        int countSetting = (int)ConfigTool.Instance.GetValueOfNode<long>(CRootKey.UserSetting, CSecondNodeKey.SelectedCountdown);
+        int countSetting = (int)ConfigTool.Instance.GetValueOfNode<long>(CRootKey.BaseSetting, CSecondNodeKey.CountDownType);
         _selectedCountdown = _countdownList.FirstOrDefault(j => (int)j.Countdown == (int)countSetting);
         if (_selectedCountdown == null && _countdownList.Any())
         {
             _selectedCountdown = _countdownList[0];
         }
 
-        int zoomSetting = (int)ConfigTool.Instance.GetValueOfNode<long>(CRootKey.UserSetting, CSecondNodeKey.SelectedZoom);
+        int zoomSetting = (int)ConfigTool.Instance.GetValueOfNode<long>(CRootKey.BaseSetting, CSecondNodeKey.IsOpenZoom);
         _selectedZoom = _zoomList?.FirstOrDefault(j => (int)j.Zoom == zoomSetting);
         if (_selectedZoom == null && _zoomList.Any())
         {
@@ -419,10 +420,10 @@ class SettingWindowViewModel : ModuleBase
             ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.UserSetting, CSecondNodeKey.IsHideDesktop);
 
         _isEnableTypingZoom =
-            ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.UserSetting, CSecondNodeKey.IsEnableTypingZoom);
+            ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.BaseSetting, CSecondNodeKey.EnableInputZoom);
 
         _isHideTaskbar =
-            ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.UserSetting, CSecondNodeKey.IsHideTaskbar);
+            ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.BaseSetting, CSecondNodeKey.IsHideTaskBar);
 
         _isEnableGpuAcceleration =
             ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.UserSetting,
@@ -430,7 +431,7 @@ class SettingWindowViewModel : ModuleBase
 
 
         _recordSavePath =
-            ConfigTool.Instance.GetValueOfNode<string>(CRootKey.UserSetting, CSecondNodeKey.RecordSavePath);
+            ConfigTool.Instance.GetValueOfNode<string>(CRootKey.BaseSetting, CSecondNodeKey.WorkPlace);
 
         _exportSavePath =
             ConfigTool.Instance.GetValueOfNode<string>(CRootKey.UserSetting, CSecondNodeKey.ExportSavePath);
@@ -444,7 +445,7 @@ class SettingWindowViewModel : ModuleBase
                 DirectoryTool.GetMaximumDiskSpaceBackupPath("AllaZo"),
                 "AllaZo Projects");
 
-            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.UserSetting, CSecondNodeKey.RecordSavePath,
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.WorkPlace,
             _recordSavePath);
             RaisePropertyChanged(nameof(RecordSavePath));
         }
@@ -542,7 +543,7 @@ class SettingWindowViewModel : ModuleBase
             }
             else if (obj.ToString() == "record")
             {
-                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.UserSetting, CSecondNodeKey.RecordSavePath, path);
+                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.WorkPlace, path);
 
                 RecordSavePath = path;
             }

@@ -663,7 +663,7 @@ namespace AllaZo.ViewModel.UserControls
                 }
 
 
-                string CameraID = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.SystemParam, CSecondNodeKey.CameraId);
+                string CameraID = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.DeviceSetting, CSecondNodeKey.CameraId);
 
                 var defaultModel = Cameras.FirstOrDefault(j => j.ID == CameraID);
                 if (defaultModel == null)
@@ -805,7 +805,7 @@ namespace AllaZo.ViewModel.UserControls
                     AddNoDetectedMic();
                 }
 
-                string MiscrophoneID = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.SystemParam, CSecondNodeKey.MiscrophoneId);
+                string MiscrophoneID = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.DeviceSetting, CSecondNodeKey.MicphoneId);
 
                 var defaultModel = MicrophoneModes.FirstOrDefault(j => j.ID == MiscrophoneID);
 

@@ -228,7 +228,8 @@ namespace VidHacker_Recorder.View.Windows
         private void RecordTool_RecorderStart()
         {
             var quality = (EnumRecodingQuality)ConfigTool.Instance.GetValueOfNode<long>(CRootKey.UserSetting, CSecondNodeKey.SelectedRecoding);
-            _quality = Enum.TryParse(quality.ToString(), out VideoQuality q) ? q : VideoQuality.auto;
+            // Mapped as the phone path maps it (RecordDeviceWindow.RecorderTool_RecorderStart).
+            _quality = quality switch { EnumRecodingQuality.High => VideoQuality.P1VPhoto, EnumRecodingQuality.Original => VideoQuality.follower4x, EnumRecodingQuality.Medium => VideoQuality.follower6x, _ => VideoQuality.auto };
             var countdown = (EnumCountdown)ConfigTool.Instance.GetValueOfNode<long>(CRootKey.BaseSetting, CSecondNodeKey.CountDownType);
             _count = countdown == EnumCountdown.Five ? 5 : countdown == EnumCountdown.Zero ? 0 : 3;
             if (_count == 0)
