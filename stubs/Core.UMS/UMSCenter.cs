@@ -1,13 +1,15 @@
 // Stand-in for the outside account service client (Core.UMS: sign-in, account, purchases). There is
 // no server: accounts live in UMSAccounts.json in the app's config folder, so a kept login survives a
 // restart and the program's other processes see the same accounts. Every account is unpaid (free
-// plan, no AI credits, no cloud space) unless a test calls SetAccountPlan; no code ever activates.
+// plan, no AI credits, no cloud space): the file keeps no plan, and only a test's own call to the
+// internal SetAccountPlan gives one, held in memory for that run; no code ever activates.
 // Failures set LastErrorCode/LastErrors/LastErrorKey as the service's answers did.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Core.Json;
@@ -15,6 +17,8 @@ using Core.UMS.Model;
 using Core.UMS.Model.ShareModels;
 using Utilities.AppTool;
 using Utilities.EncryptAndDecrypt;
+
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace Core.UMS
 {
@@ -24,12 +28,20 @@ namespace Core.UMS
         {
             public string Email, Name, Salt, Hash, ResetCode;
             public DateTime ResetUntil;
-            public UserType Type = UserType.Free;
-            public long CloudTotal, Points, PointsUsed;
             public List<string> Tokens = new List<string>();
             public List<share_item> Shares = new List<share_item>();
-            public long CloudUsed() => Shares.Sum(s => (long)s.size);
+            public long CloudUsed() => Shares.Sum(s => (long)Math.Max(0, s.size));
+            // The plan is not public, so it is neither written to nor read from the accounts file.
+            (UserType Type, long CloudTotal, long Points, long PointsUsed) Plan => plans.TryGetValue(Email ?? "", out var p) ? p : (UserType.Free, 0, 0, 0);
+            internal UserType Type => Plan.Type;
+            internal long CloudTotal => Plan.CloudTotal;
+            internal long Points => Plan.Points;
+            internal long PointsUsed { get => Plan.PointsUsed; set => plans[Email] = Plan with { PointsUsed = value }; }
         }
+
+        /// <summary>Plans SetAccountPlan gave in this run, by email; nothing else gives one.</summary>
+        static readonly Dictionary<string, (UserType Type, long CloudTotal, long Points, long PointsUsed)> plans =
+            new Dictionary<string, (UserType, long, long, long)>(StringComparer.OrdinalIgnoreCase);
 
         internal class Store
         {
@@ -303,18 +315,15 @@ namespace Core.UMS
         /// <summary>The signed-in account's orders: nothing is ever bought through this stand-in.</summary>
         public static List<OrderServiceInfo> GetOrderList() => WithAccount(a => new List<OrderServiceInfo>());
 
-        /// <summary>Test hook, called by nothing in the program: gives an account a user type, cloud space (MB)
-        /// and AI credits, as a purchase would.</summary>
-        public static void SetAccountPlan(string email, UserType type, long cloudMB, long points)
+        /// <summary>Test hook, visible to the tests only: gives an account a user type, cloud space (MB) and AI
+        /// credits, as a purchase would, held in memory for this run.</summary>
+        internal static void SetAccountPlan(string email, UserType type, long cloudMB, long points)
         {
             lock (Gate)
             {
                 var s = Load();
                 var a = ByEmail(s, email) ?? throw new ArgumentException("No such account: " + email);
-                a.Type = type;
-                a.CloudTotal = cloudMB;
-                a.Points = points;
-                Save(s);
+                plans[a.Email] = (type, cloudMB, points, a.PointsUsed);
                 if (a.Tokens.Contains(User.Token ?? "")) SetUser(a, User.Token);
             }
         }
