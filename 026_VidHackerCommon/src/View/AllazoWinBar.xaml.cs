@@ -591,6 +591,7 @@ namespace VidHacker_Common.View
                 UMSCenter.User.Uplan = "Log";
                 _gA4.SetPlan("Log");
             }
+            string expiration = UMSCenter.PlanType != PlanType.Free ? UMSCenter.GetPrivilegeData(obj.Token)?.UserPrivilege?.ExpirationAt : null;
             ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
             {
                 ITB_Buy.Visibility = Visibility.Collapsed;
@@ -600,6 +601,10 @@ namespace VidHacker_Common.View
                 // Assumes uname is non-empty; its first character, upper-cased, is the fallback
                 // avatar letter.
                 TB_AvgChar.Text = obj.UserInfo.uname[0].ToString().ToUpper();
+                TB_AvgChar1.Text = TB_AvgChar.Text;
+                TB_Account.Text = string.IsNullOrEmpty(obj.UserInfo.email) ? obj.UserInfo.uname : obj.UserInfo.email;
+                TxtExpiration.Text = string.IsNullOrEmpty(expiration) ? "" : string.Format(ResourceManager.GetResourceValue("Account_ExpiredTime"), expiration.Split(' ')[0]);
+                SetCloudText();
                 // The avatar is downloaded synchronously on the UI thread with a 30 s timeout. If
                 // the result is null, the letter badges stay visible.
                 ImageSource img = GetHttpData(obj.UserInfo.avatar);
@@ -926,7 +931,7 @@ namespace VidHacker_Common.View
                 usercenterMenu.Visibility = Visibility.Collapsed;
                 B_Avg.Background = null;
                 B_Avg1.Background = null;
-                TB_AvgChar.Text = "";
+                TB_AvgChar.Text = TB_AvgChar1.Text = TB_Account.Text = TxtExpiration.Text = TxtCloud.Text = TxtPoint.Text = "";
                 var imm=ResourceManager.GetResourceImageValue("allazo_user_barDrawingImage");
                 IMG_Avg.Source = imm;
                 IMG_Avg1.Source = imm;
