@@ -14,6 +14,7 @@ using Service.Database.Entity;
 using Service.ProjectManager;
 using Service.ProjectManager.Model;
 using Utilities.Config;
+using VidHacker_Common.Utilities;
 using Xunit;
 
 namespace Tests
@@ -113,6 +114,20 @@ namespace Tests
 
             projects.DeleteProjectRecord(list[0].id);
             Assert.Equal(list[1].id, Assert.Single(projects.GetAllProjectRecord()).id);
+        }
+
+        [Fact]
+        public void ADroppedRecordingLeavesTheListAndTheDisk()
+        {
+            var projects = new ProjectManager(new AppDbContext(client));
+            var folder = Directory.CreateDirectory(Path.Combine(dir, "Dropped", "recording")).Parent.FullName;
+            File.WriteAllText(Path.Combine(folder, "recording", "seg0.ts"), "");
+            projects.InsertProject(new ProjectModel { Filename = "Dropped", FilePath = folder });
+
+            RecordErrorRecoveryUtil.ExecuteDrop(projects.GetAllProjectRecord().Single(p => p.FilePath == folder), projects);
+
+            Assert.DoesNotContain(projects.GetAllProjectRecord(), p => p.FilePath == folder);
+            Assert.False(Directory.Exists(folder));
         }
 
         [Fact]

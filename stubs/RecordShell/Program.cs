@@ -154,10 +154,19 @@ class Shell(Action<string> send)
 
     /// <summary>
     /// Below 1 GB free the drive is low (0), below 200 MB critical (1); each change is pushed once.
+    /// A folder it can't measure (a network share, a removed folder) is left unwatched.
     /// </summary>
     private void CheckDisk(object state)
     {
-        long free = new DriveInfo(Path.GetFullPath(_savePath)).AvailableFreeSpace;
+        long free;
+        try
+        {
+            free = new DriveInfo(Path.GetFullPath(_savePath)).AvailableFreeSpace;
+        }
+        catch (Exception ex) when (ex is ArgumentException || ex is IOException || ex is UnauthorizedAccessException)
+        {
+            return;
+        }
         int level = free < 200L << 20 ? 1 : free < 1L << 30 ? 0 : -1;
         if (level >= 0 && level != _spaceLevel) Push(new JsonObject { ["event"] = "DiskSpaceLow", ["level"] = level });
         _spaceLevel = level;

@@ -664,7 +664,7 @@ namespace VidHacker_Recorder
             IMG_Camara.IsEnabled = !temp.IsNoDetected;
             CB_Camera.IsEnabled = !temp.IsNoDetected;
             lastAudioIndex = DeviceData.AudioModes.IndexOf(DeviceData.SelectedAudio);
-            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.CRecordConfig, CSecondNodeKey.CarmaState, temp.ID);
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.DeviceSetting, CSecondNodeKey.CameraId, temp.ID);
         }
         private void IMG_Camara_Click(object sender, RoutedEventArgs e)
         {
@@ -722,7 +722,7 @@ namespace VidHacker_Recorder
             }
             IMG_Microphone.IsEnabled = !temp.IsNoDetected;
             CB_Microphone.IsEnabled = !temp.IsNoDetected;
-            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.CRecordConfig, CSecondNodeKey.MicSecondState, temp.ID);
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.DeviceSetting, CSecondNodeKey.MicphoneId, temp.ID);
             // The index is remembered so the mute toggle can restore this choice.
             lastMicrophoneIndex = CB_Microphone.SelectedIndex;
         }
@@ -1142,7 +1142,7 @@ namespace VidHacker_Recorder
             // On every activation, the selection is re-synced with the saved camera and microphone
             // IDs, in case another window changed them. An ID that is no longer present falls back
             // to the first entry.
-            string CameraID = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.CRecordConfig, CSecondNodeKey.CarmaState);
+            string CameraID = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.DeviceSetting, CSecondNodeKey.CameraId);
             if (DeviceData.SelectedCamera != null && DeviceData.SelectedCamera.ID != CameraID)
             {
                 CameraModel camera_model = DeviceData.Cameras.FirstOrDefault(j => j.ID == CameraID);
@@ -1151,7 +1151,7 @@ namespace VidHacker_Recorder
                 camera_model.SetChecked(true);
             }
             DeviceManager.Instance.HideCamara();
-            string MiscrophoneID = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.CRecordConfig, CSecondNodeKey.MicSecondState);
+            string MiscrophoneID = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.DeviceSetting, CSecondNodeKey.MicphoneId);
             AudioModeModel val = CB_Microphone.SelectedValue as AudioModeModel;
             if (val != null && val.ID != MiscrophoneID)
             {

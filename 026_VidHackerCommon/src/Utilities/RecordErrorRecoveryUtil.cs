@@ -318,7 +318,7 @@ namespace VidHacker_Common.Utilities
         public static void ExecuteDrop(dynamic latestProject, IProjectManager projectManager)
         {
             string str = "User cancelled recovery or requested removal. Dropping project ID: {0}";
-            Trace.TraceInformation(string.Format(str, latestProject.id));
+            Trace.TraceInformation(string.Format(str, (object)latestProject.id));
             // The catalog entry is removed before the files on disk.
             projectManager.DeleteProjectFile(latestProject.id);
             DeleteDirectory(latestProject.FilePath);

@@ -5,8 +5,8 @@ using System.Runtime.InteropServices;
 namespace AllaZo.Uitilities
 {
     /// <summary>
-    /// Hides the taskbars while recording when the "hide taskbar" setting is on, and shows them
-    /// again when the recording ends or at the next start after a crash.
+    /// Hides the taskbars and the desktop icons while recording when their settings are on, and
+    /// shows them again when the recording ends or at the next start after a crash.
     /// </summary>
     public static class WindowCache
     {
@@ -32,11 +32,32 @@ namespace AllaZo.Uitilities
             }
         }
 
-        public static void HideTaskBar()
+        /// <summary>The icon list of the shell's desktop view, under Progman or a WorkerW.</summary>
+        private static IEnumerable<IntPtr> DesktopIcons()
+        {
+            foreach (var name in new[] { "Progman", "WorkerW" })
+            {
+                for (var h = FindWindowEx(IntPtr.Zero, IntPtr.Zero, name, null); h != IntPtr.Zero; h = FindWindowEx(IntPtr.Zero, h, name, null))
+                {
+                    var view = FindWindowEx(h, IntPtr.Zero, "SHELLDLL_DefView", null);
+                    var icons = view == IntPtr.Zero ? IntPtr.Zero : FindWindowEx(view, IntPtr.Zero, "SysListView32", null);
+                    if (icons != IntPtr.Zero)
+                    {
+                        yield return icons;
+                    }
+                }
+            }
+        }
+
+        public static void HideTaskBar() => Hide(TaskBars());
+
+        public static void HideDesktopIcons() => Hide(DesktopIcons());
+
+        private static void Hide(IEnumerable<IntPtr> windows)
         {
             lock (_hidden)
             {
-                foreach (var h in TaskBars())
+                foreach (var h in windows)
                 {
                     if (IsWindowVisible(h) && ShowWindow(h, 0))
                     {

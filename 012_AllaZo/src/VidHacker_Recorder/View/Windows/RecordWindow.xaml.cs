@@ -271,6 +271,10 @@ namespace VidHacker_Recorder.View.Windows
             {
                 WindowCache.HideTaskBar();
             }
+            if (ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.UserSetting, CSecondNodeKey.IsHideDesktop))
+            {
+                WindowCache.HideDesktopIcons();
+            }
             _mainWindow.UpdateTaskbarMenu((int)TaskbarMode.TaskbarRecordMenu);
             RecordTool.PreStartRecord(_quality, null, countedDown);
         }
@@ -297,9 +301,16 @@ namespace VidHacker_Recorder.View.Windows
             Close();
         }
 
-        /// <summary>The toolbar, an owned window, closes with the overlay.</summary>
+        /// <summary>
+        /// The toolbar, an owned window, closes with the overlay; the app's one camera window, which
+        /// the toolbar hands to this window, is let go so it outlives the recording.
+        /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            foreach (var camera in OwnedWindows.OfType<CameraWindow>().ToList())
+            {
+                camera.Owner = null;
+            }
             if (RecordTool != null)
             {
                 RecordTool.RecorderStart -= RecordTool_RecorderStart;
