@@ -35,5 +35,14 @@ namespace Tests
                 }
             }
         }
+
+        /// <summary>The account details window formats "used/total" into these three.</summary>
+        [Fact]
+        public void TheAccountFiguresHaveTheirPlaceholder()
+        {
+            var english = Strings("023_LanguageDefault");
+            foreach (var key in new[] { "Benefits_Device", "Benefits_Space", "Benefits_Score" })
+                Assert.Equal("{0}", Placeholders(english[key].Single()));
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace Utilities.Config
         IsFirstOpenVideoLib, isHideSuggest, MainView, NoMoreTipHighGPU, NoMoreTipMultiLayout, OneTimeItem,
         Promote, RecoderSetting, Recording, Resolution, Setting, Settings, StartupLocation, StatisticKey,
         Subtitle, SystemParam, UserIdentifier, UserInfo, UserInviteActivityKey, UserSetting, UserSugguestKey,
-        Version, VidHacker, WaterMark, WindowStatus,
+        Version, WaterMark, WindowStatus,
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ namespace Utilities.Config
         FontVersion, Format, FPS, FrameMode, GoodFeatureWindow, IfAllazoCompletedFirstRecording,
         IfAllazoFirstFinishedRecord, IfAllazoRecordCount, Image, InviteLoginPromoteShow, IsAllazoFirstUse,
         IsAutoPlay, IsAutoStartup, IsAutoZoom, IsEnableGpuAcceleration, IsEnableInputZoom, IsEnableTypingZoom,
-        IsExported, IsExportedGotd202608, isGuideCompleted, isGuideSkipped, IsHideDesktop, IsHideMouseIcon,
+        IsExported, IsExportedGotd202608, isGuideCompleted, isGuideSkipped, IsHideDesktop,
         IsHideTaskbar, IsHideTaskBar, IsNeedShowNewUserGuide, IsNotAccepetUpdate, IsOpenZoom, IsOrinalRatio,
         IsShow3dFunctionPointNew, IsShowBeInvitedPop, IsShowFunction3DEdit, IsShowFunction3DEditPoint,
         IsShowFunction3DMainPoint, isShowGuide, isShowGuide_1, isShowGuide_2, isShowGuide_3, isShowGuide_4,
@@ -48,7 +48,7 @@ namespace Utilities.Config
         Newuser_first_click_export, Newuser_first_click_rec, Newuser_first_click_sign,
         Newuser_first_comfirm_export, Newuser_first_enter_editor, Newuser_first_sign_scuess,
         Newuser_first_stop_rec, NoCameraMicphoneTip, NoCameraTip, NoMicphoneTip, NoRecordEndTip,
-        NotAccepetUpdateVersion, NoviceGuides, Onboarding, Opcity, proheight, ProjectPath, prowidth, Quality,
+        NotAccepetUpdateVersion, NoviceGuides, Onboarding, Opcity, proheight, prowidth, Quality,
         RecodingQualitySetting, RecordCountdown, RecorderCountdownSetting, RecorderMaskShown,
         RecordFileSaveDic, RecordLevel, RecordSavePath, RecordZoom, RemindMemory, ReservedDisplayTime,
         ResolutionType, RetainAnnotations, Round, SaveCamera, SaveMicroPhone, SavePath, SavePosition,

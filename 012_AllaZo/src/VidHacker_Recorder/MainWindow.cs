@@ -394,6 +394,8 @@ namespace VidHacker_Recorder
                             // System.
                             item.OptionalTrackType = type_count > 0 ? OptionalTrackType.Mic.ToString() : OptionalTrackType.System.ToString();
                             projectManager.InsertProject(item);
+                            // The database assigns the id, so the record is read back as stored.
+                            item = projectManager.GetAllProjectRecord().FirstOrDefault(x => x.FilePath == project.FilePath) ?? item;
                         }
                         var result = ModuleBase.OpenConfirm(GetResourceStringValue("Alert_Record_Exception"), GetResourceStringValue("Alert_Record_Exception_Tip"), DialogWindowButtonType.ConfirmCancel, GetResourceStringValue("Button_Restore"), GetResourceStringValue("Button_Delele_Record"), this, false, false, null, false);
                         if (result == true)
@@ -421,6 +423,13 @@ namespace VidHacker_Recorder
             {
                 var enginePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FFmpeg", "CheckGpuEncodeSupport.exe");
                 NamePipe.Core.IPC.EncoderDetectorClient.Instance.DetectEncoder(enginePath, false);
+            });
+            FunctionInvoke.InvokeByThread(() =>
+            {
+                // The guide waits for the web view runtime; a guide left waiting opens once it is ready.
+                DoInitEnviroment();
+                if (_needShowNewUserFlag && ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.CAppConfig, CSecondNodeKey.IsNeedShowNewUserGuide))
+                    OpenNewUserGuide();
             });
         }
 
@@ -650,7 +659,9 @@ namespace VidHacker_Recorder
             CameraModel temp = combobox.SelectedItem as CameraModel;
             // The "none" camera entry checks the camera toggle and clears the camera failure bit.
             // The chosen ID is saved to config, and the Activated handler reads it back.
-            temp.SetSelected(true, false);
+            if (DeviceData.SelectedCamera != null && DeviceData.SelectedCamera != temp)
+                DeviceData.SelectedCamera.SetChecked(false);
+            temp.SetChecked(true);
 
             if (temp.IsConstant)
             {
@@ -1267,11 +1278,8 @@ namespace VidHacker_Recorder
             WindowState = WindowState.Normal;
             ShowInTaskbar = true;
             Visibility = Visibility.Visible;
-            if (!isShown)
-            {
-                //1. 初始化位置
-                InitialWindowPosition();
-            }
+            //1. 初始化位置 (only a parked window moves)
+            InitialWindowPosition();
             isShown = true;
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
             Activate();

@@ -350,7 +350,7 @@ namespace VidHacker_Common.ViewModel
 
             FunctionInvoke.InvokeByThread(() =>
             {
-                var ProjectFolder = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.VidHacker, CSecondNodeKey.ProjectPath);
+                var ProjectFolder = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.BaseSetting, CSecondNodeKey.WorkPlace);
 
                 var data = projectManager.GetAllProjectRecord();
 
@@ -482,7 +482,9 @@ namespace VidHacker_Common.ViewModel
                         // Side effect: every folder recognised here is inserted into the database,
                         // so on the next scan it appears in the records and is matched by path
                         // instead of being inserted again.
-                        model.id = projectManager.InsertProject(model);
+                        // InsertProject returns 1 or -1; the id the database assigned is read back.
+                        projectManager.InsertProject(model);
+                        model.id = projectManager.GetAllProjectRecord().FirstOrDefault(x => x.FilePath == path)?.id ?? 0;
                         return model;
                     }
                 }

@@ -292,6 +292,7 @@ namespace VidHacker_Recorder.View.Windows
             _mainWindow.Showfrom = 4;
             _mainWindow.UpdateTaskbarMenu((int)TaskbarMode.TaskbarHomeMenu);
             _mainWindow.WindowState = WindowState.Normal;
+            _mainWindow.InitialWindowPosition();
             _mainWindow.Show();
             Close();
         }

@@ -337,6 +337,7 @@ namespace VidHacker_Recorder.View.Windows
             _mainWindow.Showfrom = 4;
             _mainWindow.WindowState = System.Windows.WindowState.Normal;
             _mainWindow.UpdateTaskbarMenu((int)TaskbarMode.TaskbarHomeMenu);
+            _mainWindow.InitialWindowPosition();
             _mainWindow.Show();
             Recording = false;
             this.Close();
@@ -1039,6 +1040,7 @@ namespace VidHacker_Recorder.View.Windows
                 mainWindow.isCanOparateWindow = true;
                 mainWindow.Showfrom = 1;
                 mainWindow.WindowState = System.Windows.WindowState.Normal;
+                mainWindow.InitialWindowPosition();
                 mainWindow.Show();
                 gA.Tracing("Create_Video", "CV_Show", "Way:{0}".Format("Delete"));
                 this.Close();
@@ -1116,7 +1118,7 @@ namespace VidHacker_Recorder.View.Windows
                 // is reported.
                 this.StartRecord();
                 this.TB_StartPause.IsChecked = false;
-                _mainWindow.UpdateTaskbarMenu(2);
+                _mainWindow.UpdateTaskbarMenu((int)TaskbarMode.TaskbarRecordMenu);
             }
             else
             {
@@ -1322,7 +1324,7 @@ namespace VidHacker_Recorder.View.Windows
         private void LoadSetting()
         {
 
-            var IsHideIcon = ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.BaseSetting, CSecondNodeKey.IsHideMouseIcon);
+            var IsHideIcon = ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.UserSetting, CSecondNodeKey.IsHideDesktop);
             HideIcon.IsChecked = IsHideIcon;
 
             var IsHideTaskBar = ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.BaseSetting, CSecondNodeKey.IsHideTaskBar);
@@ -2061,7 +2063,7 @@ namespace VidHacker_Recorder.View.Windows
         private void HideIcon_Click(object sender, RoutedEventArgs e)
         {
             HideIcon.IsChecked = !HideIcon.IsChecked;
-            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.BaseSetting, CSecondNodeKey.IsHideMouseIcon, HideIcon.IsChecked);
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.UserSetting, CSecondNodeKey.IsHideDesktop, HideIcon.IsChecked);
         }
 
         private void HideTaskBar_Click(object sender, RoutedEventArgs e)
