@@ -1766,8 +1766,8 @@ namespace VidHacker_Recorder
         {
             VideoImportView window = new VideoImportView()
             {
-                Owner = this,
-                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                Owner = isShown ? this : null,
+                WindowStartupLocation = isShown ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen,
             };
             VideoImportViewModel vm = new VideoImportViewModel(window);
             window.DataContext = vm;

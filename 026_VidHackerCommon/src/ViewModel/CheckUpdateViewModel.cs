@@ -231,9 +231,9 @@ namespace VidHacker_Common.ViewModel
                                 break;
                             }
 
-                        // Any other user type gets neither the updater nor the web page.
+                        // Any other user type goes to the download page.
                         default:
-                            return;
+                            break;
                     }
                 }
                 else
@@ -265,8 +265,8 @@ namespace VidHacker_Common.ViewModel
             var isMustUpdate = this.UpdateData?.MustUpdate ?? false;
             UpdateView updateView = new UpdateView();
             updateView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            updateView.Owner = Application.Current.MainWindow;
-            // Without a main window, CenterOwner has nothing to centre on, so the screen is used.
+            updateView.Owner = Application.Current.MainWindow?.IsVisible == true ? Application.Current.MainWindow : null;
+            // Without a visible main window, CenterOwner has nothing to centre on, so the screen is used.
             if (updateView.Owner != null)
                 updateView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             else

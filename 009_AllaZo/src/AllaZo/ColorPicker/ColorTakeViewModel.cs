@@ -205,9 +205,10 @@ namespace AllaZo.ColorPicker
                 offsetY = Mouse.Y - 70 - 42;
             }
 
-            // Screen pixels are divided by the scale to get WPF units. At 150 percent, a cursor at
-            // x 300 gives a left margin of 311 / 1.5 ≈ 207.3.
-            this.PreviewBorderMargin = new Thickness(offsetX / _dpiScale, offsetY / _dpiScale, 0, 0);
+            // The window starts at the least left and top of all screens, so the position is
+            // taken relative to that origin, then divided by the scale to get WPF units. At 150
+            // percent, a cursor at x 300 with the origin at 0 gives a left margin of 311 / 1.5 ≈ 207.3.
+            this.PreviewBorderMargin = new Thickness((offsetX - this.Screens.Min(s => s.Left)) / _dpiScale, (offsetY - this.Screens.Min(s => s.Top)) / _dpiScale, 0, 0);
 
             if (this.PreviewBorderVisibility == Visibility.Collapsed)
             {

@@ -535,11 +535,11 @@ namespace AllaZo.View.Windows.Device
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
 
-            // Runs once per second on a pool thread. When count is 3 the display shows 2, 1, 0,
-            // and the tick after 0 makes count -1 and ends the countdown, so a 3-second setting
-            // lasts about four ticks. With no countdown, SetFullCountdown calls this directly with
+            // Runs once per second on a pool thread. When count is 3 the display shows 2, 1,
+            // and the tick that makes count 0 ends the countdown, so a 3-second setting lasts
+            // three ticks. With no countdown, SetFullCountdown calls this directly with
             // count 0, so the first branch runs at once.
-            if (--count < 0)
+            if (--count <= 0)
             {
                 if (timer != null)
                 {
@@ -703,12 +703,12 @@ namespace AllaZo.View.Windows.Device
         }
 
         /// <summary>
-        /// Applies only when the window opened on the primary screen. During a countdown it cancels
+        /// Applies only when the screen the window opened on is gone. During a countdown it cancels
         /// the countdown and shows a notice. Otherwise it forwards to the toolbar.
         /// </summary>
         internal void CheckIsSelectMonitor(string path)
         {
-            if (!StartScreen.Primary) { return; }
+            if (System.Windows.Forms.Screen.AllScreens.Any(s => s.DeviceName == StartScreen.DeviceName)) { return; }
 
             try
             {
