@@ -56,6 +56,11 @@ namespace Utilities.AppTool
         private static string _cachePath = null;
 
         /// <summary>
+        /// 同步数据缓存Path
+        /// </summary>
+        private static string _syncMediaCachePath = null;
+
+        /// <summary>
         /// 获取临时存储数据的Path
         /// </summary>
         /// <returns></returns>
@@ -675,12 +680,12 @@ namespace Utilities.AppTool
         /// <returns></returns>
         public static string GetApplicationSyncMediaCachePath()
         {
-            if (_cachePath.IsNullOrEmpty())
+            if (_syncMediaCachePath.IsNullOrEmpty())
             {
-                _cachePath = Path.Combine(DiskTool.GetMaxDiskSpace("Allazo"), "SynchronousDataCache");
-                Directory.CreateDirectory(_cachePath);
+                _syncMediaCachePath = Path.Combine(DiskTool.GetMaxDiskSpace("Allazo"), "SynchronousDataCache");
+                Directory.CreateDirectory(_syncMediaCachePath);
             }
-            return _cachePath;
+            return _syncMediaCachePath;
         }
 
         public static void ClearCachePath()
@@ -892,7 +897,7 @@ namespace Utilities.AppTool
                 }
                 else//32位
                 {
-                    pythonKey = Registry.LocalMachine.OpenSubKey(@"Software\WOW6432Node\Microsoft\VisualStudio\14.0\VC\Runtimes\x32", false);
+                    pythonKey = Registry.LocalMachine.OpenSubKey(@"Software\WOW6432Node\Microsoft\VisualStudio\14.0\VC\Runtimes\x86", false);
                 }
                 if (pythonKey != null)
                 {
