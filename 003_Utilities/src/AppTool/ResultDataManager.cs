@@ -85,7 +85,7 @@ namespace Utilities.AppTool
         {
             get
             {
-                // Reads ResultList without a lock. Record adds to the list without a lock as well,
+                // Reads ResultList without a lock, while Record adds to the list under _lockInit,
                 // so counting while records are being added can race.
                 return ResultDataManager.Instance.ResultList.FindAll((p) => { return p.FailedType == EnumTransferResult.Skip; }).Count;
             }
@@ -106,14 +106,17 @@ namespace Utilities.AppTool
                 return;
             }
             // Every recorded entry counts as a failure, whatever the result type is. This
-            // increment happens outside _lockInit.
-            _failedCount++;
-            ResultList.Add(new ResultModel
+            // increment happens under _lockInit.
+            lock (_lockInit)
             {
-                FailedLocation = type,
-                FailedType = result,
-                TransferItem = item
-            });
+                _failedCount++;
+                ResultList.Add(new ResultModel
+                {
+                    FailedLocation = type,
+                    FailedType = result,
+                    TransferItem = item
+                });
+            }
         }
 
         /// <summary>
@@ -129,14 +132,17 @@ namespace Utilities.AppTool
             {
                 return;
             }
-            _failedCount++;
-            ResultList.Add(new ResultModel
+            lock (_lockInit)
             {
-                FailedLocation = type,
-                FailedType = result,
-                TransferItem = item,
-                FailedReason = reason
-            });
+                _failedCount++;
+                ResultList.Add(new ResultModel
+                {
+                    FailedLocation = type,
+                    FailedType = result,
+                    TransferItem = item,
+                    FailedReason = reason
+                });
+            }
         }
 
         /// <summary>
@@ -152,14 +158,17 @@ namespace Utilities.AppTool
             {
                 return;
             }
-            _failedCount++;
-            ResultList.Add(new ResultModel
+            lock (_lockInit)
             {
-                FailedLocation = type,
-                FailedType = result,
-                TransferItem = item,
-                FailedException = exception
-            });
+                _failedCount++;
+                ResultList.Add(new ResultModel
+                {
+                    FailedLocation = type,
+                    FailedType = result,
+                    TransferItem = item,
+                    FailedException = exception
+                });
+            }
         }
 
         /// <summary>
