@@ -24,9 +24,8 @@ namespace Utilities.CMD
             {
                 ProcessStartInfo cmd = new ProcessStartInfo();
                 cmd.FileName = "cmd.exe";
-                // The argument string repeats "cmd /c", so cmd.exe runs a nested cmd. The inner /c
-                // runs argument and then exits.
-                cmd.Arguments = "cmd /c " + argument;
+                // The /c switch makes cmd.exe run argument and then exit.
+                cmd.Arguments = "/c " + argument;
                 cmd.UseShellExecute = false;
                 cmd.CreateNoWindow = true;
                 cmd.WindowStyle = ProcessWindowStyle.Hidden;
@@ -115,13 +114,13 @@ namespace Utilities.CMD
                             progressStarted(oProcess);
                         }
                         oProcess.WaitForExit();
+                        result = true;
                     }
                     catch (Exception ex)
                     {
                         Trace.TraceWarning("run cmd width <" + argument + "> failed: " + ex.Message);
                     }
                 }
-                result = true;
 
             }
             catch (Exception ex)
