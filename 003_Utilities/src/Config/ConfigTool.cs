@@ -83,8 +83,9 @@ namespace Utilities.Config
 
         /// <summary>
         /// Loads the file and fills in any missing defaults. A file that is missing or cannot be
-        /// parsed as a dictionary is replaced by the full default set. The empty catch swallows
-        /// every exception, so a failed load leaves _settings as it was.
+        /// parsed as a dictionary is replaced by the full default set. The catch swallows every
+        /// exception, so a failed load leaves _settings as it was, or the in-memory defaults when
+        /// nothing was loaded yet.
         /// </summary>
         public void LoadConfig()
         {
@@ -131,7 +132,11 @@ namespace Utilities.Config
                 }
                 catch (Exception)
                 {
-
+                    ReleaseSemaphore();
+                    if (_settings == null)
+                    {
+                        _settings = GetDefaultConfig();
+                    }
                 }
             }
         }
@@ -337,7 +342,7 @@ namespace Utilities.Config
 
         /// <summary>
         /// Writes to the private scratch file first and then copies it over the config, so the
-        /// shared file is touched only by a single copy. The empty catch swallows failures, and
+        /// shared file is touched only by a single copy. The catch swallows failures, and
         /// OnSave is raised only after a full write.
         /// </summary>
         private void SaveConfig()
@@ -359,7 +364,7 @@ namespace Utilities.Config
                 }
                 catch (Exception)
                 {
-
+                    ReleaseSemaphore();
                 }
 
             }
