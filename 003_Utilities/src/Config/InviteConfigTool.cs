@@ -182,11 +182,17 @@ namespace Utilities.Config
             lock (_lockWrite)
             {
                 var mutex = CheckModifyLock();
-                FileTool.DeleteFile(_configCachePath);
-                PlistReadWrite.writeBinary(_settings, _configCachePath);
-                FileTool.CopyFile(_configCachePath, _configPath);
-                FileTool.DeleteFile(_configCachePath);
-                mutex.ReleaseMutex();
+                try
+                {
+                    FileTool.DeleteFile(_configCachePath);
+                    PlistReadWrite.writeBinary(_settings, _configCachePath);
+                    FileTool.CopyFile(_configCachePath, _configPath);
+                    FileTool.DeleteFile(_configCachePath);
+                }
+                finally
+                {
+                    mutex.ReleaseMutex();
+                }
             }
         }
 
