@@ -447,8 +447,8 @@ namespace Utilities.CorrectString
                 return false;
             }
 
-            checkName.Replace(checkName, "\\").Replace(checkName, "/").ToLower();
-            var cName = checkName.Replace(compareName, "\\").Replace(compareName, "/").ToLower();
+            checkName = checkName.Replace("/", "\\").ToLower();
+            var cName = compareName.Replace("/", "\\").ToLower();
             if (checkName.Contains(cName))
             {
                 return true;
@@ -619,13 +619,13 @@ namespace Utilities.CorrectString
                 StringBuilder sb = new StringBuilder();
                 // Keeps at most the last three segments joined by "/", e.g. "a/b/c/d.jpg" gives
                 // "b/c/d.jpg".
-                if (pathPaths.Length > 3)
+                if (pathPaths.Length >= 3)
                 {
                     sb.Append(pathPaths[pathPaths.Length - 3]);
                     sb.Append("/");
 
                 }
-                if (pathPaths.Length > 2)
+                if (pathPaths.Length >= 2)
                 {
                     sb.Append(pathPaths[pathPaths.Length - 2]);
                     sb.Append("/");
