@@ -24,7 +24,7 @@ namespace Utilities.Extensions {
 				return default(TReturnType);
 			if(dic.ContainsKey(key)) {
 				var value = dic[key];
-				value.GetType();
+				if((object)value != null) value.GetType();
 				// No conversion here: a value of a different type gives default, so an int 5 asked
 				// for as long gives 0.
 				if((object)value is TReturnType)
