@@ -123,7 +123,7 @@ namespace Utilities.Extensions
             try
             {
                 var ms = source.Milliseconds;
-                var msx = (int)Math.Round(Math.Min(60, ms / 10) / 60d * 100d);
+                var msx = (int)Math.Round(Math.Min(60, ms) / 60d * 1000d);
                 return new TimeSpan(source.Days, source.Hours, source.Minutes, source.Seconds, msx);
             }
             catch (Exception ex)
