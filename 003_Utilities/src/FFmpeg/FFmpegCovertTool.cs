@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -263,20 +264,27 @@ namespace Utilities.FFmpeg {
 			if (processStarted != null)
 				processStarted(ffmpegProcess);
 			ffmpegProcess.WaitForExit();
-			ffmpegProcess.Close();
-			ffmpegProcess.Dispose();
+			lock(processLock) {
+				ffmpegProcess.Close();
+				ffmpegProcess.Dispose();
+				ffmpegProcess = null;
+			}
 		}
 		public void Cancel() {
-			// HasExited throws once the process is disposed, so Cancel is only meaningful while
+			// The field is cleared once ConvertB disposes the process, so Cancel only acts while
 			// ConvertB is still waiting.
-			if(ffmpegProcess != null && !ffmpegProcess.HasExited) {
-				try {
-					ffmpegProcess.Kill();
-				} catch {
-					/* 忽略已退出的进程异常 */
+			lock(processLock) {
+				if(ffmpegProcess != null) {
+					try {
+						if(!ffmpegProcess.HasExited)
+							ffmpegProcess.Kill();
+					} catch {
+						/* 忽略已退出的进程异常 */
+					}
 				}
 			}
 		}
+		private readonly object processLock = new object();
 		static public TimeSpan timeSpan;
 		public event Action<Double> ProgressEvent;
 		private Process ffmpegProcess;      // ffmpeg进程     
@@ -378,14 +386,13 @@ namespace Utilities.FFmpeg {
 					// "30000/1001" gives 29.97, rounded to 30.0; a denominator of 0 yields
 					// infinity or NaN rather than an exception.
 					if(frameRateParts.Length == 2) {
-						double num = double.Parse(frameRateParts[0]);
-						double den = double.Parse(frameRateParts[1]);
+						double num = double.Parse(frameRateParts[0], CultureInfo.InvariantCulture);
+						double den = double.Parse(frameRateParts[1], CultureInfo.InvariantCulture);
 						info.FrameRate = Math.Round(num / den, 1);
 					}
 
-					// double.Parse uses the current culture, so in a locale with a decimal comma
-					// "12.5" may not parse and the method throws.
-					info.Duration = double.Parse(values[3]);
+					// ffprobe prints a dot decimal, so the invariant culture is used for parsing.
+					info.Duration = double.Parse(values[3], CultureInfo.InvariantCulture);
 				} else {
 					throw new Exception("无法解析视频信息");
 				}
@@ -408,9 +415,9 @@ namespace Utilities.FFmpeg {
 		/// <returns></returns>
 		public static bool GetVideoCover(string video, TimeSpan durition, string imageSavePath) {
 			// Placing -ss before -i seeks the input before decoding, so one frame is written as
-			// JPEG. The result is judged only by whether the file exists, so an older file at that
-			// path also returns true.
-			Process p = new Process { StartInfo = { FileName = ffmpegtool, ArgumentList = { "-ss", durition.ToString(@"hh\:mm\:ss\.fff"), "-i", video, "-vframes", "1", "-f", "mjpeg", imageSavePath }, UseShellExecute = false, CreateNoWindow = true } };
+			// JPEG. The result is judged only by whether the file exists; -y replaces any older
+			// file at that path.
+			Process p = new Process { StartInfo = { FileName = ffmpegtool, ArgumentList = { "-y", "-ss", durition.ToString(@"hh\:mm\:ss\.fff"), "-i", video, "-vframes", "1", "-f", "mjpeg", imageSavePath }, UseShellExecute = false, CreateNoWindow = true } };
 			p.Start();
 			p.WaitForExit();
 			return File.Exists(imageSavePath);
