@@ -65,7 +65,7 @@ namespace Utilities.FFmpeg {
 				// since errors are logged, not thrown.
 				if(values.Length >= 1) {
 					// ffprobe 输出单位为秒，转换为毫秒
-					_durationMs = Math.Round(double.Parse(values[0]) * 1000, 1);
+					_durationMs = Math.Round(double.Parse(values[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture) * 1000, 1);
 				} else {
 					Trace.TraceError("无法解析音频信息");
 				}
