@@ -87,22 +87,23 @@ namespace Utilities.FFmpeg {
 		/// <param name="progressAction">进度回调，参数为已处理的秒数</param>
 		/// <returns>ffmpeg 退出码，0 表示成功，非 0 表示失败</returns>
 		public int ExecuteCallback(string[] argv, Action<double> progressAction) {
-			// Polls every 100 ms instead of taking _lockObj, so the check and setting _Running are
-			// not one atomic step.
+			// Polls every 100 ms, then takes _lockObj so only one run uses _process at a time.
 			while(_Running) {
 				Trace.TraceError("wait up task end!");
 				System.Threading.Thread.Sleep(100);
 			}
-			RegisterCallbackWithExecute(progressAction);
-			_Running = true;
-			string arguments = BuildArguments(argv);
-			int exitCode = RunProcess(arguments);
-			if(_CallbackWithExecute) {
-				_CallbackWithExecute = false;
-				_ProgressCallback = null;
+			lock(_lockObj) {
+				RegisterCallbackWithExecute(progressAction);
+				_Running = true;
+				string arguments = BuildArguments(argv);
+				int exitCode = RunProcess(arguments);
+				if(_CallbackWithExecute) {
+					_CallbackWithExecute = false;
+					_ProgressCallback = null;
+				}
+				_Running = false;
+				return exitCode;
 			}
-			_Running = false;
-			return exitCode;
 		}
 
 		private int RunProcess(string arguments) {
@@ -202,9 +203,9 @@ namespace Utilities.FFmpeg {
 		public void Cancel() {
 			// _process can be nulled by RunProcess between these checks and Kill; the catch logs
 			// what gets thrown.
-			if(_Running && _process != null && !_process.HasExited) {
+			if(_Running && _process != null) {
 				try {
-					_process.Kill(); // 强制终止 FFmpeg
+					if(!_process.HasExited) _process.Kill(); // 强制终止 FFmpeg
 				} catch(Exception ex) {
 					Trace.TraceError("[ffmpeg] Failed to kill process: " + ex.Message);
 				}
