@@ -60,10 +60,21 @@ namespace Utilities.FontTool
             var unsupportedChars = new List<char>();
             var cmap = _glyphTypeface.CharacterToGlyphMap;
 
-            foreach (char c in text)
+            for (int i = 0; i < text.Length; i++)
             {
-                // Each UTF-16 unit is checked on its own, so both halves of a surrogate pair are
-                // reported as unsupported even when the font has the full character.
+                char c = text[i];
+                // A surrogate pair is checked as one code point; both halves are reported only
+                // when the font lacks the full character.
+                if (char.IsSurrogatePair(text, i))
+                {
+                    if (!cmap.ContainsKey(char.ConvertToUtf32(text, i)))
+                    {
+                        unsupportedChars.Add(c);
+                        unsupportedChars.Add(text[i + 1]);
+                    }
+                    i++;
+                    continue;
+                }
                 int utf32 = c; // 基本多语言平面（BMP）字符转Unicode码点
                 if (!cmap.ContainsKey(utf32))
                 {
