@@ -546,11 +546,11 @@ namespace Utilities.MonitorTool
             {
                 if (Math.Abs(top * this.AspectRatio.Value) > Math.Abs(right))
                 {
-                    right = top * this.AspectRatio.Value;
+                    right = -top * this.AspectRatio.Value;
                 }
                 else
                 {
-                    top = right / this.AspectRatio.Value;
+                    top = -right / this.AspectRatio.Value;
                 }
             }
             this.Height -= top;
@@ -588,11 +588,11 @@ namespace Utilities.MonitorTool
             {
                 if (Math.Abs(bottom * this.AspectRatio.Value) > Math.Abs(left))
                 {
-                    left = bottom * this.AspectRatio.Value;
+                    left = -bottom * this.AspectRatio.Value;
                 }
                 else
                 {
-                    bottom = left / this.AspectRatio.Value;
+                    bottom = -left / this.AspectRatio.Value;
                 }
             }
             this.Height += bottom;
