@@ -206,17 +206,31 @@ namespace Utilities.ProcessOperation
                 {
                     start.WorkingDirectory = new FileInfo(exePath).Directory.FullName;
                     start.UseShellExecute = true;
+                    start.RedirectStandardOutput = false;
                     start.FileName = exePath;
                     start.Verb = "runas";    //管理员权限打开
                 }
                 Process process = new Process { StartInfo = start };
                 process.OutputDataReceived += outPutCallBack;
+                string? firstLine = null;
+                bool hasFirstLine = false;
+                process.OutputDataReceived += (s, e) =>
+                {
+                    if (!hasFirstLine && e.Data != null)
+                    {
+                        firstLine = e.Data;
+                        hasFirstLine = true;
+                    }
+                };
                 process.Start();
+                if (start.RedirectStandardOutput)
+                    process.BeginOutputReadLine();
                 // Blocks the caller until the child exits.
                 process.WaitForExit();
                 // Only the first line of standard output is returned. It is null when the child
                 // wrote nothing.
-                outPut = process.StandardOutput.ReadLine();
+                if (start.RedirectStandardOutput)
+                    outPut = firstLine;
             }
             catch (Exception ex)
             {
