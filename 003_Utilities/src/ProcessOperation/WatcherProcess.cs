@@ -57,7 +57,7 @@ public class WatcherProcess
 
                     //创建事件查询类对象
                     WqlEventQuery _query = new WqlEventQuery(
-                        watchOpen ? "__InstanceOperationEvent" : "__InstanceDeletionEvent", //事件类型
+                        watchOpen ? "__InstanceCreationEvent" : "__InstanceDeletionEvent", //事件类型
                         new TimeSpan(0, 0, 1),//是监视事件的扫描周期（单位秒）
                         "TargetInstance isa \"Win32_Process\""
                         ); //查询条件（空表示没条件）
