@@ -224,13 +224,15 @@ public static class FunctionInvoke
             try
             {
                 await action;
-                // Set runs only when the task completes without throwing; after a fault the handle
-                // stays unsignalled and later waiters keep blocking.
-                wait.Set();
             }
             catch (Exception ex)
             {
                 Trace.TraceError($@"Invoke factory StackTrace: {ex}");
+            }
+            finally
+            {
+                // Set runs whether or not the task faults, so later waiters are released.
+                wait.Set();
             }
         });
     }
@@ -395,7 +397,7 @@ public static class FunctionInvoke
     public static void InvokeByWaitHandleThread(Action action, EventWaitHandle wait)
     {
         // Unnamed background thread without callbacks; any exception is traced only and the handle
-        // is left unsignalled.
+        // is still signalled.
         InvokeByWaitHandleThread(action, "", true, null, null, null, wait);
     }
 
@@ -417,14 +419,11 @@ public static class FunctionInvoke
         {
             var isHandled = false;
             // Same gate as the task version: wait for the signal, run, then signal the next
-            // waiter. An exception skips Set, so the handle is left unsignalled.
+            // waiter, also when the action throws.
             if (wait != null) wait.WaitOne();
             try
             {
                 action();
-                // With an AutoResetEvent this releases one waiting thread, letting actions queued
-                // on the same handle run one at a time.
-                wait.Set();
             }
             catch (Exception ex)
             {
@@ -435,6 +434,9 @@ public static class FunctionInvoke
             }
             finally
             {
+                // With an AutoResetEvent this releases one waiting thread, letting actions queued
+                // on the same handle run one at a time.
+                wait.Set();
                 if (finallyCallBack is not null) finallyCallBack(!isHandled);
             }
         });
