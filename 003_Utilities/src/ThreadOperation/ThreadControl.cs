@@ -99,6 +99,7 @@ public abstract class ThreadControl
     /// </summary>
     public void PauseThread()
     {
+        _autoReset?.Reset();
         _isPaused = true;
     }
 
