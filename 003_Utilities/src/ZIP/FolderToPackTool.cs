@@ -40,6 +40,7 @@ namespace Utilities.ZIP
             // the returned stream.
             sevenZipCompressor.CompressionLevel = SevenZip.CompressionLevel.High;
             sevenZipCompressor.CompressStream(stream, result);
+            result.Position = 0;
             return result;
         }
 
