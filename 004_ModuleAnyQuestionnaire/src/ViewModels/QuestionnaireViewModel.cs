@@ -427,7 +427,7 @@ namespace Module.AnyQuestionnaire.ViewModels
                             if (e.PropertyName == "User")
                             {
                                 var prop = s as QuestionModel;
-                                NextEnabled = !string.IsNullOrEmpty(prop.User);
+                                NextEnabled = !prop.required || !string.IsNullOrEmpty(prop.User);
                             }
                         };
                         NextEnabled = (!model.required) || (!string.IsNullOrEmpty(model.User));
@@ -704,7 +704,7 @@ namespace Module.AnyQuestionnaire.ViewModels
                 // would throw.
                 lastQOffests[qIdx + ans.NextOffset] = ans.NextOffset;
                 //需要更改前面的题目使得线性
-                for (int idx = 1; idx < ans.NextOffset; idx++)
+                for (int idx = 1; idx <= ans.NextOffset; idx++)
                 {
                     var delquestion = QuestionModels.FirstOrDefault(p => p.Idx == CurrentQuestion.Idx + idx);
                     if (delquestion != null)
