@@ -131,6 +131,7 @@ new PropertyMetadata(FlowDirection.LeftToRight));
         }
 
         private void AudioPulseVisual_Loaded(object sender, RoutedEventArgs e) {
+            _stop = false;
             interval = (int)((1000) / _speed);
             capacity = (int)Math.Floor(ActualWidth / (_sampleInterval + _sampleWidth)) + 1;
             valueL = new List<double>(capacity);
