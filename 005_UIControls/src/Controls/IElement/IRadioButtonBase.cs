@@ -165,6 +165,12 @@ namespace UI.Controls.Controls.IElement
         ///  ToolTip的打开命令
         /// </summary>
         public static readonly DependencyProperty IToolTipOpeningCommandProperty;
+
+        /// <summary>
+        ///  ToolTip的关闭命令
+        /// </summary>
+        public static readonly DependencyProperty IToolTipCloseCommandProperty =
+            DependencyProperty.Register("IToolTipCloseCommand", typeof(ICommand), typeof(IRadioButtonBase));
         #endregion
 
         #region 外部属性
@@ -567,14 +573,13 @@ namespace UI.Controls.Controls.IElement
         }
 
         /// <summary>
-        /// The getter and setter here read and write IToolTipOpeningCommandProperty. A value set
-        /// through this property is therefore the same value seen by IToolTipOpeningCommand and run
-        /// in OnToolTipOpening.
+        /// The getter and setter here read and write IToolTipCloseCommandProperty, which is kept
+        /// separate from IToolTipOpeningCommandProperty.
         /// </summary>
         public ICommand IToolTipCloseCommand
         {
-            get { return (ICommand)GetValue(IToolTipOpeningCommandProperty); }
-            set { SetValue(IToolTipOpeningCommandProperty, value); }
+            get { return (ICommand)GetValue(IToolTipCloseCommandProperty); }
+            set { SetValue(IToolTipCloseCommandProperty, value); }
         }
         #endregion
 
