@@ -85,6 +85,9 @@ namespace UI.Controls.Controls.IElement
         /// </summary>
         public static readonly DependencyProperty IToolTipOpeningCommandProperty;
 
+        public static readonly DependencyProperty IToolTipCloseCommandProperty =
+            DependencyProperty.Register("IToolTipCloseCommand", typeof(ICommand), typeof(IToggleButtonBase));
+
         #endregion
 
         #region Public Property
@@ -324,13 +327,13 @@ namespace UI.Controls.Controls.IElement
             set { SetValue(IToolTipOpeningCommandProperty, value); }
         }
         /// <summary>
-        /// Both accessors of this property use IToolTipOpeningCommandProperty, so reading or
-        /// setting it reads or sets the same value as IToolTipOpeningCommand.
+        /// Both accessors of this property use IToolTipCloseCommandProperty, so its value is
+        /// stored separately from IToolTipOpeningCommand.
         /// </summary>
         public ICommand IToolTipCloseCommand
         {
-            get { return (ICommand)GetValue(IToolTipOpeningCommandProperty); }
-            set { SetValue(IToolTipOpeningCommandProperty, value); }
+            get { return (ICommand)GetValue(IToolTipCloseCommandProperty); }
+            set { SetValue(IToolTipCloseCommandProperty, value); }
         }
         #endregion
 
