@@ -148,7 +148,12 @@ namespace UI.Controls.Controls
 
         public void Stop()
         {
-            _isStop = true;
+            var bar = this;
+            while (bar != null)
+            {
+                bar._isStop = true;
+                bar = bar._nextBar;
+            }
         }
 
         private static ConcurrentStack<double> _data = new ConcurrentStack<double>();
