@@ -176,7 +176,7 @@ namespace UI.Controls.Controls.WinForm
         {
             var result = true;
             var uri = _webBrowser.Document?.Url;
-            if(uri?.Port >= 0 && !uri!.Host.EndsWith(".dll") && (uri.LocalPath == "//"))
+            if(uri?.Port >= 0 && !uri!.Host.EndsWith(".dll") && (uri.LocalPath != "//"))
             {
                 result = false;
             }
