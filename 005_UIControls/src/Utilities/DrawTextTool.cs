@@ -35,7 +35,7 @@ namespace UI.Controls.Utilities
             // lies on the same line.
             List<Rect> rectList = new List<Rect>();
 
-            for (var i = 0; i < gp.Children.Count; i++)
+            for (var i = 0; gp != null && i < gp.Children.Count; i++)
             {
                 var geo = gp.Children[i];
                 Geometry geoNext = null;
@@ -107,7 +107,7 @@ namespace UI.Controls.Utilities
             var I = 0;
             var rectList = new List<Rect>();
             var rectRealList = new List<Rect>();
-            for (var i = 0; i < gp.Children.Count; i++)
+            for (var i = 0; gp != null && i < gp.Children.Count; i++)
             {
                 var geo = gp.Children[i];
                 Geometry geoNext = null;
@@ -154,7 +154,8 @@ namespace UI.Controls.Utilities
                         }
                     }
                     rectList.Add(new Rect(geo.Bounds.X - InnerPadding, ft.LineHeight * I + lineSpace * 0.5, geo.Bounds.Width + InnerPadding * 2, ft.Baseline));
-
+                    gt.Children.Add(new RectangleGeometry(new Rect(geo.Bounds.X - InnerPadding, ft.LineHeight * I + lineSpace * 0.5 + addHeight, geo.Bounds.Width + InnerPadding * 2, Height), Height * 0.15, Height * 0.15));
+                    rectRealList.Add(new Rect(geo.Bounds.X - InnerPadding, ft.LineHeight * I + lineSpace * 0.5 + addHeight, geo.Bounds.Width + InnerPadding * 2, Height));
                     I++;
                 }
             }
