@@ -76,7 +76,7 @@ namespace UI.Controls.Utilities
                 if (OSVersionHelper.IsWindows8Point1OrGreater)
                     return NativeSharedMethods.SetProcessDpiAwareness(NativeSharedMethods.PROCESS_DPI_AWARENESS.PROCESS_PER_MONITOR_DPI_AWARE) == 0;
                 else
-                    return NativeSharedMethods.SetProcessDPIAware() == 0;
+                    return NativeSharedMethods.SetProcessDPIAware() != 0;
             }
             else
             {
