@@ -36,14 +36,17 @@ namespace Service.AudioToText
                         SoundBeautyRetrieveResponse soundResponse = null;
                         int time = 0;
                         // Polls every 10 seconds while the task status is 0; any other status ends
-                        // the loop. A null response keeps polling without a delay unless the token
-                        // is cancelled.
+                        // the loop. A null response keeps polling at the same interval unless the
+                        // token is cancelled.
                         while (true)
                         {
                             soundResponse = await UMSCenter.Retrieve<SoundBeautyRetrieveResponse>(soundData.CloudService, soundData.TaskId, token);
                             if (soundResponse != null)
                             {
-
+                                if (soundResponse.Data == null)
+                                {
+                                    break;
+                                }
                                 if (soundResponse.Data.PointsInfo != null)
                                 {
                                     // Copies the account point balance into the shared UMSCenter
@@ -69,6 +72,7 @@ namespace Service.AudioToText
                                 {
                                     break;
                                 }
+                                await Task.Delay(10000);
                             }
                         }
                         // Cancellation is checked before reading soundResponse, which can still be
