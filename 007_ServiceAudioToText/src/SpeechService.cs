@@ -332,9 +332,9 @@ namespace Service.AudioToText
                         block.startTime = caption.StartTime;
                         block.endTime = caption.EndTime;
                         block.items = new List<SilenceItem>();
-                        for (int j = 0; j < caption.Index.Count; j++)
+                        for (int j = 0; j < (caption.Index?.Count ?? 0); j++)
                         {
-                            var result = this.SpeechTaskResponse.Results[caption.Index[j]];
+                            var result = this.SpeechTaskResponse.Results?.Count > caption.Index[j] ? this.SpeechTaskResponse.Results[caption.Index[j]] : null;
                             if (result != null && result.Alternatives != null && result.Alternatives.Count > 0)
                             {
                                 var alternative = result.Alternatives.First();
