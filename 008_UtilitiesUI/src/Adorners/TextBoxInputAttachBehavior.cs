@@ -164,7 +164,7 @@ namespace Utilities.UI.Adorners
             var inputFormat = tb.GetValue(StringFormatProperty)?.ToString();
             // Falls back to the format applied to "0" when the text does not match the filter.
             var output = string.Format(inputFormat, "0");
-            var reg = new Regex(tb.GetValue(TextFilterProperty).ToString());
+            var reg = new Regex(tb.GetValue(TextFilterProperty)?.ToString() ?? "[\\s\\S]*");
             if (reg.IsMatch(input))
             {
                 // Only the first match is kept, e.g. filter \d+ turns "12ab" into "12".
@@ -197,7 +197,7 @@ namespace Utilities.UI.Adorners
             // LostFocus commit even without a TextChanged source update.
             if (!output.Equals(input))
                 tb.SetValue(TextBox.TextProperty, output);
-            tb.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+            tb.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
         }
 
         private void TextBox_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
@@ -229,7 +229,7 @@ namespace Utilities.UI.Adorners
                     // Handled keeps the wheel from also scrolling the parent.
                     e.Handled = true;
                     tb.SetValue(TextBox.TextProperty, number.ToString());
-                    tb.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+                    tb.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                 }
             }
         }
