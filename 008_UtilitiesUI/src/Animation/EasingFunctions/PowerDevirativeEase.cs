@@ -38,14 +38,14 @@ namespace Utilities.UI.Animation.EasingFunctions
 
         /// <summary>
         /// Returns t raised to (Power - 1). With the default Power of 2 this is linear, t; Power 3
-        /// gives t squared, so at t = 0.5 the output is 0.25. Negative Power is clamped to 0,
-        /// giving t to the power of -1.
+        /// gives t squared, so at t = 0.5 the output is 0.25. Power below 1 is clamped to 1,
+        /// giving t to the power of 0.
         /// </summary>
         protected override double EaseInCore(double normalizedTime)
         {
             // Subtracting 1 from the exponent is what makes Power 2 the linear case.
             const double offset = 1.0;
-            double power = Math.Max(0, Power);
+            double power = Math.Max(offset, Power);
             return Math.Pow(normalizedTime, power - offset);
         }
 
