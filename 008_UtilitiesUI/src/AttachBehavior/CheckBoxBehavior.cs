@@ -26,11 +26,13 @@ public class CheckBoxBehavior : DependencyObject
 
         // To ensure stability, first cancel the binding of the previous event
         cb.PreviewMouseLeftButtonDown -= HandlePreviewMouseDown;
+        cb.PreviewKeyDown -= HandlePreviewKeyDown;
 
         // Bind events only if the new command is not empty
         if (e.NewValue != null)
         {
             cb.PreviewMouseLeftButtonDown += HandlePreviewMouseDown;
+            cb.PreviewKeyDown += HandlePreviewKeyDown;
         }
     }
 
@@ -50,6 +52,20 @@ public class CheckBoxBehavior : DependencyObject
         if (command != null && command.CanExecute(null))
         {
             // The command gets a null parameter and must read state by itself.
+            command.Execute(null);
+        }
+    }
+
+    private static void HandlePreviewKeyDown(object sender, KeyEventArgs e)
+    {
+        if (e.Key != Key.Space) return;
+        e.Handled = true;
+        // Auto-repeat while Space is held must not run the command again.
+        if (e.IsRepeat) return;
+
+        var command = GetCustomCheckLogic((CheckBox)sender);
+        if (command != null && command.CanExecute(null))
+        {
             command.Execute(null);
         }
     }
