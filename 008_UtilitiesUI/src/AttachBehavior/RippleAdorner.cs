@@ -77,7 +77,7 @@ public class RippleAdorner : Adorner
 		// With FillBehavior.Stop the radius would fall back to 0, so the adorner is removed at
 		// completion instead of lingering.
 		outAnimation.Completed +=
-			(s, e) => { (Parent as AdornerLayer)?.Remove(this); };
+			(s, e) => { (VisualTreeHelper.GetParent(this) as AdornerLayer)?.Remove(this); };
 
 		var fade = new DoubleAnimation(0.8, 0.3, TimeSpan.FromSeconds(1));
 		var animationClock = outAnimation.CreateClock();
