@@ -82,9 +82,9 @@ public static class RippleEffect
 				return;
 			}
 
-			// A new lambda is attached on every MouseEnter and never detached, so the number of
-			// Leave handlers on the control grows with each hover.
-			target.MouseLeave += (s, e1) => { rippleLayer.Children.Clear(); };
+			// The Leave handler is removed before it is attached, so each control holds one.
+			target.MouseLeave -= Element_MouseLeave;
+			target.MouseLeave += Element_MouseLeave;
 			rippleLayer.Clip = geome;
 			rippleLayer.Children.Clear();
 			var pos = e.GetPosition(target);
@@ -127,6 +127,15 @@ public static class RippleEffect
 			// Both axes share one animation instance, so they stay in step. HoldEnd keeps the
 			// ripple at full size until the layer is cleared.
 			transform.BeginAnimation(ScaleTransform.ScaleYProperty, animation);
+		}
+	}
+
+	private static void Element_MouseLeave(object sender, MouseEventArgs e)
+	{
+		if (sender is Control target
+			&& target.Template.FindName("PART_RippleLayer", target) is Canvas rippleLayer)
+		{
+			rippleLayer.Children.Clear();
 		}
 	}
 
