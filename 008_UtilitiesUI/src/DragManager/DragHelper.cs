@@ -87,7 +87,11 @@ namespace Utilities.UI.DragManager
 						return;
 					}
 					Win32.Native.POINT point = new Native.POINT(lpPoint.X, lpPoint.Y);
-					Win32.Native.POINT pointCenter = new Win32.Native.POINT((int)_dragdropWindow.ActualWidth, (int)_dragdropWindow.ActualHeight);
+					Vector windowSize = new Vector(_dragdropWindow.ActualWidth, _dragdropWindow.ActualHeight);
+					PresentationSource windowSource = PresentationSource.FromVisual(_dragdropWindow);
+					if (windowSource != null && windowSource.CompositionTarget != null)
+						windowSize = windowSource.CompositionTarget.TransformToDevice.Transform(windowSize);
+					Win32.Native.POINT pointCenter = new Win32.Native.POINT((int)Math.Round(windowSize.X), (int)Math.Round(windowSize.Y));
 					IntPtr dragWindowHandle = new WindowInteropHelper(_dragdropWindow).Handle;
 					if (dragWindowHandle != IntPtr.Zero)
 					{
