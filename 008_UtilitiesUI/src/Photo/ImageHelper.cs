@@ -347,7 +347,7 @@ public static class ImageHelper
             try
             {
                 using (var stream =
-                       new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                       new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     if (stream != null && stream.Length > 0)
                     {
@@ -400,7 +400,7 @@ public static class ImageHelper
             try
             {
                 using (var stream =
-                       new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                       new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     if (stream != null && stream.Length > 0)
                     {
@@ -534,7 +534,7 @@ public static class ImageHelper
             // space on each side.
             if (srcY > destHeight || srcX > destWidth)
             {
-                if (destWidth < destHeight)
+                if (srcX * destHeight > srcY * destWidth)
                 {
                     dstX = destWidth;
                     dstY = destWidth * srcY / srcX;
@@ -614,6 +614,7 @@ public static class ImageHelper
                 using (MemoryStream ms1 = new MemoryStream())
                 {
                     bitmap.Save(ms1, ImageFormat.Png);
+                    ms1.Position = 0;
                     bmp.BeginInit();
                     bmp.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
                     bmp.CacheOption = BitmapCacheOption.OnLoad;
@@ -964,7 +965,7 @@ public static class ImageHelper
         // Moves the origin to the image centre, rotates, then moves it back, so the rotation
         // pivots on the centre.
         g.TranslateTransform(center.X, center.Y);
-        g.RotateTransform(360 - angle);
+        g.RotateTransform(angle);
         //恢复图像在水平和垂直方向的平移
         g.TranslateTransform(-center.X, -center.Y);
         g.DrawImage(b, rect);
@@ -1012,7 +1013,10 @@ public static class ImageHelper
         {
             try
             {
-                kiBytes = ChangeBitmapToBitmapSource(RotateImage(filePath));
+                using (var rotated = RotateImage(filePath))
+                {
+                    kiBytes = ChangeBitmapToBitmapSource(rotated);
+                }
             }
             catch (IOException e)
             {
@@ -1516,6 +1520,7 @@ public static class ImageHelper
                 var stream = new MemoryStream(IconByte.Length);
                 {
                     stream.Write(IconByte, 0, IconByte.Length);
+                    stream.Position = 0;
 
                     BitmapImage img = new BitmapImage();
                     img.BeginInit();
@@ -1707,8 +1712,9 @@ public static class ImageHelper
         bool ret = false;
         try
         {
-            // ret is never set to true, so the result is always false even when the save succeeds.
+            // ret is set to true only when the save succeeds.
             bitmap.Save(targetPath, format);
+            ret = true;
         }
         catch (Exception)
         {
@@ -1737,7 +1743,7 @@ public static class ImageHelper
 
     public static bool SaveBitmapToFile(string targetPath, BitmapSource source, System.Drawing.Imaging.ImageFormat format)
     {
-        // Always returns false. The source goes through PNG first so the Bitmap constructor can
+        // Returns true when the save succeeds. The source goes through PNG first so the Bitmap constructor can
         // decode it.
         bool ret = false;
         try
@@ -1748,10 +1754,12 @@ public static class ImageHelper
                 var enc = new PngBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(source));
                 enc.Save(outStream);
+                outStream.Position = 0;
                 bitmap = new System.Drawing.Bitmap(outStream);
+                bitmap.Save(targetPath, format);
+                bitmap.Dispose();
+                ret = true;
             }
-
-            bitmap.Save(targetPath, format);
         }
         catch (Exception)
         {
@@ -2067,8 +2075,10 @@ public static class ImageHelper
                         }
                     }
 
-                    // The byte casts wrap any value the one-sided clamps above leave outside
-                    // 0–255.
+                    // Values are brought into 0–255 before the byte casts.
+                    back = Math.Max(0, Math.Min(255, back));
+                    green = Math.Max(0, Math.Min(255, green));
+                    red = Math.Max(0, Math.Min(255, red));
                     ptr[0] = (byte)back;
                     ptr[1] = (byte)green;
                     ptr[2] = (byte)red;
