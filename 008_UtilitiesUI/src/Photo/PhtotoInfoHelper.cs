@@ -59,7 +59,7 @@ namespace Utilities.UI.Photo
 		{
 			try
 			{
-				Image photoImage = LoadImageFromFile(filePath);
+				using (Image photoImage = LoadImageFromFile(filePath))
 				if (photoImage != null)
 				{
 					// PropertyItem has no public constructor, so an uninitialized instance is
@@ -90,7 +90,7 @@ namespace Utilities.UI.Photo
 			T photoExifValue = def;
 			try
 			{
-				Image photoImage = LoadImageFromFile(filePath);
+				using (Image photoImage = LoadImageFromFile(filePath))
 				if (photoImage != null)
 				{
 					// Tag ids are compared as ushort. Only Latitude and Longitude are decoded; any
@@ -173,7 +173,7 @@ namespace Utilities.UI.Photo
 		{
 			try
 			{
-				Image photoImage = LoadImageFromFile(filePath);
+				using (Image photoImage = LoadImageFromFile(filePath))
 				if (photoImage != null)
 				{
 					#region 设置经纬度
