@@ -909,8 +909,8 @@ namespace Utilities.UI.UI
             pf.Segments.Add(new BezierSegment(new Point(actualWidth - round.TopRight - borderThickness, borderThickness), new Point(actualWidth - borderThickness, borderThickness), new Point(actualWidth - borderThickness, round.TopRight + borderThickness), true));
             pf.Segments.Add(new LineSegment { Point = new Point(actualWidth - borderThickness, actualHeight - round.BottomRight - borderThickness) });
             pf.Segments.Add(new BezierSegment(new Point(actualWidth - borderThickness, actualHeight - round.BottomRight - borderThickness), new Point(actualWidth - borderThickness, actualHeight - borderThickness), new Point(actualWidth - round.BottomRight - borderThickness, actualHeight - borderThickness), true));
-            pf.Segments.Add(new LineSegment { Point = new Point(round.BottomRight + borderThickness, actualHeight - borderThickness) });
-            pf.Segments.Add(new BezierSegment(new Point(round.BottomRight + borderThickness, actualHeight - borderThickness), new Point(borderThickness, actualHeight - borderThickness), new Point(borderThickness, actualHeight - round.TopLeft - borderThickness), true));
+            pf.Segments.Add(new LineSegment { Point = new Point(round.BottomLeft + borderThickness, actualHeight - borderThickness) });
+            pf.Segments.Add(new BezierSegment(new Point(round.BottomLeft + borderThickness, actualHeight - borderThickness), new Point(borderThickness, actualHeight - borderThickness), new Point(borderThickness, actualHeight - round.BottomLeft - borderThickness), true));
             pf.Segments.Add(new LineSegment { Point = new Point(borderThickness, round.BottomRight + borderThickness) });
         }
 
