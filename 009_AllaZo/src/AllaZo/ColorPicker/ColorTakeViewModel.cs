@@ -143,7 +143,7 @@ namespace AllaZo.ColorPicker
 
                         var color = bitmap.GetPixel(12 * Math.Abs(userCoefficient) / 2 - 1, 12 * Math.Abs(userCoefficient) / 2 - 1);
 
-                        this.ImgColor = new SolidColorBrush(Color.FromRgb((byte)(color.R - 1), (byte)(color.G - 1), (byte)(color.B - 1)));
+                        this.ImgColor = new SolidColorBrush(Color.FromRgb(color.R, color.G, color.B));
 
                         // Written through the field, so CurrentColor raises no change
                         // notification. GetResult returns this value with alpha forced to 255.
