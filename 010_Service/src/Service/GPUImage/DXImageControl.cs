@@ -243,9 +243,11 @@ namespace Service.GPUImage
         {
             // A zero handle leaves the current binding unchanged.
             if (sharedHandle == IntPtr.Zero) return;
+            this.Cleanup();
             CurrentSharedHandle = sharedHandle;
             bool hasPerformence = false;
             _sharedSurface = D2DRenderAPI.CreateD3D9SurfaceFromHandle(sharedHandle, Controller.Width, Controller.Height, ref hasPerformence);
+            OwnsSurface = true;
 
             // If the front buffer is gone the surface is created but not bound, and rendering
             // stays blocked until recovery binds again.
