@@ -45,6 +45,7 @@ namespace Service.GPUImage
         private volatile RenderTask _latestRenderTask; // 通过读写屏障访问
 
         private RenderTask _cachedTask;
+        private readonly object _cachedTaskLock = new object();
         /// <summary>
         /// 0 means idle and 1 busy; changed with Interlocked so only one optional frame is in
         /// flight.
@@ -116,9 +117,9 @@ namespace Service.GPUImage
         {
             lock (_renderLock)
             {
-                // A rebuild is flagged only when the size really changes; the render loop reads
-                // newWidth/newHeight under the same lock.
-                if (width != _width || height != _height)
+                // A rebuild is flagged when the size really changes, and a pending one always takes
+                // the latest size; the render loop reads newWidth/newHeight under the same lock.
+                if (needRebuildFactory || width != _width || height != _height)
                 {
                     newWidth = width;
                     newHeight = height;
@@ -159,9 +160,13 @@ namespace Service.GPUImage
             newTask.AddRef(); // 帮 cachedTask 占位
 
             // 【彻底消灭内存泄漏】Exchange 原子换入 UI 新帧，并原子取出内部旧帧
-            var oldCachedTask = Interlocked.Exchange(ref _cachedTask, newTask);
-            // 安全退回旧帧：消除 Clone 的内存残影，绝对不会误杀正在渲染的帧
-            oldCachedTask?.Free();
+            RenderTask oldCachedTask;
+            lock (_cachedTaskLock)
+            {
+                oldCachedTask = Interlocked.Exchange(ref _cachedTask, newTask);
+                // 安全退回旧帧：消除 Clone 的内存残影，绝对不会误杀正在渲染的帧
+                oldCachedTask?.Free();
+            }
 
             // 3. 【核心绯闻】使用 Interlocked.Exchange 原子换入新任务
             newTask.AddRef(); // 帮 Factory 占位
@@ -183,19 +188,25 @@ namespace Service.GPUImage
         {
             if (_exitRenderThread) return;
 
-            RenderTask oldTask = _cachedTask;
-            if (oldTask == null || oldTask.Commands == null) return;
+            RenderTask oldTask;
+            RenderTask _newTask;
 
             int index1 = -1;
             int index2 = -1;
 
-            for (int i = 0; i < oldTask.Commands.Length; i++)
+            lock (_cachedTaskLock)
             {
-                if (oldTask.Commands[i].type == D2DCommandType.Video) { index1 = i; }
-                else if (oldTask.Commands[i].type == D2DCommandType.Image) { index2 = i; }
-            }
+                oldTask = _cachedTask;
+                if (oldTask == null || oldTask.Commands == null) return;
 
-            var _newTask = oldTask.CloneShallow();
+                for (int i = 0; i < oldTask.Commands.Length; i++)
+                {
+                    if (oldTask.Commands[i].type == D2DCommandType.Video) { index1 = i; }
+                    else if (oldTask.Commands[i].type == D2DCommandType.Image) { index2 = i; }
+                }
+
+                _newTask = oldTask.CloneShallow();
+            }
 
             var commands = _newTask.Commands;
             RefreshCommand(ref commands, index1, index2);
@@ -203,7 +214,11 @@ namespace Service.GPUImage
 
             // The edited commands are copied back into the cached task so later ForceRender calls
             // start from the edited state.
-            Array.Copy(commands, _cachedTask.Commands, commands.Length);
+            lock (_cachedTaskLock)
+            {
+                if (_cachedTask == oldTask)
+                    Array.Copy(commands, oldTask.Commands, commands.Length);
+            }
 
             // 【核心绯闻】使用 Interlocked.Exchange 原子换入新任务
             // 原子换入新帧到 Factory，并原子取出旧帧 
