@@ -72,15 +72,15 @@ namespace Service.GPUImage
                 } else if (cmd.type == D2DCommandType.Screen) {
                     if (!cmd.disable) {
                         FreeFrame(ref cmd.screen.image.yuvData);
-                        if (cmd.screen.inset.colors != IntPtr.Zero) {
-                            Marshal.FreeHGlobal(cmd.screen.inset.colors);
-                        }
-                        if (cmd.screen.commentEffects != IntPtr.Zero) {
-                            Marshal.FreeHGlobal(cmd.screen.commentEffects);
-                        }
-                        if (cmd.screen.Annotations != IntPtr.Zero) {
-                            Marshal.FreeHGlobal(cmd.screen.Annotations);
-                        }
+                    }
+                    if (cmd.screen.inset.colors != IntPtr.Zero) {
+                        Marshal.FreeHGlobal(cmd.screen.inset.colors);
+                    }
+                    if (cmd.screen.commentEffects != IntPtr.Zero) {
+                        Marshal.FreeHGlobal(cmd.screen.commentEffects);
+                    }
+                    if (cmd.screen.Annotations != IntPtr.Zero) {
+                        Marshal.FreeHGlobal(cmd.screen.Annotations);
                     }
                 } else if (cmd.type == D2DCommandType.Subtitle) {
                     // Subtitle text and ranges are freed whether or not the command is disabled,
@@ -119,18 +119,24 @@ namespace Service.GPUImage
                         IntPtr mem = Marshal.AllocHGlobal(size);
                         NativeSharedMethods.CopyMemory(mem, dst[i].screen.inset.colors, (uint)size);
                         dst[i].screen.inset.colors = mem;
+                    } else {
+                        dst[i].screen.inset.colors = IntPtr.Zero;
                     }
                     if (dst[i].screen.commentEffects != IntPtr.Zero && dst[i].screen.effect_count > 0) {
                         int size = dst[i].screen.effect_count * Marshal.SizeOf<ScreenEffectCommand>();
                         IntPtr mem = Marshal.AllocHGlobal(size);
                         NativeSharedMethods.CopyMemory(mem, src[i].screen.commentEffects, (uint)size);
                         dst[i].screen.commentEffects = mem;
+                    } else {
+                        dst[i].screen.commentEffects = IntPtr.Zero;
                     }
                     if (dst[i].screen.Annotations != IntPtr.Zero && dst[i].screen.AnnotationCount > 0) {
                         int size = dst[i].screen.AnnotationCount * Marshal.SizeOf<AnnotationCommand>();
                         IntPtr mem = Marshal.AllocHGlobal(size);
                         NativeSharedMethods.CopyMemory(mem, src[i].screen.Annotations, (uint)size);
                         dst[i].screen.Annotations = mem;
+                    } else {
+                        dst[i].screen.Annotations = IntPtr.Zero;
                     }
                 }
                 if (dst[i].type == D2DCommandType.Webcam) {
