@@ -82,6 +82,7 @@ namespace Service.Database
             {
                 try
                 {
+                    Db.Ado.BeginTran();
                     SqlSugar.ConnectionConfig conFig = new SqlSugar.ConnectionConfig()
                     {
                         ConnectionString = "DataSource=" + oldDbFilePath,
@@ -113,12 +114,14 @@ namespace Service.Database
                         }
                     }
 
-                    // The old file is deleted only after a successful merge. On failure it stays,
-                    // so the merge runs again on the next start and can insert duplicate rows.
+                    // The old file is deleted only after a successful merge. On failure the inserted
+                    // rows are rolled back and the file stays, so the merge runs again on the next start.
                     System.IO.File.Delete(oldDbFilePath);
+                    Db.Ado.CommitTran();
                 }
                 catch (Exception ex)
                 {
+                    Db.Ado.RollbackTran();
                     System.Diagnostics.Trace.TraceWarning("Move Old Project Warning:" + ex);
                 }
             }
