@@ -200,10 +200,22 @@ namespace Service.Database
             {
                 // 损坏：直接放弃旧库数据，生成干净空库继续跑，而不是执行不完整的同步并直接暴露给客户运行时报错
                 string newDbPath = CreateFreshDatabase(currentDbPath);
-                if (newDbPath != currentDbPath)
+                bool switchedDb = newDbPath != currentDbPath;
+                if (switchedDb)
                 {
                     client.CurrentConnectionConfig.ConnectionString = $"DataSource={newDbPath}";
                     Trace.TraceInformation("检测到数据库损坏(" + errorCodeStr + ")，已放弃旧数据并切换至全新的空数据库: " + newDbPath);
+                }
+                if (switchedDb || !File.Exists(currentDbPath))
+                {
+                    try
+                    {
+                        InitializeDatabase();
+                    }
+                    catch (Exception initEx)
+                    {
+                        Trace.TraceError("空数据库建表失败: " + initEx.Message);
+                    }
                 }
             }
         }
