@@ -575,6 +575,9 @@ public partial class AutocueWindow : UI.Controls.Controls.CustomWindow
     private void TextContentBorder_MouseMove(object sender, MouseEventArgs e)
     {
         // Dragging anywhere over the script area moves the window.
-        this.DragMove();
+        if (e.LeftButton == MouseButtonState.Pressed)
+        {
+            this.DragMove();
+        }
     }
 }
