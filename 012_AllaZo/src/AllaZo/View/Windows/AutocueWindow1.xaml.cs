@@ -210,9 +210,9 @@ namespace AllaZo.View.Windows
         private void ReadConfig()
         {
             var path = ApplicationTool.GetAppTelepromptConfigPath();
-            if (path.IsExistsFile())
+            TelepromptModel model = path.IsExistsFile() ? TryReadModel(path) : null;
+            if (model != null)
             {
-                TelepromptModel model = Core.Json.calriVioJsonConvert.DeserializeObject<TelepromptModel>(File.ReadAllText(path));
                 Content_TB.Text = model.Content;
                 Slider_Speed.Value = model.Speed;
                 // The stored values are applied through the controls, so their change handlers run
@@ -224,6 +224,18 @@ namespace AllaZo.View.Windows
             else
             {
                 ColorItems.SelectedIndex = 0;
+            }
+        }
+
+        private static TelepromptModel TryReadModel(string path)
+        {
+            try
+            {
+                return Core.Json.calriVioJsonConvert.DeserializeObject<TelepromptModel>(File.ReadAllText(path));
+            }
+            catch (Exception)
+            {
+                return null;
             }
         }
 
@@ -497,6 +509,10 @@ namespace AllaZo.View.Windows
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             base.OnClosing(e);
+            if (!e.Cancel)
+            {
+                _smoothScrollTimer?.Stop();
+            }
             _gA4.Tracing("Teleprompter", "Teleprompter_Pop_Close", "");
         }
 
@@ -613,8 +629,11 @@ namespace AllaZo.View.Windows
 
             // Deltas are taken from screen cursor positions against the point where the press
             // happened. This keeps them stable while the window itself moves under the cursor.
-            double deltaX = mousePos2.X - initialMousePosition.X;
-            double deltaY = mousePos2.Y - initialMousePosition.Y;
+            PresentationSource source = PresentationSource.FromVisual(this);
+            double dpiScaleX = source?.CompositionTarget != null ? source.CompositionTarget.TransformToDevice.M11 : 1.0;
+            double dpiScaleY = source?.CompositionTarget != null ? source.CompositionTarget.TransformToDevice.M22 : 1.0;
+            double deltaX = (mousePos2.X - initialMousePosition.X) / dpiScaleX;
+            double deltaY = (mousePos2.Y - initialMousePosition.Y) / dpiScaleY;
             Console.WriteLine($"DX :<{deltaX}>");
             double newWidth = this.Width;
             double newHeight = this.Height;
