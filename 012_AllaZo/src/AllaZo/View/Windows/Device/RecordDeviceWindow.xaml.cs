@@ -661,6 +661,7 @@ namespace AllaZo.View.Windows.Device
 
         protected override void OnClosed(EventArgs e)
         {
+            _updateTimer.Stop();
             Data.Dispose();           
             base.OnClosed(e);
         }
