@@ -337,7 +337,7 @@ namespace AllaZo.ViewModel.UserControls
             // opened.
             if (!mainWindow.isShown) return;
 
-            var speaker = speakers.FirstOrDefault(j => j.ID == _selectedAudio.ID);
+            var speaker = speakers?.FirstOrDefault(j => j.ID == _selectedAudio.ID);
 
             if(speaker!=null)
             {
@@ -632,13 +632,14 @@ namespace AllaZo.ViewModel.UserControls
 
                 Cameras = new ObservableCollection<CameraModel>();
 
+                // A real camera that has disappeared is stopped before the list is replaced.
+                if (SelectedCamera != null && SelectedCamera.IsConstant == false && !cameras.Any(j => j.ID == SelectedCamera.ID))
+                {
+                    DeviceManager.Instance.StopCamera(SelectedCamera.ID);
+                }
+
                 if (cameras.Any())
                 {
-                    // A real camera that has disappeared is stopped before the list is replaced.
-                    if (SelectedCamera != null && SelectedCamera.IsConstant == false && !cameras.Any(j => j.ID == SelectedCamera.ID))
-                    {
-                        DeviceManager.Instance.StopCamera(SelectedCamera.ID);
-                    }
                     foreach (var device in cameras)
                     {
                         var addModel = new CameraModel()
@@ -782,7 +783,7 @@ namespace AllaZo.ViewModel.UserControls
             FunctionInvoke.InvokeByMainThread(() =>
             {
                 MicrophoneModes = new ObservableCollection<AudioModeModel>();
-                if (micphones1.Any())
+                if (micphones1 != null && micphones1.Any())
                 {
                     foreach (var mic in micphones1)
                     {
