@@ -729,11 +729,12 @@ namespace VidHacker_Recorder
             {
                 var Processes = Process.GetProcesses();
                 string AppProcessName = Process.GetCurrentProcess().ProcessName;
+                int AppSessionId = Process.GetCurrentProcess().SessionId;
 
-                // Matching is by process name only, so any other process with the same executable
-                // name counts as a running copy. Count() > 1 works because the current process is
-                // always in the list.
-                var bArray = from p in Processes where p.ProcessName == AppProcessName select p;
+                // Matching is by process name within the current session, so any other process
+                // with the same executable name in this session counts as a running copy. Count() > 1
+                // works because the current process is always in the list.
+                var bArray = from p in Processes where p.ProcessName == AppProcessName && p.SessionId == AppSessionId select p;
 
                 if ((bArray != null) && (bArray.Count() > 1))
                 {
