@@ -1071,8 +1071,10 @@ namespace VidHacker_Recorder.View.Windows
         /// </summary>
         private async void B_Restart_Click(object sender, RoutedEventArgs e)
         {
+            var pausedHere = false;
             if (this.TB_StartPause.IsChecked == false)
             {
+                pausedHere = true;
                 this.TB_StartPause.IsChecked = true;
                 TB_StartPause_Click(TB_StartPause, null);
             }
@@ -1123,7 +1125,7 @@ namespace VidHacker_Recorder.View.Windows
             else
             {
                 await Task.Delay(100);
-                if (TB_StartPause.IsChecked == true)
+                if (pausedHere && TB_StartPause.IsChecked == true)
                 {
                     this.TB_StartPause.IsChecked = false;
                     TB_StartPause_Click(TB_StartPause, null);
