@@ -70,6 +70,11 @@ namespace Core.MirroringConnection.Connection
         private D3DImageSource _d3dImageSource;
 
         /// <summary>
+        /// 当前表面是否按 YUV 格式创建
+        /// </summary>
+        private bool _surfaceIsYuv;
+
+        /// <summary>
         /// WPF UI 线程调度器
         /// </summary>
         private readonly Dispatcher _uiDispatcher;
@@ -336,11 +341,13 @@ namespace Core.MirroringConnection.Connection
             // 分辨率变化时,重新创建像素图
             if (_d3dImageSource == null ||
                 _d3dImageSource.PixelWidth != frame.Width ||
-                _d3dImageSource.PixelHeight != frame.Height)
+                _d3dImageSource.PixelHeight != frame.Height ||
+                _surfaceIsYuv != frame.IsYuv)
             {
                 FrameFormat colorFormat = frame.IsYuv
                     ? FrameFormat.YUVNV12
                     : FrameFormat.BGRA32;
+                _surfaceIsYuv = frame.IsYuv;
 
                 if (_d3dImageSource == null)
                 {
