@@ -52,9 +52,12 @@ namespace Core.MirroringConnection.Connection {
                     oldSession.IsDisconnected = true;
                     oldSession.IsFreed = true;
                     if (oldSession.PreviewReader != null) oldSession.PreviewReader.Stop();
-                    if (oldSession.FrameBuffer != IntPtr.Zero) {
-                        Marshal.FreeHGlobal(oldSession.FrameBuffer);
-                        oldSession.FrameBuffer = IntPtr.Zero;
+                    lock (RenderEntry.GlobalBufferLock) {
+                        if (oldSession.FrameBuffer != IntPtr.Zero) {
+                            Marshal.FreeHGlobal(oldSession.FrameBuffer);
+                            oldSession.FrameBuffer = IntPtr.Zero;
+                        }
+                        oldSession.FrameBufferSize = 0;
                     }
                 } catch(Exception ex) { Trace.TraceError("Clean up old session error: " + ex.Message); }
             }
@@ -153,6 +156,7 @@ namespace Core.MirroringConnection.Connection {
                     }
                 } catch(Exception ex) {
                     Trace.TraceError("Connect Exception: " + ex.Message);
+                    OnConnectMsg?.Invoke(20006, "Connect Exception");
                 }
             });
         }
