@@ -186,13 +186,14 @@ namespace Service.Encoding
                     // Time spent paused is taken off the end time, so end minus start is the
                     // active recording time. For example, start 1000, raw end 61000 and 10000 ms
                     // paused gives an end of 51000.
-                    _context.RecordSession.processTimeEndMs = (double)((Environment.TickCount & int.MaxValue) - _context.PauseOffset);
+                    _context.RecordSession.processTimeEndMs = (double)((_context.IsPause ? _context.PaustTick : (Environment.TickCount & int.MaxValue)) - _context.PauseOffset);
                     _context.RecordSession.durationMs = 0;
                 }
                 _context.Completed = true;
             }, "CaptureDataWriteServcie", true, null, (ex) =>
             {
                 OnWriteWrror(ex);
+                tcs.TrySetException(ex);
             });
             return tcs.Task;
         }
