@@ -48,9 +48,10 @@ namespace Service.Encoding
             trackWorkingCount = 1;
             AudioOnly = true;
             stop = false;
-            // The native start signals success with 1; any other result leaves stop false.
-            if (Mp3LameApi.startRecordEx(System.Text.Encoding.UTF8.GetBytes(path), System.Text.Encoding.UTF8.GetBytes(artwork), System.Text.Encoding.UTF8.GetBytes(gpName)) != 1)
+            // The native start signals success with 1; any other result sets stop back to true.
+            if (Mp3LameApi.startRecordEx(System.Text.Encoding.UTF8.GetBytes(path + "\0"), System.Text.Encoding.UTF8.GetBytes(artwork + "\0"), System.Text.Encoding.UTF8.GetBytes(gpName + "\0")) != 1)
             {
+                stop = true;
                 return false;
             }
             audioRecorder.Start();
