@@ -243,9 +243,8 @@ namespace Service.RTUploader
 
         public IntPtr InitFFMpeg(string dirPath, string fileName, int width, int height, int frameRate, VideoQuality quality, int sampleRate, int channelCount, int insertFrame, bool enableM3u8, int segmentTime, EncoderInfo info, Action<TSIOContext> produceAction, Action<long> updateTsAction)
         {
-            // A fresh lock object per session; callers of the previous session that still hold the
-            // old lock do not block this one.
-            _closeLock = new object();
+            // The same lock object is kept across sessions, so callers of the previous session are
+            // serialized with this one.
             _ffmpegfileOutputEvent = produceAction;
             _updateM3u8TsEvent = updateTsAction;
             if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
@@ -511,13 +510,8 @@ namespace Service.RTUploader
         // 修改PushVideo方法
         public int PushVideo(IntPtr data, int stride, ulong pts, int width, int height, bool isAsync = true)
         {
-            lock (_closeLock)
-            {
-                if (_lastVideoEncodeError != 0)
-                    return _lastVideoEncodeError;
-                if (!_start || mediamuxer == IntPtr.Zero || _isClose)
-                    return -1;
-            }
+            if (!TryReserveVideoTimestamp(pts, out ulong targetPts, out int reserveError))
+                return reserveError;
 
             if (isAsync)
             {
@@ -527,7 +521,7 @@ namespace Service.RTUploader
                 var frame = new VideoFrame
                 {
                     IsYUV = false,
-                    Timestamp = pts,
+                    Timestamp = targetPts,
                     Width = width,
                     Height = height,
                     Stride = stride,
@@ -554,7 +548,7 @@ namespace Service.RTUploader
                             stride,
                             width,
                             height,
-                            pts);
+                            targetPts);
                     }
                 }
                 if (result < 0)
@@ -568,13 +562,8 @@ namespace Service.RTUploader
         // 修改PushVideoYuv方法
         public int PushVideoYuv(IntPtr yplan, IntPtr uplan, IntPtr vplan, int ypitch, int upitch, int vpitch, int height, ulong timestamp, bool isAsync = true)
         {
-            lock (_closeLock)
-            {
-                if (_lastVideoEncodeError != 0)
-                    return _lastVideoEncodeError;
-                if (!_start || mediamuxer == IntPtr.Zero || _isClose)
-                    return -1;
-            }
+            if (!TryReserveVideoTimestamp(timestamp, out ulong targetPts, out int reserveError))
+                return reserveError;
 
             if (isAsync)
             {
@@ -588,7 +577,7 @@ namespace Service.RTUploader
                 var frame = new VideoFrame
                 {
                     IsYUV = true,
-                    Timestamp = timestamp,
+                    Timestamp = targetPts,
                     Height = height,
                     YPitch = ypitch,
                     UPitch = upitch,
@@ -617,7 +606,7 @@ namespace Service.RTUploader
                             yplan, uplan, vplan,
                             ypitch, upitch, vpitch,
                             height,
-                            timestamp);
+                            targetPts);
                     }
                 }
                 if (result < 0)
