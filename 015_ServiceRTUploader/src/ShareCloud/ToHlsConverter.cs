@@ -68,7 +68,8 @@ namespace Service.RTUploader.ShareCloud
             });
 
             // 最后一个 .ts 文件完成写入，也应该触发
-            OnSegmentCreated?.Invoke(idx++, lastTsFile);
+            if (lastTsFile != null)
+                OnSegmentCreated?.Invoke(idx++, lastTsFile);
         }
 
 
@@ -125,7 +126,7 @@ namespace Service.RTUploader.ShareCloud
             if (!File.Exists(inputMp4Path))
                 throw new FileNotFoundException("Input MP4 file not found.", inputMp4Path);
             // 1. 检查磁盘空间
-            var driveInfo = new DriveInfo(Path.GetPathRoot(outputDirectory));
+            var driveInfo = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(outputDirectory)));
             // Needs at least 100 MB free on the output drive before it starts.
             if (driveInfo.AvailableFreeSpace < 100 * 1024 * 1024) // 100MB
                 throw new IOException("Insufficient disk space for HLS conversion.");
