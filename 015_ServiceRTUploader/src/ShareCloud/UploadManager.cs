@@ -60,7 +60,7 @@ namespace Service.RTUploader.ShareCloud
             {
                 // Only used when no directory was given; Dispose later deletes whatever path ends
                 // up here.
-                outputDir = inputMp4Path + Path.GetTempFileName();
+                outputDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             }
             if (!Directory.Exists(outputDir))
             {
