@@ -142,11 +142,16 @@ namespace Service.Mirroring
         public void InitAppleUSB()
         {
             AppleUSBConnection.Instance.Init();
+            _isUSBInited = true;
         }
 
         public void ConnectAppleUSB(string uuid, int vid, int pid)
         {
             AppleUSBConnection.Instance.Connect(uuid, vid, pid);
+            lock (_lockConnect)
+            {
+                _isAppleUSBConnected = true;
+            }
         }
 
         public void DisconnectAppleUSB()
