@@ -92,7 +92,7 @@ namespace Service.Android
 		{
 			// Set before the running and size checks, so WaitForFirstFrame returns even for frames
 			// that are then dropped.
-			_firstFrameEvent.Set();
+			try { _firstFrameEvent.Set(); } catch (ObjectDisposedException) { return; }
 
 			if (!IsRunning || _disposed) return;
 
