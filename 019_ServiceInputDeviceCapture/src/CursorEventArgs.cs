@@ -17,7 +17,7 @@ namespace Service.InputDeviceCapture
         /// <summary>
         /// With TimeStamp 1000 and a current tick count of 1500, EventTime is 500 ms before now.
         /// </summary>
-        public DateTimeOffset EventTime => DateTimeOffset.Now.Subtract(TimeSpan.FromMilliseconds((Environment.TickCount & int.MaxValue) - (int)TimeStamp));
+        public DateTimeOffset EventTime => DateTimeOffset.Now.Subtract(TimeSpan.FromMilliseconds(unchecked(Environment.TickCount - (int)TimeStamp)));
 
         public string ID { get; internal set; }
 
