@@ -74,10 +74,15 @@ namespace Service.ProjectManager {
                 // caller passed.
                 projectDB.Z_IsDelete = 0;
                 bool hasData = _dbContext.Db.Queryable<ZProject>().Any(j => j.id == project.id);
+                int matchedId = project.id;
                 if(!hasData) {
                     // Falls back to a case-insensitive path match, so "C:\A.prj" and "c:\a.prj"
                     // count as the same project.
-                    hasData = _dbContext.Db.Queryable<ZProject>().Any(j => j.Z_FilePath.ToLower().Equals(project.FilePath.ToLower()));
+                    List<int> matchedIds = _dbContext.Db.Queryable<ZProject>().Where(j => j.Z_FilePath.ToLower().Equals(project.FilePath.ToLower())).ToList().Select(j => j.id).ToList();
+                    hasData = matchedIds.Count > 0;
+                    if (hasData) {
+                        matchedId = matchedIds[0];
+                    }
                 }
 
                 int ret = 0;
@@ -85,9 +90,9 @@ namespace Service.ProjectManager {
                     // id is left to the database to assign.
                     ret = _dbContext.Db.Insertable(projectDB).IgnoreColumns(p=>p.id).ExecuteCommand();
                 } else {
-                    // When the match came from the path, the update is keyed on the caller's id,
-                    // not the id of the row that matched.
-                    projectDB.id = project.id;
+                    // When the match came from the path, the update is keyed on the id of the row
+                    // that matched, not the caller's id.
+                    projectDB.id = matchedId;
                     ret = _dbContext.Db.Updateable(projectDB).ExecuteCommand();
                 }
                 // Returns 1 when at least one row changed, otherwise -1; errors also give -1.
