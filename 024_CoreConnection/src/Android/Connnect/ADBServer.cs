@@ -60,14 +60,15 @@ namespace Core.Connection.Android.Connnect
             // output.
             OpenTimer(process, timeOut);
             startTime = process.StartTime;
+            var errorTask = process.StandardError.ReadToEndAsync();
             string result = process.StandardOutput.ReadToEnd();
             if (writeLog)
             {
                 Trace.TraceInformation("\"" + cmd + "\" output: " + result);
             }
-            // Standard error is read only after standard output closes, so a process filling the
-            // error pipe first can block until the timer kills adb.
-            string text2 = process.StandardError.ReadToEnd();
+            // Standard error is read concurrently with standard output, so neither pipe can fill
+            // and block the process.
+            string text2 = errorTask.Result;
             if (!string.IsNullOrEmpty(text2) && writeLog)
             {
                 Trace.TraceInformation("\"" + cmd + "\" error: " + text2);
@@ -88,11 +89,19 @@ namespace Core.Connection.Android.Connnect
 
         private void OnTimeOut(object state)
         {
-            // On timeout only adb.exe processes from the application folder are killed, including
-            // any started elsewhere; a cmd.exe command that is not adb is not ended.
+            // On timeout the started process and its child processes are killed, as are adb.exe
+            // processes from the application folder, including any started elsewhere.
             timer.Change(-1, -1);
             Trace.TraceWarning($"excute <{_cmd}> time out({_timeOut}s)");
             Process process = (Process)state;
+            try
+            {
+                if (!process.HasExited)
+                {
+                    process.Kill(true);
+                }
+            }
+            catch { }
             try
             {
                 Process[] array = Process.GetProcessesByName("adb");
