@@ -220,9 +220,9 @@ namespace Core.Connection.Android.Connnect
 
             string command = $"adb connect " + ipport;
             string result = ExecuteCmd(command, true, TimeOut);
-            // Success only means the address shows up anywhere in the output, and that includes
-            // error text that repeats it.
-            if (result.ToLower().Contains(ipport.ToLower()))
+            // Success means adb reports it connected to the address; error text that only repeats
+            // the address does not count.
+            if (result.ToLower().Contains("connected to") && result.ToLower().Contains(ipport.ToLower()))
             {
                 return 1;
             }
@@ -405,9 +405,8 @@ namespace Core.Connection.Android.Connnect
             string ip = "";
 
             bool validWlan = false;
-            // Splits on CRLF only; output with bare line feeds stays one item and is not read line
-            // by line.
-            foreach (var item in ExecuteCmd("adb -s " + number + " shell ip addr").Split(new string[] { "\r\n" }, StringSplitOptions.None))
+            // Splits on CRLF or bare line feeds, so the output is read line by line either way.
+            foreach (var item in ExecuteCmd("adb -s " + number + " shell ip addr").Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None))
             {
                 // A line that starts with digits opens an interface block, and only blocks whose
                 // header names wlan are searched for an address.
