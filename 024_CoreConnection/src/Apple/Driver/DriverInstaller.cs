@@ -416,9 +416,9 @@ namespace Core.Connection.Apple.Driver
                         break;
 
                     case ".exe":
-                        // Any .exe path is passed to InstallLibusbDriver, which treats it as the
-                        // bin folder holding filter.bin.
-                        installed = InstallLibusbDriver(driverPath);
+                        // The folder of any .exe path is passed to InstallLibusbDriver, which treats
+                        // it as the bin folder holding filter.bin.
+                        installed = InstallLibusbDriver(Path.GetDirectoryName(driverPath));
                         break;
 
                     case ".inf":
