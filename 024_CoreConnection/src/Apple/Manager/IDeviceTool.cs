@@ -302,15 +302,21 @@ namespace Core.Connection.Apple.Manager
                     return result;
                 }
 
-                // Standard output is read to the end before standard error. A tool that fills the
-                // error pipe first can stall here.
-                var output = process.StandardOutput.ReadToEnd();
-                var error = process.StandardError.ReadToEnd();
+                // Both streams are read at the same time, so neither pipe can fill up and stall the
+                // tool.
+                var outputTask = process.StandardOutput.ReadToEndAsync();
+                var errorTask = process.StandardError.ReadToEndAsync();
 
-                // The 15-second wait starts only after both streams reach end-of-file. ExitCode is
-                // read whether or not the process exited, and that read throws if it is still
-                // running; the throw lands in the catch below.
+                // A tool still running after 15 seconds is killed, and its exit is awaited before
+                // ExitCode is read.
                 bool exited = process.WaitForExit(15000);
+                if (!exited)
+                {
+                    try { process.Kill(); } catch (Exception) { }
+                    process.WaitForExit();
+                }
+                var output = outputTask.Result;
+                var error = errorTask.Result;
 
                 result.ExitCode = process.ExitCode;
                 result.Output = output;
