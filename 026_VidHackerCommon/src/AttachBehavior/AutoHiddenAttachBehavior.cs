@@ -15,11 +15,14 @@ namespace VidHacker_Common.AttachBehavior
             DependencyProperty.RegisterAttached("Interval", typeof(double), typeof(AutoHiddenAttachBehavior), new UIPropertyMetadata(new PropertyChangedCallback(OnIntervalChanged)));
 
         /// <summary>
-        /// One shared instance serves every element, so all elements share the single timer below.
+        /// One shared instance serves every element; each element keeps its own timer.
         /// </summary>
         private static AutoHiddenAttachBehavior _instance;
 
         private DispatcherTimer _timer;
+
+        private static readonly DependencyProperty TimerProperty =
+            DependencyProperty.RegisterAttached("Timer", typeof(DispatcherTimer), typeof(AutoHiddenAttachBehavior), new UIPropertyMetadata(null));
 
         private static void OnIntervalChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -51,24 +54,29 @@ namespace VidHacker_Common.AttachBehavior
             // Runs on both show and hide, since any bool parses; the timer restarts either way.
             if (bool.TryParse(e.NewValue.ToString(), out isVisbility))
             {
-                // Stopping the previous timer means a newer visibility change on any element
-                // cancels the pending collapse of another.
-                if (_timer != null)
+                // Stopping the element's previous timer means a newer visibility change
+                // restarts only that element's pending collapse.
+                var element = sender as DependencyObject;
+                var timer = element.GetValue(TimerProperty) as DispatcherTimer;
+                if (timer != null)
                 {
-                    _timer.Stop();
-                    _timer = null;
+                    timer.Stop();
                 }
-                _timer = new DispatcherTimer();
+                timer = new DispatcherTimer();
+                element.SetValue(TimerProperty, timer);
                 // Interval is in seconds, e.g. 2.5 gives a 2.5 second delay before collapsing.
                 var time = (double)(sender as DependencyObject).GetValue(IntervalProperty);
-                _timer.Interval = TimeSpan.FromSeconds(time);
-                _timer.Tick += new EventHandler((s, e1) =>
+                timer.Interval = TimeSpan.FromSeconds(time);
+                timer.Tick += new EventHandler((s, e1) =>
                 {
                     ((sender as UIElement) as DependencyObject).SetValue(UIElement.VisibilityProperty, System.Windows.Visibility.Collapsed);
-                    _timer.Stop();
-                    _timer = null;
+                    timer.Stop();
+                    if (element.GetValue(TimerProperty) == timer)
+                    {
+                        element.ClearValue(TimerProperty);
+                    }
                 });
-                _timer.Start();
+                timer.Start();
             }
         }
         public static double GetInterval(DependencyObject obj)
