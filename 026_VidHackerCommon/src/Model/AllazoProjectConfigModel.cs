@@ -244,9 +244,9 @@ namespace VidHacker_Common.Model
                 // Parse the stored value
                 if (SpotLightRectData is Newtonsoft.Json.Linq.JObject jObject)
                 {
-                    // The object form is parsed again on every read and is not cached, so each
-                    // read returns a new instance.
-                    return jObject.ToObject<cropRect>();
+                    // The object form is parsed once and cached, so later reads return the
+                    // same instance.
+                    _cachedRect = jObject.ToObject<cropRect>();
                 }
                 else if (SpotLightRectData is Newtonsoft.Json.Linq.JArray jArray)
                 {
