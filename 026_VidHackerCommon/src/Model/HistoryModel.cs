@@ -56,9 +56,9 @@ public class HistoryModel : ModuleBase
 
     public System.Windows.Media.ImageSource ThumbIMG
     {
-        // Reading the thumbnail starts a background load whenever Thumbpath is set and returns the
-        // cached image straight away. The first read can therefore return null until the setter
-        // raises a change.
+        // Reading the thumbnail starts a background load when Thumbpath is set and no image is cached
+        // yet, and returns the cached image straight away. The first read can therefore return null
+        // until the setter raises a change.
         get => GetImage();
         set { this.SetProperty(ref _thubimg, value); }
     }
@@ -92,7 +92,7 @@ public class HistoryModel : ModuleBase
 
     private System.Windows.Media.ImageSource GetImage()
     {
-        if (Thumbpath != null)
+        if (Thumbpath != null && _thubimg == null)
         {
             GetThumbPath();
         }
@@ -210,8 +210,12 @@ public class HistoryModel : ModuleBase
 
         if (File.Exists(syncFilePath))
         {
-            syncProjectModels =
-                Core.Json.calriVioJsonConvert.DeserializeObject<ProjectList>(File.ReadAllText(syncFilePath));
+            try
+            {
+                syncProjectModels =
+                    Core.Json.calriVioJsonConvert.DeserializeObject<ProjectList>(File.ReadAllText(syncFilePath));
+            }
+            catch (Exception ex) { Debug.WriteLine(ex); }
 
             if (syncProjectModels != null)
             {
