@@ -361,7 +361,7 @@ namespace VidHacker_Common.Model
         public override bool IsValid()
         {
             // Each check runs only if the earlier ones passed, so background.colorString is read
-            // only after the font name and size pass. background must be non-null by then.
+            // only after the font name and size pass. A null background counts as invalid.
             // DataContractSerializer does not run property initializers when it creates objects,
             // so an absent "background" key leaves it null.
             var isValid = true;
@@ -371,7 +371,7 @@ namespace VidHacker_Common.Model
             if (isValid)
                 isValid &= fontSize >= 10;
             if (isValid)
-                isValid &= !string.IsNullOrEmpty(background.colorString);//背景颜色不为空
+                isValid &= !string.IsNullOrEmpty(background?.colorString);//背景颜色不为空
             return isValid;
         }
     }
@@ -401,15 +401,15 @@ namespace VidHacker_Common.Model
         public override bool IsValid()
         {
             // The same short-circuit order applies here. projection and stroke are read only once
-            // the font checks pass, and each must be non-null when reached.
+            // the font checks pass, and a null one counts as invalid.
             var isValid = true;
             isValid &= !string.IsNullOrEmpty(fontName);//字体是否存在
             if (isValid)
                 isValid &= fontSize >= 10;//字体大小不小于10
             if (isValid)
-                isValid &= !string.IsNullOrEmpty(projection.colorString);//投影颜色不为空
+                isValid &= !string.IsNullOrEmpty(projection?.colorString);//投影颜色不为空
             if (isValid)
-                isValid &= !string.IsNullOrEmpty(stroke.colorString);//描边颜色不为空
+                isValid &= !string.IsNullOrEmpty(stroke?.colorString);//描边颜色不为空
             return isValid;
         }
 
@@ -440,7 +440,7 @@ namespace VidHacker_Common.Model
             if (isValid)
                 isValid &= fontSize >= 10;
             if (isValid)
-                isValid &= !string.IsNullOrEmpty(projection.colorString);
+                isValid &= !string.IsNullOrEmpty(projection?.colorString);
             return isValid;
         }
     }
@@ -475,13 +475,12 @@ namespace VidHacker_Common.Model
             isValid &= !string.IsNullOrEmpty(fontName);
             if (isValid)
                 isValid &= fontSize >= 10;
-            // The highlight colour is checked before the stroke colour. When both are missing, the
-            // result is false either way, so order matters only for which null sub-item is reached
-            // first.
+            // The highlight colour is checked before the stroke colour. When either is missing, the
+            // result is false.
             if (isValid)
-                isValid &= !string.IsNullOrEmpty(highlight.colorString);
+                isValid &= !string.IsNullOrEmpty(highlight?.colorString);
             if (isValid)
-                isValid &= !string.IsNullOrEmpty(stroke.colorString);
+                isValid &= !string.IsNullOrEmpty(stroke?.colorString);
             return isValid;
         }
     }
