@@ -93,7 +93,7 @@ namespace Module.FeedBack.Uitilites
                     await sendStream.WriteAsync(startBytes, 0, startBytes.Length);
                     if (isFileExists)
                     {
-                        using (var fs = new FileStream(fbfile.FilePath, FileMode.Open))
+                        using (var fs = new FileStream(fbfile.FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         {
                             int blockSize = 1024 * 1024;
                             byte[] readBlock = new byte[blockSize];
@@ -134,14 +134,15 @@ namespace Module.FeedBack.Uitilites
                     catch (WebException webEx)
                     {
                         HttpWebResponse response = webEx.Response as HttpWebResponse;
-                        if (response != null)
+                        if (response != null && response.StatusCode == HttpStatusCode.UnprocessableEntity)
                         {
-                            if (response.StatusCode == HttpStatusCode.UnprocessableEntity)
-                            {
-                                // Only status 422 is passed on; other HTTP errors complete without
-                                // calling the completion callback.
-                                CompleteEvent?.Invoke("422");
-                            }
+                            // Status 422 is passed on as "422"; other HTTP or network errors pass an
+                            // empty string to the completion callback.
+                            CompleteEvent?.Invoke("422");
+                        }
+                        else
+                        {
+                            CompleteEvent?.Invoke("");
                         }
                     }
                     catch (Exception ex)
