@@ -159,9 +159,9 @@ namespace VidHacker_Common.Utilities.Active
             {
                 string normalurl = CurrentActive.configer.fullButton.normal;
                 RecordActive.fullButtonPath_Normal = ActiveBuilder.Instance.DownloadFile(normalurl, activeFolder);
-                string overurl = CurrentActive.configer.fullButton.click;
+                string overurl = CurrentActive.configer.fullButton.hover;
                 RecordActive.fullButtonPath_Hover = ActiveBuilder.Instance.DownloadFile(overurl, activeFolder);
-                string downurl = CurrentActive.configer.fullButton.hover;
+                string downurl = CurrentActive.configer.fullButton.click;
                 RecordActive.fullButtonPath_Click = ActiveBuilder.Instance.DownloadFile(downurl, activeFolder);
             }
             
@@ -171,9 +171,9 @@ namespace VidHacker_Common.Utilities.Active
             {
                 string normalurl = CurrentActive.configer.closeButton.normal;
                 RecordActive.closeButtonPath_Normal = ActiveBuilder.Instance.DownloadFile(normalurl, activeFolder);
-                string overurl = CurrentActive.configer.closeButton.click;
+                string overurl = CurrentActive.configer.closeButton.hover;
                 RecordActive.closeButtonPath_Hover = ActiveBuilder.Instance.DownloadFile(overurl, activeFolder);
-                string mouseDownurl = CurrentActive.configer.closeButton.hover;
+                string mouseDownurl = CurrentActive.configer.closeButton.click;
                 RecordActive.closeButtonPath_Click = ActiveBuilder.Instance.DownloadFile(mouseDownurl, activeFolder);
             }
         }
