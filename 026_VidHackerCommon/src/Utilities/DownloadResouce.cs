@@ -72,13 +72,16 @@ namespace VidHacker_Common.Utilities
                 {
                     // The zip already exists, so it is unpacked again only when its folder has no
                     // files directly inside it.
+                    IsSuccess = true;
                     if (!IsHaveFile(welcomepath))
                     {
-                        ZipClass.UnMakeZipFolder(filePath, targetPath);
+                        IsSuccess = ZipClass.UnMakeZipFolder(filePath, targetPath) == 0;
                     }
-                    // Set to true whatever the unpack returned, so this branch always reports
-                    // success.
-                    IsSuccess = true;
+                    // A failed unpack removes the zip, so the next call downloads it again.
+                    if (!IsSuccess)
+                    {
+                        File.Delete(filePath);
+                    }
                 }
                 return IsSuccess;
             }
