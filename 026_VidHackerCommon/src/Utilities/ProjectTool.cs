@@ -27,7 +27,14 @@ namespace VidHacker_Common.Utilities
             string syncFileProject = ApplicationTool.GetProjectSyncFile();
             if (File.Exists(syncFileProject))
             {
-                info = calriVioJsonConvert.DeserializeObject<ProjectList>(File.ReadAllText(syncFileProject));
+                try
+                {
+                    info = calriVioJsonConvert.DeserializeObject<ProjectList>(File.ReadAllText(syncFileProject));
+                }
+                catch (Exception)
+                {
+                    return true;
+                }
                 if (info != null)
                 {
                     Process process = null;
@@ -68,7 +75,7 @@ namespace VidHacker_Common.Utilities
                                         Win32API.SetForegroundWindow(processHandle);
                                         // Sends a key-up of virtual key 0x12 (Alt) while the input
                                         // is joined.
-                                        Win32API.keybd_event((byte)0x12, (byte)0, 1, 0);
+                                        Win32API.keybd_event((byte)0x12, (byte)0, 2, 0);
                                         Win32API.BringWindowToTop(processHandle);
                                         Win32API.AttachThreadInput(iFg_id, iselectap_id, false);
                                     }
