@@ -106,6 +106,7 @@ namespace VidHacker_Common.Utilities
             string StartRecordPath = ConfigTool.Instance.GetValueOfNode<string>((CRootKey)ClientCRootKey.StartRecordPath,
                 (CSecondNodeKey)ClientCSecondNodeKey.StartRecordPath);
             Trace.TraceInformation("Unfinished record latest project path: " + StartRecordPath);
+            if (string.IsNullOrEmpty(StartRecordPath)) return;
 
             string recordingDirPath = Path.Combine(StartRecordPath, "recording");
             string metadataPath = Path.Combine(recordingDirPath, "metadata.json");
@@ -295,6 +296,8 @@ namespace VidHacker_Common.Utilities
                 // not touch.
                 foreach (string target in targets)
                 {
+                    System.Threading.Tasks.Task<int> convTask;
+                    if (tasks.TryGetValue(target, out convTask) && convTask.Result != 0) continue;
                     string m3u8Path = Path.Combine(recordingDirPath, target);
                     CleanupM3u8AndTs(m3u8Path);
                 }
@@ -659,9 +662,16 @@ namespace VidHacker_Common.Utilities
                         long oldUnixStart = sess["unixStartMs"]?.Value<long>() ?? 0L;
                         sess["durationMs"] = mainDuration;
                         sess["processTimeEndMs"] = oldPtStart + (long)mainDuration;
-                        // Top-level sessions always add the duration as seconds. For example,
-                        // 65000 ms moves unixEndMs forward by 65.
-                        sess["unixEndMs"] = oldUnixStart + (long)(mainDuration / 1000.0);
+                        // Top-level sessions add the duration in milliseconds to a millisecond
+                        // start, and as seconds to a second-based start.
+                        if (oldUnixStart > 1000000000000L)
+                        {
+                            sess["unixEndMs"] = oldUnixStart + (long)mainDuration;
+                        }
+                        else
+                        {
+                            sess["unixEndMs"] = oldUnixStart + (long)(mainDuration / 1000.0);
+                        }
                     }
                 }
 
