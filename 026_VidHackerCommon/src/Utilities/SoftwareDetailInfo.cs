@@ -173,8 +173,8 @@ namespace VidHacker_Common.Utilities
                 Log($"Release Version: {ResourceManager.GetResourceValue("Product_Version_GA")}");
                 Log($"Release Date: {ResourceManager.GetResourceValue("Product_ReleaseDate")}");
 
-                // SysVersion is only set when the version parses, so the theme check below will
-                // throw on a null SysVersion if this step fails.
+                // SysVersion is only set when the version parses, so the theme check below uses
+                // the default skin if this step fails.
                 GetSystemVersion();
                 GetDriverInfo();
                 // Must run before the GPU, memory and monitor steps: it overwrites HardwareConfig,
@@ -190,7 +190,7 @@ namespace VidHacker_Common.Utilities
                 {
                     // Build 22000 and later on 10.0 is treated as Windows 11 for the theme;
                     // SetTheme has to run on the UI thread.
-                    if (SysVersion.Major == 10 && SysVersion.Build >= 22000)
+                    if (SysVersion != null && SysVersion.Major == 10 && SysVersion.Build >= 22000)
                     {
                         ThemeSwitchTool.Instance.SetTheme(SkinType.Win11);
                     }
@@ -333,6 +333,8 @@ namespace VidHacker_Common.Utilities
         {
 
             //获取显示器信息
+            try
+            {
             using (var searcher = new ManagementObjectSearcher("root\\WMI", "SELECT * FROM WmiMonitorID"))
             {
                 //获取显示信息
@@ -355,6 +357,11 @@ namespace VidHacker_Common.Utilities
                     // added to the config.
                     HardwareConfig += "#" + manufacturer + ":" + userFriendlyName;
                 }
+            }
+            }
+            catch (Exception e)
+            {
+                Log("get monitor info failed: " + e.Message);
             }
         }
 
