@@ -148,10 +148,13 @@ namespace VidHacker_Common.ViewModel
             }
             else
             {
-                // Unchecking always takes the second-node path, even when CheckSecondKey is NONE.
+                // Unchecking takes the same node path as checking.
                 if (_CheckRootKey != CRootKey.NONE)
                 {
-                    ConfigTool.Instance.SetValueOfSecondNode(_CheckRootKey, CheckSecondKey, true);
+                    if (CheckSecondKey != CSecondNodeKey.NONE)
+                        ConfigTool.Instance.SetValueOfSecondNode(_CheckRootKey, CheckSecondKey, true);
+                    else
+                        ConfigTool.Instance.SetValueOfRootNode(_CheckRootKey, true);
                 }
                 else
                 {
