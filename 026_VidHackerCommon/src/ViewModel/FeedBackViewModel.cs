@@ -763,6 +763,8 @@ namespace VidHacker_Common.ViewModel
 
             }, error =>
             {
+                IsUploading = false;
+                SetError(false, ResourceManager.GetResourceValue("FeedBack_Submit_Failed"));
 
             },final =>
             {
@@ -905,12 +907,13 @@ namespace VidHacker_Common.ViewModel
 
         private void FeedBackView_Closing(object sender, CancelEventArgs e)
         {
-            // Closing is cancelled while an upload is running. The temp folder is deleted in both
-            // cases.
+            // Closing is cancelled while an upload is running. The temp folder is deleted only
+            // when the window actually closes.
             if (isUploading)
             {
                 this.ErrorText = "";
                 e.Cancel = true;
+                return;
             }
 
             string tempFolder = Path.Combine(Path.GetTempPath(), "FeedBack");
