@@ -296,6 +296,14 @@ namespace VidHacker_Common.ViewModel
                     return;
                 }
             }
+            if (IllegalChar.Any(c => TemplateName.Contains(c)))
+            {
+                ResultTip = GetResourceStringValue("Edit_Template_History_Create_Fail");
+                IsShowErrorTip = true;
+                TipForeground = GetResourceBrushValue("Brush_Foreground_F5");
+                ErrorImage = GetResourceImageValue("fs_other_remind_barDrawingImage");
+                return;
+            }
             var dicName = TemplateName + ".template";
             var fullName = Path.Combine(modelDic, dicName);
             Directory.CreateDirectory(fullName);
@@ -339,7 +347,7 @@ namespace VidHacker_Common.ViewModel
                     var newPath = Path.Combine(newResourePath, "background.png");
                     FileTool.CopyFile(file, newPath);
                 }
-                var logo = files.FirstOrDefault(f => f.Contains("watermark_C.png")) ?? files.FirstOrDefault(f => f.Contains("watermark..png"));
+                var logo = files.FirstOrDefault(f => f.Contains("watermark_C.png")) ?? files.FirstOrDefault(f => f.Contains("watermark.png"));
                 if (logo != null)
                 {
                     var newPath = Path.Combine(newResourePath, "watermark.png");
@@ -497,9 +505,9 @@ namespace VidHacker_Common.ViewModel
             }
             var folderPath = Directory.GetParent(TemplateDicPath).FullName;
             var Path = System.IO.Path.Combine(folderPath, TemplateName);
-            var result = UpdateDirectoryName(TemplateDicPath, Path + ".template");
-            // If the move fails because the target exists or the source is missing, the display
-            // falls back to the old name.
+            var result = !TemplateName.Any(c => @"\/:*?<>|".Contains(c)) && UpdateDirectoryName(TemplateDicPath, Path + ".template");
+            // If the name holds an illegal character, or the move fails because the target exists
+            // or the source is missing, the display falls back to the old name.
             if (!result)
             {
                 TemplateName = originalName;
@@ -515,6 +523,10 @@ namespace VidHacker_Common.ViewModel
             else
             {
                 TemplateDicPath = Path + ".template";
+                if (IsDefaultTemplate)
+                {
+                    ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Configuration, CSecondNodeKey.DefaultEditingPresetPath, TemplateDicPath);
+                }
             }
             // Runs after either outcome, so originalName always matches the folder's current name.
             originalName = TemplateName;
