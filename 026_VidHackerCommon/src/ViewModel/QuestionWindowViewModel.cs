@@ -149,9 +149,9 @@ namespace VidHacker_Common.ViewModel
         {
             try
             {
-                // Writes a marker file in the app config folder. The returned stream is not
-                // disposed here, which keeps the file handle open.
-                File.Create(Path.Combine(ApplicationTool.GetAppConfigSaveFolderPath(), $"question{1}"));
+                // Writes a marker file in the app config folder. The returned stream is
+                // disposed at once, so the file handle is released.
+                File.Create(Path.Combine(ApplicationTool.GetAppConfigSaveFolderPath(), $"question{1}")).Dispose();
             }
             catch (System.Exception)
             {
