@@ -290,6 +290,13 @@ namespace VidHacker_Common.ViewModel
         private void UpDateProjectList()
         {
             CreateProjectModel();
+            FunctionInvoke.InvokeByMainThread(() =>
+            {
+                _isFirstLoad = true;
+                _currentpage = 1;
+                IsLastPage = false;
+                CreateShareModel();
+            });
         }
 
         private void OnDeleteAll()
@@ -631,8 +638,7 @@ namespace VidHacker_Common.ViewModel
 
                 this.IsLastPage = !historylist.has_more;
                 IsLoadMoreFailed = false;
-                // Unlike the first-page load, items is not null-checked here.
-                historylist.items.ForEach(proj =>
+                historylist.items?.ForEach(proj =>
                 {
                     var model = new HistoryModel(this.fileHistoryWindow);
                     model.IsLastItem = false;
