@@ -189,7 +189,7 @@ namespace VidHacker_Common.ViewModel
                         msgType = NotificationType.ThreadCancled;
                     }
                     #endregion
-                    else if (!IsH264Encoded(filePath))
+                    else if (!IsH264Encoded(filePath) && !CheckOperationCancelled())
                     {
                         msgType = NotificationType.FormatError;
                         IsLoading = false;
@@ -227,7 +227,7 @@ namespace VidHacker_Common.ViewModel
                             string outVideo = "display-0.mp4";
                             string mp4Path = recordingPath + "\\" + outVideo;
                             bool videoRet = DoProjectGetVideo(filePath, mp4Path);
-                            if (!videoRet)
+                            if (!videoRet && !CheckOperationCancelled())
                             {
                                 msgType = NotificationType.FormatError;
                             }
@@ -239,8 +239,15 @@ namespace VidHacker_Common.ViewModel
                             #endregion
                             else
                             {
-                                VideoInfo vvvvinfo = GetVideoInfo(mp4Path);
-                                TimeSpan timeSpan = TimeSpan.FromMilliseconds(vvvvinfo.DurationMs);
+                                VideoInfo vvvvinfo = null;
+                                try
+                                {
+                                    vvvvinfo = GetVideoInfo(mp4Path);
+                                }
+                                catch (Exception)
+                                {
+                                }
+                                TimeSpan timeSpan = TimeSpan.FromMilliseconds(vvvvinfo?.DurationMs ?? 0);
                                 timeStr = timeSpan.ToStringEX("m");
                                 #region 取消操作检查点 - 7（获取视频信息后）
                                 if (CheckOperationCancelled())
@@ -248,6 +255,20 @@ namespace VidHacker_Common.ViewModel
                                     msgType = NotificationType.ThreadCancled;
                                 }
                                 #endregion
+                                else if (vvvvinfo == null)
+                                {
+                                    msgType = NotificationType.FormatError;
+                                    try
+                                    {
+                                        if (Directory.Exists(proPath))
+                                        {
+                                            Directory.Delete(proPath, true);
+                                        }
+                                    }
+                                    catch (Exception)
+                                    {
+                                    }
+                                }
                                 else
                                 {
                                     double durationMs = FFprobeTool.GetAudioDuration(m4aPath);
