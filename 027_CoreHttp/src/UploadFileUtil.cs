@@ -120,10 +120,13 @@ namespace Core.Http
                         #endregion
                         var res = req.GetHttpResponse(sendBytes);
                         watch.Stop();
-                        // A null response ends the loop without clearing up.Proceed, so the return
-                        // value reflects only cancels, the response callback and exceptions.
+                        // A null response ends the loop and clears up.Proceed, so the upload is
+                        // reported as failed.
                         if (res == null)
+                        {
+                            up.Proceed = false;
                             break;
+                        }
 
                         // The response callback may set Proceed to false. That is checked before
                         // offset advances, so a rejected chunk is not counted as progress.
@@ -252,8 +255,7 @@ namespace Core.Http
                         #endregion
                         var res = req.GetHttpResponse(sendBytes);
                         watch.Stop();
-                        // A null response is skipped rather than ending the loop. Offset, loadsize
-                        // and i do not advance, and the next chunk is read.
+                        // A null response ends the loop and the upload is reported as failed.
                         if (res != null)
                         {
                             response?.Invoke(res, up);
@@ -280,6 +282,11 @@ namespace Core.Http
                             i++;
                             //传输进度
                             process?.Invoke(speed, Totalsize, httpSpeed, taskId);
+                        }
+                        else
+                        {
+                            up.Proceed = false;
+                            break;
                         }
                     }
 
@@ -423,6 +430,7 @@ namespace Core.Http
                         }
                         responseStream.Write(endBytes, 0, endBytes.Length);
                     }
+                    bool responseFailed = false;
                     if (httpReq != null)
                     {
                         try
@@ -438,13 +446,13 @@ namespace Core.Http
                         }
                         catch (Exception )
                         {
-
+                            responseFailed = true;
                         }
                     }
                     Trace.WriteLine("currentSize:" + currentSize.ToString() + "===fileSize:" + contentLength.ToString());
-                    // Success means every byte read from the file was written. The server reply is
-                    // not checked.
-                    if (currentSize == contentLength)
+                    // Success means every byte read from the file was written and the server reply
+                    // was read without error.
+                    if (currentSize == contentLength && !responseFailed)
                     {
                         count++;
                         TransferSuccessEvent?.Invoke(true, 1, imports.Count);
@@ -599,8 +607,12 @@ namespace Core.Http
 
                 if (attributes != null && attributes.Count > 0)
                 {
+                    bool firstPart = true;
                     foreach (var key in attributes.Keys)
                     {
+                        if (!firstPart)
+                            bd.Append($"--{boundary}\r\n");
+                        firstPart = false;
                         bd.Append("Content-Disposition: form-data; name=\"" + key + "\"\r\n\r\n");
                         bd.Append(attributes[key] + "\r\n");
                     }
@@ -724,8 +736,12 @@ namespace Core.Http
 
                 if (attributes != null && attributes.Count > 0)
                 {
+                    bool firstPart = true;
                     foreach (var key in attributes.Keys)
                     {
+                        if (!firstPart)
+                            bd.Append($"--{boundary}\r\n");
+                        firstPart = false;
                         bd.Append("Content-Disposition: form-data; name=\"" + key + "\"\r\n\r\n");
                         bd.Append(attributes[key] + "\r\n");
                     }
@@ -866,6 +882,7 @@ namespace Core.Http
             request.ContentLength = contentLength;
             request.Headers.Add("Authorization", string.Format("Bearer {0}", accessToken));
             request.Headers.Add("Accept-Encoding", "gzip, deflate");
+            request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
             // With buffering off, the body streams straight to the server and ContentLength must
             // be set exactly.
             request.AllowWriteStreamBuffering = false;
