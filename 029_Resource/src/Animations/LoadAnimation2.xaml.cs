@@ -99,6 +99,7 @@ public partial class LoadAnimation2 : UserControl
         // Visibility drives IsLoading, so hiding the control pauses the dots and showing it
         // resumes them.
         SetValue(IsLoadingProperty, e.NewValue);
+        UpdateState();
     }
 
     Storyboard storyboard1;
