@@ -106,9 +106,9 @@ public class OutlineTextElement : FrameworkElement
     {
         this.Focusable = true;
         this.Visuals = new VisualCollection(this);
-        // TryFindResource returns null when no PoppinsFontFamily resource is reachable, so
-        // FontFamily can be null here.
-        this.FontFamily = TryFindResource("PoppinsFontFamily") as FontFamily;
+        // TryFindResource returns null when no PoppinsFontFamily resource is reachable, so a
+        // fallback family is used then.
+        this.FontFamily = TryFindResource("PoppinsFontFamily") as FontFamily ?? new FontFamily("Microsoft YaHei UI");
         this.FontWeight = FontWeights.Normal;
         this.FontStyle = FontStyles.Normal;
         // Setting FontSize here runs FontSizeChange, which reads FontFamily and Padding, so
