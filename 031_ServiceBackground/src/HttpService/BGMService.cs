@@ -7,8 +7,8 @@ using Utilities.Config;
 namespace Service.Background.HttpService
 {
     /// <summary>
-    /// Syncs the background music catalogue with the cloud; its freshness check reuses the picture
-    /// update endpoint.
+    /// Syncs the background music catalogue with the cloud; its freshness check uses the music
+    /// version endpoint.
     /// </summary>
     public class BGMService:IBGMService
     {
@@ -38,9 +38,8 @@ namespace Service.Background.HttpService
                 string version = ConfigTool.Instance.GetValueOfNode<string>(CRootKey.GlobalData, CSecondNodeKey.BGM_Version);
                 if(!string.IsNullOrEmpty(version))
                 {
-                    // The remote version compared here comes from the picture update call, not a
-                    // music-specific one.
-                    BackgroundData updateData = HttpBK.BackgroundUpdate();
+                    // The remote version compared here comes from the music version call.
+                    BGMData updateData = HttpBK.BGMUpdate();
                     DateTime v1 = DateTime.ParseExact(version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
     
                     if(updateData!=null)
