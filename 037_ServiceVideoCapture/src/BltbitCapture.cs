@@ -22,6 +22,7 @@ namespace Service.VideoCapture
         }
 
         Native.RECT _cacheRect;
+        private volatile bool _captureOver = true;
         /// <summary>
         /// Returns 0 and gives the capture area relative to the screen, clipped to the screen and
         /// rounded to even sizes; RectWin32 gets the same area in absolute coordinates.
@@ -81,6 +82,7 @@ namespace Service.VideoCapture
         }
         public override int StartCapture(Action<FrameModel> frameCallBack)
         {
+            _captureOver = false;
             FunctionInvoke.InvokeByThread(CaptureThread, "BltBitCaptureThread");
             return base.StartCapture(frameCallBack);
         }
@@ -149,6 +151,7 @@ namespace Service.VideoCapture
             // The loop only ends on stop or a destroyed window, and both release the GDI objects
             // here on the capture thread.
             ReleaseDCObj();
+            _captureOver = true;
         }
 
         private bool GetBltbit()
@@ -166,9 +169,9 @@ namespace Service.VideoCapture
         public override void StopCapture()
         {
             base.StopCapture();
-            // Waits until the send thread has left its loop, so nothing is delivered after
-            // StopCapture returns.
-            while (!_sendOver)
+            // Waits until the send and capture threads have left their loops, so nothing is
+            // delivered after StopCapture returns.
+            while (!_sendOver || !_captureOver)
             {
                 Thread.Sleep(10);
             }
