@@ -130,7 +130,7 @@ namespace Service.VideoCapture
                 {
                     // While minimized a black frame is sent about every 40 ms, with Dur in 90 kHz
                     // ticks like normal frames.
-                    ulong now = (ulong)stopwatch.ElapsedMilliseconds;
+                    ulong now = Kernel32.SystemRelativeMillisecond();
                     _blackFrame.Dur = (now - _lastElapsed) * 90;
                     _lastElapsed = now;
                     _frameCallBack?.Invoke(_blackFrame);
@@ -158,7 +158,7 @@ namespace Service.VideoCapture
 
                 // State 1 means the captured window no longer exists; the capture thread stops
                 // when it sees ItemDestroyed.
-                if (!_isScreen && !NativeSharedMethods.IsWindow(_hwnd))
+                if (!ItemDestroyed && !_isScreen && !NativeSharedMethods.IsWindow(_hwnd))
                 {
                     CaptureItemStateChangedEvent?.Invoke(1);
                     ItemDestroyed = true;
