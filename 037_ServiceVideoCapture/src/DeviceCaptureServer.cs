@@ -32,6 +32,9 @@ namespace Service.VideoCapture
 
         private static object readWriteLock = new();
 
+        private readonly object _procLock = new();
+        private bool _procRunning = false;
+
         private FrameYuvModel currentFrame = new();
 
         public DeviceCaptureServer()
@@ -44,6 +47,8 @@ namespace Service.VideoCapture
                 {
                     _frameCome = true;
                 }
+                lock (readWriteLock)
+                {
                 if (freamArgs.ColorFormat == ColorFormat.BGRX)
                 {
                     // 更新 RGB32 Buffer
@@ -52,7 +57,7 @@ namespace Service.VideoCapture
                     {
                         // Buffers are reallocated only when the size changes; same-size frames are
                         // copied into the existing memory.
-                        if (currentFrame.Width != freamArgs.Width || currentFrame.Height != freamArgs.Height)
+                        if (currentFrame.Width != freamArgs.Width || currentFrame.Height != freamArgs.Height || !currentFrame.IsRGBColor || currentFrame.Buffer == IntPtr.Zero)
                         {
                             if (currentFrame.Buffer != IntPtr.Zero)
                                 Marshal.FreeHGlobal(currentFrame.Buffer);
@@ -88,8 +93,8 @@ namespace Service.VideoCapture
                         Renderer.Core.Interop.Memcpy(currentFrame.Vplane, freamArgs.Vplane, vlength);
                     }
                 }
-                // These fields are written after the lock is released, so the reader can see new
-                // sizes before the buffers match them.
+                // These fields are written under the same lock as the buffers, so the reader sees
+                // sizes that match them.
                 currentFrame.Stride = freamArgs.Stride;
                 currentFrame.Length = freamArgs.Length;
                 currentFrame.Width = freamArgs.Width;
@@ -100,6 +105,7 @@ namespace Service.VideoCapture
                 currentFrame.Upitch = freamArgs.Upitch;
                 currentFrame.Vpitch = freamArgs.Vpitch;
                 currentFrame.IsRGBColor = freamArgs.ColorFormat == ColorFormat.BGRX;
+                }
             });
         }
 
@@ -156,11 +162,18 @@ namespace Service.VideoCapture
         public int StartDeviceCapture(bool enable_m3u8, int segment_time, Action<FrameYuvModel> frameCallBack, Action<long> updateM3u8TsCallback)
         {
             IsStart = true;
-            IsStop = false;
             _pauseStarted100ns = 0;
             _totalPaused100ns = 0;
             CallBack = frameCallBack;
-            FunctionInvoke.InvokeByThread(DeviceCaptureProc, "DeviceCaptureProc");
+            lock (_procLock)
+            {
+                IsStop = false;
+                if (!_procRunning)
+                {
+                    _procRunning = true;
+                    FunctionInvoke.InvokeByThread(DeviceCaptureProc, "DeviceCaptureProc");
+                }
+            }
 
             return 0;
         }
@@ -169,8 +182,16 @@ namespace Service.VideoCapture
             var stopwatch = Stopwatch.StartNew();
             long frameIndex = 0;
 
-            while (!IsStop)
+            while (true)
             {
+                lock (_procLock)
+                {
+                    if (IsStop)
+                    {
+                        _procRunning = false;
+                        break;
+                    }
+                }
                 // Nothing is sent until the first frame has arrived, and the schedule keeps
                 // running during a pause.
                 if (IsPause || !_frameCome)
