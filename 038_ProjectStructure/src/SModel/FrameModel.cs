@@ -6,12 +6,15 @@ using System.Threading;
 namespace Project.Structure.SModel
 {
     /// <summary>
-    /// Wraps an unmanaged frame buffer. Dispose frees nothing, so whoever allocated intp keeps
-    /// ownership of that memory.
+    /// Wraps an unmanaged frame buffer. Dispose frees only memory this class allocated itself;
+    /// otherwise whoever allocated intp keeps ownership of that memory.
     /// </summary>
     public class FrameModel : IDisposable
     {
         private ManualResetEvent _lock = new ManualResetEvent(false);
+        private bool _ownsBuffer;
+        private Bitmap _bitmap;
+        private System.Drawing.Imaging.BitmapData _bitmapData;
 
         public FrameModel(IntPtr src, int length, int width, int height)
         {
@@ -40,13 +43,13 @@ namespace Project.Structure.SModel
         {
             Length = buf.Length;
             intp = Marshal.AllocHGlobal(Length);
+            _ownsBuffer = true;
             Marshal.Copy(buf, 0, intp, Length);
         }
 
         /// <summary>
         /// Builds a 100x100 solid frame. The length 40000 and stride 400 assume 4 bytes per pixel
-        /// (100 * 4 = 400, 400 * 100 = 40000). The bitmap stays locked and referenced only through
-        /// Scan0.
+        /// (100 * 4 = 400, 400 * 100 = 40000). The bitmap stays locked until Dispose.
         /// </summary>
         public static FrameModel FromPureColor(System.Drawing.Color color)
         {
@@ -63,7 +66,9 @@ namespace Project.Structure.SModel
 
             return new FrameModel(data.Scan0, 40000, 100, 100)
             {
-                Stride = 400
+                Stride = 400,
+                _bitmap = bitmap,
+                _bitmapData = data
             };
         }
 
@@ -78,6 +83,17 @@ namespace Project.Structure.SModel
 
         public void Dispose()
         {
+            if (_ownsBuffer)
+            {
+                Marshal.FreeHGlobal(intp);
+                _ownsBuffer = false;
+            }
+            if (_bitmap != null)
+            {
+                _bitmap.UnlockBits(_bitmapData);
+                _bitmap.Dispose();
+                _bitmap = null;
+            }
         }
 
         /// <summary>
