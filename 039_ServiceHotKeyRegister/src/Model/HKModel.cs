@@ -170,6 +170,11 @@ namespace Service.HotKeyRegister.Model
                 sb.Append($"{KeyModifiers.Shift}+");
             }
 
+            if ((this.KeyModify & KeyModifiers.WindowsKey) == KeyModifiers.WindowsKey)
+            {
+                sb.Append($"{KeyModifiers.WindowsKey}+");
+            }
+
             if (IsAvailable)
             {
                 // Return is written as "Enter"; Keys.Enter has the same value, so parsing "Enter"
