@@ -40,8 +40,8 @@ namespace Service.GFFMediaPlayer
         private SubtitleCallBack subtitleCallBack;
 
         /// <summary>
-        /// Private copy of the last decoded YUV planes, allocated once on the first frame and read
-        /// by GetFrameByteAsync; released in Dispose.
+        /// Private copy of the last decoded YUV planes, allocated on the first frame, reallocated
+        /// when the frame size changes and read by GetFrameByteAsync; released in Dispose.
         /// </summary>
         private YUV420PFrame CacheYUVFrame;
 
@@ -243,34 +243,37 @@ namespace Service.GFFMediaPlayer
 
             if (!isstatic)
             {
-                // Buffers are sized from the first frame only; height 0 marks the cache as
-                // unallocated. Chroma planes are half height, e.g. 1080 rows give 540.
-                if (CacheYUVFrame.height == 0)
-                {
-                    CacheYUVFrame.yPlane = Marshal.AllocHGlobal(loadInfo.Ypitch * loadInfo.Height);
-                    CacheYUVFrame.uPlane = Marshal.AllocHGlobal(loadInfo.Upitch * (int)(loadInfo.Height * 0.5));
-                    CacheYUVFrame.vPlane = Marshal.AllocHGlobal(loadInfo.Vpitch * (int)(loadInfo.Height * 0.5));
-                    CacheYUVFrame.pitchY = (uint)loadInfo.Ypitch;
-                    CacheYUVFrame.pitchU = (uint)loadInfo.Upitch;
-                    CacheYUVFrame.pitchV = (uint)loadInfo.Vpitch;
-                    CacheYUVFrame.height = (uint)loadInfo.Height;
-                    CacheYUVFrame.width = (uint)loadInfo.Width;
-                    CacheYUVFrame.colorSpace = GetColorSpace(loadInfo.ColorFormat);
-        
-                    CacheYUVFrame.d3d11_texture = loadInfo.d3d11_texture;
-                    CacheYUVFrame.texture_index = loadInfo.texture_index;
-                }
-
                 // Locked so the cached planes are not overwritten while being read.
                 lock (this)
                 {
-                    
+                    // Buffers are sized from the current frame and rebuilt when its size changes;
+                    // height 0 marks the cache as unallocated. Chroma planes are half height
+                    // rounded up, e.g. 1080 rows give 540.
+                    if (CacheYUVFrame.height != (uint)loadInfo.Height || CacheYUVFrame.width != (uint)loadInfo.Width ||
+                        CacheYUVFrame.pitchY != (uint)loadInfo.Ypitch || CacheYUVFrame.pitchU != (uint)loadInfo.Upitch ||
+                        CacheYUVFrame.pitchV != (uint)loadInfo.Vpitch)
+                    {
+                        FreeFrame(ref CacheYUVFrame);
+                        CacheYUVFrame.yPlane = Marshal.AllocHGlobal(loadInfo.Ypitch * loadInfo.Height);
+                        CacheYUVFrame.uPlane = Marshal.AllocHGlobal(loadInfo.Upitch * ((loadInfo.Height + 1) / 2));
+                        CacheYUVFrame.vPlane = Marshal.AllocHGlobal(loadInfo.Vpitch * ((loadInfo.Height + 1) / 2));
+                        CacheYUVFrame.pitchY = (uint)loadInfo.Ypitch;
+                        CacheYUVFrame.pitchU = (uint)loadInfo.Upitch;
+                        CacheYUVFrame.pitchV = (uint)loadInfo.Vpitch;
+                        CacheYUVFrame.height = (uint)loadInfo.Height;
+                        CacheYUVFrame.width = (uint)loadInfo.Width;
+                        CacheYUVFrame.colorSpace = GetColorSpace(loadInfo.ColorFormat);
+
+                        CacheYUVFrame.d3d11_texture = loadInfo.d3d11_texture;
+                        CacheYUVFrame.texture_index = loadInfo.texture_index;
+                    }
+
                     NativeSharedMethods.CopyMemory(CacheYUVFrame.yPlane, loadInfo.Yplane,
                         (uint)(loadInfo.Ypitch * loadInfo.Height));
                     NativeSharedMethods.CopyMemory(CacheYUVFrame.uPlane, loadInfo.Uplane,
-                        (uint)(loadInfo.Upitch * loadInfo.Height * 0.5));
+                        (uint)(loadInfo.Upitch * ((loadInfo.Height + 1) / 2)));
                     NativeSharedMethods.CopyMemory(CacheYUVFrame.vPlane, loadInfo.Vplane,
-                        (uint)(loadInfo.Vpitch * loadInfo.Height * 0.5));
+                        (uint)(loadInfo.Vpitch * ((loadInfo.Height + 1) / 2)));
                 }
             }
 
@@ -374,9 +377,11 @@ namespace Service.GFFMediaPlayer
                 MediaTool.playerStart(_handle);
                 // The 20 ms timer reports position about 50 times a second through
                 // OnPositionChanged.
+                _timer?.Dispose();
                 _timer = new Timer();
                 _timer.Interval = 20;
                 _timer.Elapsed += _timer_Tick;
+                _timer.Start();
             }
 
             return _handle != IntPtr.Zero;
@@ -645,35 +650,40 @@ namespace Service.GFFMediaPlayer
             {
                 return await Task.Run(() =>
                 {
-                    // Four bytes per pixel, e.g. 1920x1080 needs 8,294,400 bytes.
-                    uint count = CacheYUVFrame.width * CacheYUVFrame.height * 4;
-                    var cache_buffer = Marshal.AllocHGlobal((int)count);
-                    if (cache_buffer != IntPtr.Zero)
+                    // Locked like the frame copy, so the planes cannot be reallocated or freed
+                    // while they are converted.
+                    lock (this)
                     {
-                        var yuv = StructToIntPtr(CacheYUVFrame);
-                        FFmpegFrameTool.DecoderGetRGBFrame(yuv, ref cache_buffer);
-                        try
+                        // Four bytes per pixel, e.g. 1920x1080 needs 8,294,400 bytes.
+                        uint count = CacheYUVFrame.width * CacheYUVFrame.height * 4;
+                        var cache_buffer = Marshal.AllocHGlobal((int)count);
+                        if (cache_buffer != IntPtr.Zero)
                         {
-                            var bitmap = BitmapSource.Create((int)CacheYUVFrame.width, (int)CacheYUVFrame.height,
-                                96, 96, PixelFormats.Pbgra32, null, cache_buffer, (int)count, (int)CacheYUVFrame.width * 4);
-                            if (bitmap != null && bitmap.CanFreeze)
+                            var yuv = StructToIntPtr(CacheYUVFrame);
+                            FFmpegFrameTool.DecoderGetRGBFrame(yuv, ref cache_buffer);
+                            try
                             {
-                                bitmap.Freeze();
+                                var bitmap = BitmapSource.Create((int)CacheYUVFrame.width, (int)CacheYUVFrame.height,
+                                    96, 96, PixelFormats.Pbgra32, null, cache_buffer, (int)count, (int)CacheYUVFrame.width * 4);
+                                if (bitmap != null && bitmap.CanFreeze)
+                                {
+                                    bitmap.Freeze();
+                                }
+                                return bitmap;
                             }
-                            return bitmap;
-                        }
-                        catch
-                        {
-                        }
-                        finally
-                        {
+                            catch
+                            {
+                            }
+                            finally
+                            {
                             
-                            // The temporary struct copy and the RGB buffer are both freed whether
-                            // or not the bitmap was created.
-                            Marshal.FreeHGlobal(yuv);
-                            Marshal.FreeHGlobal(cache_buffer);
-                        }
+                                // The temporary struct copy and the RGB buffer are both freed whether
+                                // or not the bitmap was created.
+                                Marshal.FreeHGlobal(yuv);
+                                Marshal.FreeHGlobal(cache_buffer);
+                            }
                         
+                        }
                     }
 
                     return null;
@@ -707,15 +717,19 @@ namespace Service.GFFMediaPlayer
                 isDisposed = true;
                 if (disposing)
                 {
+                    _timer?.Dispose();
                     FunctionInvoke.InvokeByThread(() =>
                     {
-                        if (CacheYUVFrame.height != 0)
-                            this.FreeFrame(ref CacheYUVFrame);
-
                         if (this._handle != IntPtr.Zero)
                         {
                             MediaTool.playerClose(ref this._handle);
                             Trace.TraceInformation("Player Disposed Susccess!");
+                        }
+
+                        lock (this)
+                        {
+                            if (CacheYUVFrame.height != 0)
+                                this.FreeFrame(ref CacheYUVFrame);
                         }
                     });
                 }
