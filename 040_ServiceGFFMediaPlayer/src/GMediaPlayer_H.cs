@@ -135,13 +135,13 @@ namespace Service.GFFMediaPlayer
             }
    
             #region D3DImage
-            // With the handle gone, the renders are refreshed and the frame is dropped. Every
-            // entry of playerRenders must be non-null here, because no null check is made.
+            // With the handle gone, the renders are refreshed and the frame is dropped. Entries
+            // of playerRenders that were never filled are skipped.
             if (this._handle == IntPtr.Zero)
             {
                 foreach(var render in playerRenders)
                 {
-                    render.Refresh();
+                    render?.Refresh();
                 }
                 return;
             }
@@ -737,6 +737,22 @@ namespace Service.GFFMediaPlayer
                         MediaTool.playerClose(ref this._handle);
                         Trace.TraceInformation("Player Disposed Susccess!");
                     }
+                    CacheFrame?.Dispose();
+                    CacheFrame = null;
+                }
+                lock (this)
+                {
+                    if (this.CacheYUVFrame.yPlane != IntPtr.Zero)
+                        Marshal.FreeHGlobal(this.CacheYUVFrame.yPlane);
+                    if (this.CacheYUVFrame.uPlane != IntPtr.Zero)
+                        Marshal.FreeHGlobal(this.CacheYUVFrame.uPlane);
+                    if (this.CacheYUVFrame.vPlane != IntPtr.Zero)
+                        Marshal.FreeHGlobal(this.CacheYUVFrame.vPlane);
+                    this.CacheYUVFrame.yPlane = IntPtr.Zero;
+                    this.CacheYUVFrame.uPlane = IntPtr.Zero;
+                    this.CacheYUVFrame.vPlane = IntPtr.Zero;
+                    this.CacheYUVFrame.height = 0;
+                    this.CacheYUVFrame.width = 0;
                 }
             }
         }
@@ -823,7 +839,7 @@ namespace Service.GFFMediaPlayer
                     }, TaskScheduler.Default);
 
             }
-            return CacheFrame.ImageSource;
+            return CacheFrame?.ImageSource;
         }
 
         /// <summary>
