@@ -331,6 +331,7 @@ namespace Service.CameraCapture
 				// "CameraRecord not initialized" reply sends this method down the slower init
 				// path. The whole sequence runs under the camera task lock so it cannot interleave
 				// with queued stop requests.
+				Task.WaitAny(_cameraTask);
 				var switchResponse = _recordShellClient.CameraSwitchPreview(id ?? "", width, height, (int)frameRate);
 
 				if (switchResponse?.Success == true)
