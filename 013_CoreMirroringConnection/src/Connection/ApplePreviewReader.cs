@@ -237,7 +237,7 @@ namespace Core.MirroringConnection.Connection
             ulong timestamp)
         {
             // 第一时间确认宿主进程已经接触到媒体流数据
-            _firstFrameEvent.Set();
+            try { _firstFrameEvent.Set(); } catch (ObjectDisposedException) { return; }
 
             // 已经停止或释放后,不继续处理新帧
             if (!IsRunning || _disposed)
