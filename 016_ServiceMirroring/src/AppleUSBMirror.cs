@@ -308,15 +308,16 @@ namespace Service.Mirroring
             // Appending exit makes cmd quit after the command, which lets ReadToEnd below return.
             p.StandardInput.WriteLine(cmd + "&exit");
             p.StandardInput.AutoFlush = true;
+            var errTask = p.StandardError.ReadToEndAsync();
             var result = p.StandardOutput.ReadToEnd();
             // Long output is not traced to keep the log short.
             if (result.Length < 400)
             {
                 Trace.TraceInformation("check has apple driver:" + result);
             }
-            // Stderr is read only after stdout ends; a command writing much to stderr first could
-            // fill that pipe while stdout is still awaited.
-            var err = p.StandardError.ReadToEnd();
+            // Stderr is read concurrently with stdout, so neither pipe can fill and block the
+            // command.
+            var err = errTask.Result;
             if (!string.IsNullOrEmpty(err))
             {
                 Trace.TraceInformation("check has apple driver error:" + err);
