@@ -221,7 +221,7 @@ namespace Service.GFFMediaPlayer
             // Without a player handle there is nothing to decode; the surface is just refreshed.
             if (_handle == IntPtr.Zero)
             {
-                playerRender.Refresh();
+                playerRender?.Refresh();
                 return;
             }
 
