@@ -400,7 +400,7 @@ namespace Service.RTUploader
         public void ReadAudioFile(string audioFilePath, double headoffset, double tailoffset, int idx)
         {
             Console.WriteLine("Read Audio 1");
-            IntPtr audioResult = FFMPEGTSApi.reencoding_audio_read(mediamuxer, Encoding.UTF8.GetBytes(audioFilePath), (int)headoffset, (int)tailoffset,idx);
+            IntPtr audioResult = FFMPEGTSApi.reencoding_audio_read(mediamuxer, Encoding.UTF8.GetBytes(audioFilePath + "\0"), (int)headoffset, (int)tailoffset,idx);
             if (audioResult != IntPtr.Zero)
             {
                 audio_Reencoding = (audio_reencoding_t)Marshal.PtrToStructure(audioResult, typeof(audio_reencoding_t));
@@ -413,7 +413,7 @@ namespace Service.RTUploader
 
         public void SetBGM(string bgmFilePath, BgmTrackConfig bgmTrack)
         {
-            IntPtr bgmResult = FFMPEGTSApi.reencoding_set_bgm_audio(mediamuxer, Encoding.UTF8.GetBytes(bgmFilePath), ref bgmTrack);
+            IntPtr bgmResult = FFMPEGTSApi.reencoding_set_bgm_audio(mediamuxer, Encoding.UTF8.GetBytes(bgmFilePath + "\0"), ref bgmTrack);
             if (bgmResult != IntPtr.Zero)
             {
                 audio_Reencoding = (audio_reencoding_t)Marshal.PtrToStructure(bgmResult, typeof(audio_reencoding_t));
