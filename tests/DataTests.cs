@@ -94,6 +94,12 @@ namespace Tests
             Assert.Equal(1, service.SynchronousBKData());
             var song = Assert.Single(service.GetBKData());
             Assert.Equal((7, 3000000000L, 1), (song.uniqueId, song.duration, song.isFromService));
+
+            // A newer music version downloads again.
+            answers["/api/allazo/music/version"] = "{\"data\":{\"version\":\"20240401\"}}";
+            answers["/api/allazo/music"] = answers["/api/allazo/music"].Replace("20240301", "20240401").Replace("\"unique_id\":7", "\"unique_id\":8");
+            Assert.Equal(1, service.SynchronousBKData());
+            Assert.Equal(8, Assert.Single(service.GetBKData()).uniqueId);
         }
 
         [Fact]
@@ -108,9 +114,9 @@ namespace Tests
             Assert.Equal(new[] { "Second", "Rec1.allazoproj" }, list.Select(p => p.Filename));
             Assert.Equal(("shortcutKey", false), (list[1].OptionalTrackType, list[1].IsDelete));
 
-            // The same path in other letter case is the same project: no second row.
-            projects.InsertProject(new ProjectModel { Filename = "Again", FilePath = path.ToUpperInvariant() });
-            Assert.Equal(2, projects.GetAllProjectRecord().Count);
+            // The same path in other letter case is the same project: its row is updated, no second row.
+            Assert.Equal(1, projects.InsertProject(new ProjectModel { Filename = "Again", FilePath = path.ToUpperInvariant() }));
+            Assert.Equal(new[] { "Second", "Again" }, projects.GetAllProjectRecord().Select(p => p.Filename));
 
             projects.DeleteProjectRecord(list[0].id);
             Assert.Equal(list[1].id, Assert.Single(projects.GetAllProjectRecord()).id);

@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+using System.Threading;
 using Utilities.EncryptAndDecrypt;
 using Utilities.Config;
 using Utilities.FFmpeg;
+using Utilities.ThreadInvoke;
 using Xunit;
 
 namespace Tests
@@ -30,6 +32,19 @@ namespace Tests
             Assert.True(config.GetValueOfNode<bool>(CRootKey.BaseSetting, CSecondNodeKey.EnableInputZoom));
             Assert.Equal(1166.4, config.GetValueOfNode<double>(CRootKey.BaseSetting, CSecondNodeKey.DefaultWidth));
             Assert.Equal("fr-FR", config.GetValueOfNode<string>(CRootKey.BaseSetting, CSecondNodeKey.Culture));
+        }
+
+        [Fact]
+        public void AQueuedActionThatThrowsStillLetsTheNextOneRun()
+        {
+            // The device lists queue their loads on one handle, as DeviceControlViewModel does.
+            var gate = new AutoResetEvent(true);
+            var first = new ManualResetEventSlim();
+            FunctionInvoke.InvokeByWaitHandleThread(() => { first.Set(); throw new InvalidOperationException(); }, gate);
+            first.Wait();
+            var ran = new ManualResetEventSlim();
+            FunctionInvoke.InvokeByWaitHandleThread(ran.Set, gate);
+            Assert.True(ran.Wait(5000));
         }
 
         [Fact]
