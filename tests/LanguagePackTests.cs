@@ -24,8 +24,8 @@ namespace Tests
         [Fact]
         public void EachPackHoldsEveryDefaultKeyWithItsPlaceholders()
         {
-            var english = Strings("023_LanguageDefault");
-            foreach (var pack in new[] { "002_LanguageDefault", "006_Languagefr", "025_Languagejp", "032_Languagetc", "033_Languagech" })
+            var english = Strings("Language.Default");
+            foreach (var pack in new[] { "Language.pt", "Language.fr", "Language.jp", "Language.tc", "Language.ch" })
             {
                 var strings = Strings(pack);
                 foreach (var key in english)
@@ -40,7 +40,7 @@ namespace Tests
         [Fact]
         public void TheAccountFiguresHaveTheirPlaceholder()
         {
-            var english = Strings("023_LanguageDefault");
+            var english = Strings("Language.Default");
             foreach (var key in new[] { "Benefits_Device", "Benefits_Space", "Benefits_Score" })
                 Assert.Equal("{0}", Placeholders(english[key].Single()));
         }
