@@ -75,30 +75,30 @@ namespace Core.Connection.Android.Driver
                 ResourceTool.ReleaseResource("AndroidDriverInstall.exe", driverFilePath);
             }
             string name = "driver." + (Environment.Is64BitOperatingSystem ? "android_x64.zip" : "android_x32.zip");
-            string text = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Driver");
-            var directoryInfo = new DirectoryInfo(text);
+            string driverFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Driver");
+            var directoryInfo = new DirectoryInfo(driverFolder);
             directoryInfo.Create();
-            string text2 = text.Combine("driver.zip");
-            ResourceTool.ReleaseResource(name, text2);
-            string text3 = text.Combine("driver");
+            string driverZipPath = driverFolder.Combine("driver.zip");
+            ResourceTool.ReleaseResource(name, driverZipPath);
+            string extractFolder = driverFolder.Combine("driver");
             // Directory.GetFiles below only looks at the top level of the extracted folder, so the
             // INF must be there.
-            new FolderToPackTool().Extration(text2, text3, OperationInType.UnPack | (OperationInType)16);
-            string text4 = (from p in Directory.GetFiles(text3).ToList<string>()
+            new FolderToPackTool().Extration(driverZipPath, extractFolder, OperationInType.UnPack | (OperationInType)16);
+            string infFilePath = (from p in Directory.GetFiles(extractFolder).ToList<string>()
                             where p.ToLower().EndsWith(".inf")
                             select p).FirstOrDefault<string>();
-            if (!text4.IsNullOrEmpty())
+            if (!infFilePath.IsNullOrEmpty())
             {
-                int num = ProcessTool.RunProcessWidthExitCode(driverFilePath, text4, true);
-                Trace.TraceInformation("install adb driver result: " + num.ToString());
-                result = (num == 1024);
+                int exitCode = ProcessTool.RunProcessWidthExitCode(driverFilePath, infFilePath, true);
+                Trace.TraceInformation("install adb driver result: " + exitCode.ToString());
+                result = (exitCode == 1024);
             }
             else
             {
                 Trace.TraceWarning("can not find android driver file(.inf)");
             }
             // The Driver folder and the installer are deleted on every path through here.
-            DirectoryTool.DeleteFolder(text, null);
+            DirectoryTool.DeleteFolder(driverFolder, null);
             FileTool.DeleteFile(driverFilePath, null);
             return result;
         }
