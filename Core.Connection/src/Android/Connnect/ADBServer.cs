@@ -68,16 +68,16 @@ namespace Core.Connection.Android.Connnect
             }
             // Standard error is read concurrently with standard output, so neither pipe can fill
             // and block the process.
-            string text2 = errorTask.Result;
-            if (!string.IsNullOrEmpty(text2) && writeLog)
+            string errorOutput = errorTask.Result;
+            if (!string.IsNullOrEmpty(errorOutput) && writeLog)
             {
-                Trace.TraceInformation("\"" + cmd + "\" error: " + text2);
+                Trace.TraceInformation("\"" + cmd + "\" error: " + errorOutput);
             }
             process.WaitForExit();
             process.Close();
             timer.Change(-1, -1);
             timer.Dispose();
-            return result + text2;
+            return result + errorOutput;
         }
 
         private void OpenTimer(Process process, int timeOutSeconds)
@@ -104,17 +104,17 @@ namespace Core.Connection.Android.Connnect
             catch { }
             try
             {
-                Process[] array = Process.GetProcessesByName("adb");
-                foreach (Process process2 in array)
+                Process[] adbProcesses = Process.GetProcessesByName("adb");
+                foreach (Process adbProcess in adbProcesses)
                 {
                     // Reading MainModule can throw for processes without access, which the empty
                     // catch below swallows and stops the loop.
-                    if (!process2.HasExited && process2.MainModule != null)
+                    if (!adbProcess.HasExited && adbProcess.MainModule != null)
                     {
-                        _ = Directory.GetParent(process2.MainModule.FileName).FullName;
-                        if (process2.MainModule.FileName.Equals(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "adb.exe"), System.StringComparison.OrdinalIgnoreCase))
+                        _ = Directory.GetParent(adbProcess.MainModule.FileName).FullName;
+                        if (adbProcess.MainModule.FileName.Equals(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "adb.exe"), System.StringComparison.OrdinalIgnoreCase))
                         {
-                            process2.Kill();
+                            adbProcess.Kill();
                         }
                     }
                 }
