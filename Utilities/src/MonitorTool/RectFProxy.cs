@@ -63,25 +63,25 @@ namespace Utilities.MonitorTool
                 return 2;
             }
             ReadOnlyRectF threshold = this.Threshold.Value;
-            double num = this.X + offset.X;
-            double num2 = this.Y + offset.Y;
+            double requestedX = this.X + offset.X;
+            double requestedY = this.Y + offset.Y;
             // Clamps X into [threshold.Left, threshold.Right - Width]. Max runs last, so if the
             // rectangle is wider than the threshold the left edge wins. For example, threshold
             // 0..100, Width 30 and X requested 85 gives 70.
-            double num3 = Math.Max(threshold.Left(), Math.Min(num, threshold.Right() - this.Width));
-            double num4 = Math.Max(threshold.Top(), Math.Min(num2, threshold.Bottom() - this.Height));
+            double clampedX = Math.Max(threshold.Left(), Math.Min(requestedX, threshold.Right() - this.Width));
+            double clampedY = Math.Max(threshold.Top(), Math.Min(requestedY, threshold.Bottom() - this.Height));
             int result = 2;
             // double.Epsilon is the smallest positive double, so this is effectively an
             // exact-inequality test: any clamping at all counts.
-            if (Math.Abs(num3 - num) > double.Epsilon || Math.Abs(num4 - num2) > double.Epsilon)
+            if (Math.Abs(clampedX - requestedX) > double.Epsilon || Math.Abs(clampedY - requestedY) > double.Epsilon)
             {
-                if (Math.Abs(num3 - num) > double.Epsilon && Math.Abs(num4 - num2) > double.Epsilon)
+                if (Math.Abs(clampedX - requestedX) > double.Epsilon && Math.Abs(clampedY - requestedY) > double.Epsilon)
                 {
                     result = -1;
                 }
                 else
                 {
-                    if (Math.Abs(num3 - num) > double.Epsilon)
+                    if (Math.Abs(clampedX - requestedX) > double.Epsilon)
                     {
                         result = 0;
                     }
@@ -91,8 +91,8 @@ namespace Utilities.MonitorTool
                     }
                 }
             }
-            this.X = num3;
-            this.Y = num4;
+            this.X = clampedX;
+            this.Y = clampedY;
             this.OnRectChanged();
             return result;
         }
@@ -107,19 +107,19 @@ namespace Utilities.MonitorTool
             int result = 2;
             if (this.Threshold.HasValue)
             {
-                double num = this.X + x2 - x1;
-                double num2 = this.Y + y2 - y1;
-                if (!this.Threshold.Value.Contains(num, num2, this.Width, this.Height))
+                double newX = this.X + x2 - x1;
+                double newY = this.Y + y2 - y1;
+                if (!this.Threshold.Value.Contains(newX, newY, this.Width, this.Height))
                 {
                     // The full diagonal move failed, so each axis is tried alone. Result 1 means
                     // the Y-only move fits, and 0 means the X-only move fits. When both fit alone,
                     // X wins.
-                    if (!this.Threshold.Value.Contains(this.X, num2, this.Width, this.Height)
-                        && !this.Threshold.Value.Contains(num, this.Y, this.Width, this.Height))
+                    if (!this.Threshold.Value.Contains(this.X, newY, this.Width, this.Height)
+                        && !this.Threshold.Value.Contains(newX, this.Y, this.Width, this.Height))
                     {
                         result = -1;
                     }
-                    else if (!this.Threshold.Value.Contains(num, this.Y, this.Width, this.Height))
+                    else if (!this.Threshold.Value.Contains(newX, this.Y, this.Width, this.Height))
                     {
                         result = 1;
                     }
@@ -158,16 +158,16 @@ namespace Utilities.MonitorTool
             int result = 2;
             if (this.Threshold.HasValue)
             {
-                double num = this.X + offset.X;
-                double num2 = this.Y + offset.Y;
-                if (!this.Threshold.Value.Contains(num, num2, this.Width, this.Height))
+                double newX = this.X + offset.X;
+                double newY = this.Y + offset.Y;
+                if (!this.Threshold.Value.Contains(newX, newY, this.Width, this.Height))
                 {
-                    if (!this.Threshold.Value.Contains(this.X, num2, this.Width, this.Height)
-                        && !this.Threshold.Value.Contains(num, this.Y, this.Width, this.Height))
+                    if (!this.Threshold.Value.Contains(this.X, newY, this.Width, this.Height)
+                        && !this.Threshold.Value.Contains(newX, this.Y, this.Width, this.Height))
                     {
                         result = -1;
                     }
-                    else if (!this.Threshold.Value.Contains(num, this.Y, this.Width, this.Height))
+                    else if (!this.Threshold.Value.Contains(newX, this.Y, this.Width, this.Height))
                     {
                         result = 1;
                     }
@@ -231,12 +231,12 @@ namespace Utilities.MonitorTool
             double height2 = height;
             if (this.AspectRatio.HasValue)
             {
-                double value = this.AspectRatio.Value;
+                double aspectRatio = this.AspectRatio.Value;
                 // The dimension that is too large relative to the ratio drives the other one. For
                 // example, ratio 2 with 300x100 gives a height of 150.
-                if (width > value * height)
+                if (width > aspectRatio * height)
                 {
-                    height2 = width / value;
+                    height2 = width / aspectRatio;
                     if(corner == 1 || corner == 2)
                     {
                         y2 = y + height - height2;
@@ -244,7 +244,7 @@ namespace Utilities.MonitorTool
                 }
                 else
                 {
-                    width2 = height * value;
+                    width2 = height * aspectRatio;
                     if (corner == 1 || corner == 4)
                     {
                         x2 = x + width - width2;
@@ -282,34 +282,34 @@ namespace Utilities.MonitorTool
             }
             if (this.Threshold.HasValue)
             {
-                ReadOnlyRectF value2 = this.Threshold.Value;
+                ReadOnlyRectF threshold = this.Threshold.Value;
                 // Clipping to Threshold can take the size below MinSize; the second MinSize pass
                 // below handles that.
-                if (x2 + width2 > value2.X + value2.Width)
+                if (x2 + width2 > threshold.X + threshold.Width)
                 {
-                    width2 = value2.X + value2.Width - x2;
+                    width2 = threshold.X + threshold.Width - x2;
                     if (width2 < 0.0)
                     {
                         width2 = 0.0;
                     }
                 }
-                if (y2 + height2 > value2.Y + value2.Height)
+                if (y2 + height2 > threshold.Y + threshold.Height)
                 {
-                    height2 = value2.Y + value2.Height - y2;
+                    height2 = threshold.Y + threshold.Height - y2;
                     if (height2 < 0.0)
                     {
                         height2 = 0.0;
                     }
                 }
-                if (x2 < value2.X)
+                if (x2 < threshold.X)
                 {
-                    width2 -= value2.X - x2;
-                    x2 = value2.X;
+                    width2 -= threshold.X - x2;
+                    x2 = threshold.X;
                 }
-                if (y2 < value2.Y)
+                if (y2 < threshold.Y)
                 {
-                    height2 -= value2.Y - y2;
-                    y2 = value2.Y;
+                    height2 -= threshold.Y - y2;
+                    y2 = threshold.Y;
                 }
             }
             // The minimum size is re-imposed after clipping, then capped at the threshold size.
@@ -327,30 +327,30 @@ namespace Utilities.MonitorTool
                 }
                 if (this.Threshold.HasValue)
                 {
-                    ReadOnlyRectF value3 = this.Threshold.Value;
-                    if (width2 > value3.Width)
+                    ReadOnlyRectF threshold = this.Threshold.Value;
+                    if (width2 > threshold.Width)
                     {
-                        width2 = value3.Width;
+                        width2 = threshold.Width;
                     }
-                    if (height2 > value3.Height)
+                    if (height2 > threshold.Height)
                     {
-                        height2 = value3.Height;
+                        height2 = threshold.Height;
                     }
-                    if (x2 < value3.X)
+                    if (x2 < threshold.X)
                     {
-                        x2 = value3.X;
+                        x2 = threshold.X;
                     }
-                    if (y2 < value3.Y)
+                    if (y2 < threshold.Y)
                     {
-                        y2 = value3.Y;
+                        y2 = threshold.Y;
                     }
-                    if (x2 + width2 > value3.X + value3.Width)
+                    if (x2 + width2 > threshold.X + threshold.Width)
                     {
-                        x2 = value3.X + value3.Width - width2;
+                        x2 = threshold.X + threshold.Width - width2;
                     }
-                    if (y2 + height2 > value3.Y + value3.Height)
+                    if (y2 + height2 > threshold.Y + threshold.Height)
                     {
-                        y2 = value3.Y + value3.Height - height2;
+                        y2 = threshold.Y + threshold.Height - height2;
                     }
                 }
             }
@@ -470,9 +470,9 @@ namespace Utilities.MonitorTool
             this.X += left;
             if (this.AspectRatio.HasValue)
             {
-                double num = left / this.AspectRatio.Value;
-                this.Height -= num;
-                this.Y += num / 2.0;
+                double heightChange = left / this.AspectRatio.Value;
+                this.Height -= heightChange;
+                this.Y += heightChange / 2.0;
             }
             this.OnRectChanged();
         }
@@ -487,9 +487,9 @@ namespace Utilities.MonitorTool
             this.Y += top;
             if (this.AspectRatio.HasValue)
             {
-                double num = top * this.AspectRatio.Value;
-                this.Width -= num;
-                this.X += num / 2.0;
+                double widthChange = top * this.AspectRatio.Value;
+                this.Width -= widthChange;
+                this.X += widthChange / 2.0;
             }
             this.OnRectChanged();
         }
@@ -499,9 +499,9 @@ namespace Utilities.MonitorTool
             this.Width += right;
             if (this.AspectRatio.HasValue)
             {
-                double num = right / this.AspectRatio.Value;
-                this.Height += num;
-                this.Y -= num / 2.0;
+                double heightChange = right / this.AspectRatio.Value;
+                this.Height += heightChange;
+                this.Y -= heightChange / 2.0;
             }
             this.OnRectChanged();
         }
@@ -511,9 +511,9 @@ namespace Utilities.MonitorTool
             this.Height += bottom;
             if (this.AspectRatio.HasValue)
             {
-                double num = bottom * this.AspectRatio.Value;
-                this.Width += num;
-                this.X -= num / 2.0;
+                double widthChange = bottom * this.AspectRatio.Value;
+                this.Width += widthChange;
+                this.X -= widthChange / 2.0;
             }
             this.OnRectChanged();
         }
