@@ -205,8 +205,8 @@ namespace Utilities.MonitorTool
         {
             // Width and Height are computed before X and Y change, because both formulas read the
             // old origin.
-            this.Width = Math.Max(this.Width, (double)((this.X < (double)x) ? (x - this.X) : (this.X - x + this.Width)));
-            this.Height =Math.Max(this.Height, (double)((this.Y < (double)y) ? (y - this.Y) : (this.Y - y + this.Height)));
+            this.Width = Math.Max(this.Width, (this.X < (double)x) ? (x - this.X) : (this.X - x + this.Width));
+            this.Height =Math.Max(this.Height, (this.Y < (double)y) ? (y - this.Y) : (this.Y - y + this.Height));
             this.X = Math.Min(this.X, (double)x);
             this.Y = Math.Min(this.Y, (double)y);
             this.OnRectChanged();
