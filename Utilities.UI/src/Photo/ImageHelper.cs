@@ -247,19 +247,19 @@ public static class ImageHelper
 
                 if (metadata != null && metadata.ContainsQuery("System.Photo.Orientation"))
                 {
-                    var val1 = metadata.GetQuery("System.Photo.Orientation");
+                    var orientation = metadata.GetQuery("System.Photo.Orientation");
 
                     // Only the pure rotations 3, 6 and 8 are honoured. Mirrored orientations (2,
                     // 4, 5, 7) display unrotated.
-                    if (val1 != null && Convert.ToUInt16(val1) == 3)
+                    if (orientation != null && Convert.ToUInt16(orientation) == 3)
                     {
                         tagImageRotate = Rotation.Rotate180;
                     }
-                    else if (val1 != null && Convert.ToUInt16(val1) == 6)
+                    else if (orientation != null && Convert.ToUInt16(orientation) == 6)
                     {
                         tagImageRotate = Rotation.Rotate90;
                     }
-                    else if (val1 != null && Convert.ToUInt16(val1) == 8)
+                    else if (orientation != null && Convert.ToUInt16(orientation) == 8)
                     {
                         tagImageRotate = Rotation.Rotate270;
                     }
@@ -611,14 +611,14 @@ public static class ImageHelper
             using (MemoryStream ms = new MemoryStream(buffer))
             {
                 var bitmap = RotateImage(ms);
-                using (MemoryStream ms1 = new MemoryStream())
+                using (MemoryStream pngStream = new MemoryStream())
                 {
-                    bitmap.Save(ms1, ImageFormat.Png);
-                    ms1.Position = 0;
+                    bitmap.Save(pngStream, ImageFormat.Png);
+                    pngStream.Position = 0;
                     bmp.BeginInit();
                     bmp.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
                     bmp.CacheOption = BitmapCacheOption.OnLoad;
-                    bmp.StreamSource = ms1;
+                    bmp.StreamSource = pngStream;
                     bmp.DecodePixelWidth = width;
 
                     bmp.EndInit();
@@ -1064,8 +1064,8 @@ public static class ImageHelper
     public static Bitmap RotateImage(string filePath)
     {
         // Image.FromFile keeps the file open until the returned bitmap is disposed.
-        var b1 = System.Drawing.Image.FromFile(filePath);
-        var properties = b1.PropertyItems;
+        var image = System.Drawing.Image.FromFile(filePath);
+        var properties = image.PropertyItems;
         var orientation = 0;
         // 0x0112 is the EXIF Orientation tag. Its values 1–8 map to the flips and rotations below,
         // and a missing tag leaves the image as it is.
@@ -1079,29 +1079,29 @@ public static class ImageHelper
         switch (orientation)
         {
             case 2:
-                b1.RotateFlip(RotateFlipType.RotateNoneFlipX); //左右翻转
+                image.RotateFlip(RotateFlipType.RotateNoneFlipX); //左右翻转
                 break;
             case 3:
-                b1.RotateFlip(RotateFlipType.Rotate180FlipNone); //顺时针旋转180°
+                image.RotateFlip(RotateFlipType.Rotate180FlipNone); //顺时针旋转180°
                 break;
             case 4:
-                b1.RotateFlip(RotateFlipType.RotateNoneFlipY); //上下翻转
+                image.RotateFlip(RotateFlipType.RotateNoneFlipY); //上下翻转
                 break;
             case 5:
-                b1.RotateFlip(RotateFlipType.Rotate90FlipX); //顺时针旋转90°，然后左右翻转
+                image.RotateFlip(RotateFlipType.Rotate90FlipX); //顺时针旋转90°，然后左右翻转
                 break;
             case 6:
-                b1.RotateFlip(RotateFlipType.Rotate90FlipNone); //顺时针旋转90°
+                image.RotateFlip(RotateFlipType.Rotate90FlipNone); //顺时针旋转90°
                 break;
             case 7:
-                b1.RotateFlip(RotateFlipType.Rotate270FlipX); //顺时针旋转270°，然后左右翻转
+                image.RotateFlip(RotateFlipType.Rotate270FlipX); //顺时针旋转270°，然后左右翻转
                 break;
             case 8:
-                b1.RotateFlip(RotateFlipType.Rotate270FlipNone); //顺时针旋转270°
+                image.RotateFlip(RotateFlipType.Rotate270FlipNone); //顺时针旋转270°
                 break;
         }
 
-        return (Bitmap)b1;
+        return (Bitmap)image;
     }
 
     /// <summary>
@@ -1112,15 +1112,15 @@ public static class ImageHelper
     {
         // The stream is decoded twice, and the second copy is drawn over a white-cleared first
         // copy. Transparent areas therefore come out white before orientation is applied.
-        var image4 = System.Drawing.Image.FromStream(sm);
-        var image5 = System.Drawing.Image.FromStream(sm);
-        using (var imageGraphics2 = Graphics.FromImage(image4))
+        var image = System.Drawing.Image.FromStream(sm);
+        var imageCopy = System.Drawing.Image.FromStream(sm);
+        using (var graphics = Graphics.FromImage(image))
         {
-            imageGraphics2.Clear(System.Drawing.Color.White);
-            imageGraphics2.DrawImageUnscaled(image5, 0, 0);
+            graphics.Clear(System.Drawing.Color.White);
+            graphics.DrawImageUnscaled(imageCopy, 0, 0);
         }
 
-        var properties = image4.PropertyItems;
+        var properties = image.PropertyItems;
         var orientation = 0;
         var result = properties.Where(m => m.Id == 0x0112).ToArray(); //获取PropertyIDList为0x112的元素
         if (result.Length > 0)
@@ -1131,30 +1131,30 @@ public static class ImageHelper
         switch (orientation)
         {
             case 2:
-                image4.RotateFlip(RotateFlipType.RotateNoneFlipX); //左右翻转
+                image.RotateFlip(RotateFlipType.RotateNoneFlipX); //左右翻转
                 break;
             case 3:
-                image4.RotateFlip(RotateFlipType.Rotate180FlipNone); //顺时针旋转180°
+                image.RotateFlip(RotateFlipType.Rotate180FlipNone); //顺时针旋转180°
                 break;
             case 4:
-                image4.RotateFlip(RotateFlipType.RotateNoneFlipY); //上下翻转
+                image.RotateFlip(RotateFlipType.RotateNoneFlipY); //上下翻转
                 break;
             case 5:
-                image4.RotateFlip(RotateFlipType.Rotate90FlipX); //顺时针旋转90°，然后左右翻转
+                image.RotateFlip(RotateFlipType.Rotate90FlipX); //顺时针旋转90°，然后左右翻转
                 break;
             case 6:
-                image4.RotateFlip(RotateFlipType.Rotate90FlipNone); //顺时针旋转90°
+                image.RotateFlip(RotateFlipType.Rotate90FlipNone); //顺时针旋转90°
                 break;
             case 7:
-                image4.RotateFlip(RotateFlipType.Rotate270FlipX); //顺时针旋转270°，然后左右翻转
+                image.RotateFlip(RotateFlipType.Rotate270FlipX); //顺时针旋转270°，然后左右翻转
                 break;
             case 8:
-                image4.RotateFlip(RotateFlipType.Rotate270FlipNone); //顺时针旋转270°
+                image.RotateFlip(RotateFlipType.Rotate270FlipNone); //顺时针旋转270°
                 break;
         }
 
-        image5.Dispose();
-        return (Bitmap)image4;
+        imageCopy.Dispose();
+        return (Bitmap)image;
     }
 
 
