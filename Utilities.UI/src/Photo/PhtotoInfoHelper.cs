@@ -292,21 +292,21 @@ namespace Utilities.UI.Photo
 			// 450000000/10000000. Seconds stay below 60, so the numerator stays below 600000000
 			// and fits an int.
 			double tmp_Value = Math.Abs(IN_Latlng);
-			int tmp_Value1 = (int)Math.Truncate(tmp_Value);
-			tmp_Value = (tmp_Value - tmp_Value1) * 60;
-			int tmp_Value2 = (int)Math.Truncate(tmp_Value);
-			tmp_Value = (tmp_Value - tmp_Value2) * 60;
-			int tmp_Value3 = (int)Math.Truncate(tmp_Value * 10000000);
-			Int32 tmp_Value4 = 10000000;
+			int tmp_Degrees = (int)Math.Truncate(tmp_Value);
+			tmp_Value = (tmp_Value - tmp_Degrees) * 60;
+			int tmp_Minutes = (int)Math.Truncate(tmp_Value);
+			tmp_Value = (tmp_Value - tmp_Minutes) * 60;
+			int tmp_SecondsNumerator = (int)Math.Truncate(tmp_Value * 10000000);
+			Int32 tmp_SecondsDenominator = 10000000;
 
 			byte[] tmp_Result = new byte[24];
 
-			Array.Copy(BitConverter.GetBytes(tmp_Value1), 0, tmp_Result, 0, 4);
+			Array.Copy(BitConverter.GetBytes(tmp_Degrees), 0, tmp_Result, 0, 4);
 			Array.Copy(BitConverter.GetBytes(1), 0, tmp_Result, 4, 4);
-			Array.Copy(BitConverter.GetBytes(tmp_Value2), 0, tmp_Result, 8, 4);
+			Array.Copy(BitConverter.GetBytes(tmp_Minutes), 0, tmp_Result, 8, 4);
 			Array.Copy(BitConverter.GetBytes(1), 0, tmp_Result, 12, 4);
-			Array.Copy(BitConverter.GetBytes(tmp_Value3), 0, tmp_Result, 16, 4);
-			Array.Copy(BitConverter.GetBytes(tmp_Value4), 0, tmp_Result, 20, 4);
+			Array.Copy(BitConverter.GetBytes(tmp_SecondsNumerator), 0, tmp_Result, 16, 4);
+			Array.Copy(BitConverter.GetBytes(tmp_SecondsDenominator), 0, tmp_Result, 20, 4);
 
 			return tmp_Result;
 		}
