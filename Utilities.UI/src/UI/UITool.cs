@@ -213,9 +213,8 @@ namespace Utilities.UI.UI
 
             if (tb.MaxWidth + 1 < flaFormatText.Width)
             {
-                var str2 = str;
-                var frontIndex = FindPosition(str2, typeface, tb);
-                var endIndex = FindPosition(string.Concat(str2.ToCharArray().Reverse()), typeface, tb);
+                var frontIndex = FindPosition(str, typeface, tb);
+                var endIndex = FindPosition(string.Concat(str.ToCharArray().Reverse()), typeface, tb);
                 result = str.Substring(0, frontIndex) + "…" + str.Substring(str.Length - endIndex, endIndex);
             }
 
