@@ -846,8 +846,8 @@ namespace Utilities.UI.UI
                     }
                     else
                     {
-                        var p1 = p.Value;
-                        c.DrawRectangle(b, null, new Rect(p1.X, p1.Y, fr.ActualWidth - p1.X, fr.ActualHeight - p1.Y));
+                        var topLeft = p.Value;
+                        c.DrawRectangle(b, null, new Rect(topLeft.X, topLeft.Y, fr.ActualWidth - topLeft.X, fr.ActualHeight - topLeft.Y));
                     }
 
                     c.Close();
