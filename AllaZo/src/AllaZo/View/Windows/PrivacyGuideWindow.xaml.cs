@@ -188,52 +188,52 @@ namespace AllaZo.View.Windows
                 {
                     PreviewBtn.Visibility = Visibility.Visible;
                     NextBtn.Visibility = Visibility.Visible;
-                    var t = new DynamicResourceExtension("Alert_Title_Access_Cam_Mic").ProvideValue(null);
-                    Title.SetValue(TextBlock.TextProperty, t);
+                    var titleText = new DynamicResourceExtension("Alert_Title_Access_Cam_Mic").ProvideValue(null);
+                    Title.SetValue(TextBlock.TextProperty, titleText);
 
-                    var Text = new DynamicResourceExtension("Guide_Access_Cam_Mic_Step1").ProvideValue(null);
-                    Step1_Run1.SetValue(Run.TextProperty, Text);
+                    var step1Text = new DynamicResourceExtension("Guide_Access_Cam_Mic_Step1").ProvideValue(null);
+                    Step1_Run1.SetValue(Run.TextProperty, step1Text);
 
-                    var Text1 = new DynamicResourceExtension("Guide_Access_Cam_Mic_Step2").ProvideValue(null);
-                    Step1_Run2.SetValue(Run.TextProperty, Text1);
+                    var step2Text = new DynamicResourceExtension("Guide_Access_Cam_Mic_Step2").ProvideValue(null);
+                    Step1_Run2.SetValue(Run.TextProperty, step2Text);
 
 
-                    var Text2 = new DynamicResourceExtension("Guide_Access_Cam_Mic_Step3").ProvideValue(null);
-                    Step1_Run3.SetValue(Run.TextProperty, Text2);
+                    var step3Text = new DynamicResourceExtension("Guide_Access_Cam_Mic_Step3").ProvideValue(null);
+                    Step1_Run3.SetValue(Run.TextProperty, step3Text);
                     // The bottom tip built here uses a hyperlink run, while the language handler
                     // rebuilds it with a button style.
                     BottomTip.Content = UITool.CreateClickTextBlockHyperlink(Resource.Utilities.ResourceManager.GetResourceValue("Guide_Access_Cam_Mic_Bottom"), Resource.Utilities.ResourceManager.GetBrushValue("Brush_Foreground_cc"), "{0}", Resource.Utilities.ResourceManager.GetResourceValue("Guide_Access_Mic_Bottom_ButtonText"), new DelegateCommand(OnConnactUS), "HyperLinkRun");
                 }
                 else
                 {
-                    var t = new DynamicResourceExtension("Alert_Title_Access_Mic").ProvideValue(null);
-                    Title.SetValue(TextBlock.TextProperty, t);
+                    var titleText = new DynamicResourceExtension("Alert_Title_Access_Mic").ProvideValue(null);
+                    Title.SetValue(TextBlock.TextProperty, titleText);
 
-                    var Text = new DynamicResourceExtension("Guide_Access_Mic_Step1").ProvideValue(null);
-                    Step1_Run1.SetValue(Run.TextProperty, Text);
+                    var step1Text = new DynamicResourceExtension("Guide_Access_Mic_Step1").ProvideValue(null);
+                    Step1_Run1.SetValue(Run.TextProperty, step1Text);
 
-                    var Text1 = new DynamicResourceExtension("Guide_Access_Mic_Step2").ProvideValue(null);
-                    Step1_Run2.SetValue(Run.TextProperty, Text1);
+                    var step2Text = new DynamicResourceExtension("Guide_Access_Mic_Step2").ProvideValue(null);
+                    Step1_Run2.SetValue(Run.TextProperty, step2Text);
 
 
-                    var Text2 = new DynamicResourceExtension("Guide_Access_Mic_Step3").ProvideValue(null);
-                    Step1_Run3.SetValue(Run.TextProperty, Text2);
+                    var step3Text = new DynamicResourceExtension("Guide_Access_Mic_Step3").ProvideValue(null);
+                    Step1_Run3.SetValue(Run.TextProperty, step3Text);
                     BottomTip.Content = UITool.CreateClickTextBlockHyperlink(Resource.Utilities.ResourceManager.GetResourceValue("Guide_Access_Mic_Bottom"), Resource.Utilities.ResourceManager.GetBrushValue("Brush_Foreground_cc"), "{0}", Resource.Utilities.ResourceManager.GetResourceValue("Guide_Access_Mic_Bottom_ButtonText"), new DelegateCommand(OnConnactUS), "HyperLinkRun");
                 }
             }
             else
             {
-                var t = new DynamicResourceExtension("Alert_Title_Access_Cam").ProvideValue(null);
-                Title.SetValue(TextBlock.TextProperty, t);
+                var titleText = new DynamicResourceExtension("Alert_Title_Access_Cam").ProvideValue(null);
+                Title.SetValue(TextBlock.TextProperty, titleText);
 
-                var Text = new DynamicResourceExtension("Guide_Access_Cam_Step1").ProvideValue(null);
-                Step1_Run1.SetValue(Run.TextProperty, Text);
+                var step1Text = new DynamicResourceExtension("Guide_Access_Cam_Step1").ProvideValue(null);
+                Step1_Run1.SetValue(Run.TextProperty, step1Text);
 
-                var Text1 = new DynamicResourceExtension("Guide_Access_Cam_Step2").ProvideValue(null);
-                Step1_Run2.SetValue(Run.TextProperty, Text1);
+                var step2Text = new DynamicResourceExtension("Guide_Access_Cam_Step2").ProvideValue(null);
+                Step1_Run2.SetValue(Run.TextProperty, step2Text);
 
-                var Text2 = new DynamicResourceExtension("Guide_Access_Cam_Step3").ProvideValue(null);
-                Step1_Run3.SetValue(Run.TextProperty, Text2);
+                var step3Text = new DynamicResourceExtension("Guide_Access_Cam_Step3").ProvideValue(null);
+                Step1_Run3.SetValue(Run.TextProperty, step3Text);
                 BottomTip.Content = UITool.CreateClickTextBlockHyperlink(Resource.Utilities.ResourceManager.GetResourceValue("Guide_Access_Cam_Bottom"), Resource.Utilities.ResourceManager.GetBrushValue("Brush_Foreground_cc"), "{0}", Resource.Utilities.ResourceManager.GetResourceValue("Guide_Access_Mic_Bottom_ButtonText"), new DelegateCommand(OnConnactUS), "HyperLinkRun");
             }
         }
