@@ -20,12 +20,12 @@ namespace AllaZo.View.Windows.Device
             VisibilityTopSystemButton = Visibility.Collapsed;
 
             var brush = GetResourceBrushValue("Brush_C");
-            var str1 = GetResourceStringValue("Device_Problem_Desc5");
-            var str2 = GetResourceStringValue("Device_Problem_Desc5_Action");
-            Content5.Content = global::Utilities.UI.UI.UITool.CreateClickTextBlock(str1, brush, "{0}", str2, new DelegateCommand(OpenHelp1), new Thickness(0), "StyleFontButton");
-            var str3 = GetResourceStringValue("Device_Problem_Desc6");
-            var str4 = GetResourceStringValue("Device_Problem_Desc6_Action");
-            Content6.Content = global::Utilities.UI.UI.UITool.CreateClickTextBlock(str3, brush, "{0}", str4, new DelegateCommand(OpenHelp2), new Thickness(0), "StyleFontButton");
+            var desc5 = GetResourceStringValue("Device_Problem_Desc5");
+            var desc5Action = GetResourceStringValue("Device_Problem_Desc5_Action");
+            Content5.Content = global::Utilities.UI.UI.UITool.CreateClickTextBlock(desc5, brush, "{0}", desc5Action, new DelegateCommand(OpenHelp1), new Thickness(0), "StyleFontButton");
+            var desc6 = GetResourceStringValue("Device_Problem_Desc6");
+            var desc6Action = GetResourceStringValue("Device_Problem_Desc6_Action");
+            Content6.Content = global::Utilities.UI.UI.UITool.CreateClickTextBlock(desc6, brush, "{0}", desc6Action, new DelegateCommand(OpenHelp2), new Thickness(0), "StyleFontButton");
             IsAndroid = isAndroid;
 
         }
