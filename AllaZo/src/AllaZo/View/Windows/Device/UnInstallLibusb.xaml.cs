@@ -69,11 +69,11 @@ namespace AllaZo.View.Windows.Device
 
             // The "{0}" placeholder in title is replaced by titleNote, rendered as a clickable
             // link that runs OpenHowUninstall.
-            var text1 = global::Utilities.UI.UI.UITool.CreateClickTextBlock(title, primary, "{0}", titleNote, new DelegateCommand(OpenHowUninstall), new Thickness(0), "StyleDeviceButton");
+            var noteTextBlock = global::Utilities.UI.UI.UITool.CreateClickTextBlock(title, primary, "{0}", titleNote, new DelegateCommand(OpenHowUninstall), new Thickness(0), "StyleDeviceButton");
 
-            text1.TextAlignment = TextAlignment.Center;
+            noteTextBlock.TextAlignment = TextAlignment.Center;
 
-            TxtNote.Content = text1;
+            TxtNote.Content = noteTextBlock;
 
             // Tracked once per load, so each time the conflict dialog opens.
             _gA4.Tracing("Create_Video", "CV_Device_Driver_Pop", "");
