@@ -220,14 +220,14 @@ namespace AllaZo.ViewModel.UserControls
 
             // 根据视频设备是横屏或者纵屏，把它设备的分辨率按照同样方式排序，横屏设备，视频分辨率也是横屏
             // 设备横屏分辨率, 且视频横屏分辨率
-            var phoneCapList = filteredResolutions.Where(c => c.Resolution.width >= c.Resolution.height).ToList();
+            var landscapeCapabilities = filteredResolutions.Where(c => c.Resolution.width >= c.Resolution.height).ToList();
 
             // 设备纵屏分辨率, 且视频纵屏分辨率
-            var phoneCapList1 = filteredResolutions.Where(c => c.Resolution.width < c.Resolution.height).ToList();
+            var portraitCapabilities = filteredResolutions.Where(c => c.Resolution.width < c.Resolution.height).ToList();
 
             // Landscape modes win whenever at least one exists; portrait modes are listed only for
             // a camera that offers nothing else. The two groups are never mixed.
-            var sortedCapabilities = phoneCapList.Any() ? phoneCapList : phoneCapList1;
+            var sortedCapabilities = landscapeCapabilities.Any() ? landscapeCapabilities : portraitCapabilities;
 
 
 
