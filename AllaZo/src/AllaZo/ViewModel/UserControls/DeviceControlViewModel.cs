@@ -469,10 +469,10 @@ namespace AllaZo.ViewModel.UserControls
                 // 监听应用音频预览峰值事件
                 _multiMedia.ListenAppPeakLevelEvent += SpkVolume;
 
-                var appAudioModel1 = appModels[0];
+                var appAudioModel = appModels[0];
 
                 // 开启应用预览
-                await _multiMedia.OpenApp(appAudioModel1.Pid, true);
+                await _multiMedia.OpenApp(appAudioModel.Pid, true);
             }
             else if (appModels.Count > 1)
             {
