@@ -43,7 +43,7 @@ namespace AllaZo.ViewModel.UserControls
         private ObservableCollection<AudioModeModel> _MicrophoneModes;
         private Core.Contracts.JsonContracts.Size _lastSelectedResolution;
         internal List<Core.Contracts.JsonContracts.Camera> cameras;
-        internal List<MultiMediaDevice> micphones1;
+        internal List<MultiMediaDevice> micphones;
         private List<MultiMediaDevice> speakers;
         private AudioModeModel _appAudioModeModel;
         internal RecordWindow _AutocueParen;
@@ -725,7 +725,7 @@ namespace AllaZo.ViewModel.UserControls
         /// </summary>
         private async Task LoadMicPhone(bool? remove = null)
         {
-            int CurCount = micphones1?.Count ?? 0;
+            int CurCount = micphones?.Count ?? 0;
 
             if (remove != null)
             {
@@ -735,7 +735,7 @@ namespace AllaZo.ViewModel.UserControls
                });
             }
 
-            micphones1 = _multiMedia.Micphones;
+            micphones = _multiMedia.Micphones;
 
             if (remove != null)
             {
@@ -749,7 +749,7 @@ namespace AllaZo.ViewModel.UserControls
                         // the loop stops at once.
                         if (CurCount > 0)
                         {
-                            if (micphones1 == null || micphones1.Count < CurCount)
+                            if (micphones == null || micphones.Count < CurCount)
                             {
                                 System.Diagnostics.Trace.TraceInformation($"GetDriversAsyns:retry Break 1");
                                 break;
@@ -761,7 +761,7 @@ namespace AllaZo.ViewModel.UserControls
                             break;
                         }
                     }
-                    else if (micphones1 != null && micphones1.Count > CurCount)
+                    else if (micphones != null && micphones.Count > CurCount)
                     {
                         System.Diagnostics.Trace.TraceInformation($"GetDriversAsyns:retry Break 3");
                         break;
@@ -775,7 +775,7 @@ namespace AllaZo.ViewModel.UserControls
                         _multiMedia.RefreshDevice(DeviceEnum.Microphone);
                     });
 
-                    micphones1 = _multiMedia.Micphones;
+                    micphones = _multiMedia.Micphones;
                 }
             }
 
@@ -783,9 +783,9 @@ namespace AllaZo.ViewModel.UserControls
             FunctionInvoke.InvokeByMainThread(() =>
             {
                 MicrophoneModes = new ObservableCollection<AudioModeModel>();
-                if (micphones1 != null && micphones1.Any())
+                if (micphones != null && micphones.Any())
                 {
-                    foreach (var mic in micphones1)
+                    foreach (var mic in micphones)
                     {
                         var micModel = new AudioModeModel()
                         {
