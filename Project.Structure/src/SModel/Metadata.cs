@@ -93,11 +93,11 @@ namespace Project.Structure.SModel
                     }
                     break;
                 case var case1 when case1.Equals(typeof(IDeviceAudioSession)):
-                    var attribute1 = recorders.FirstOrDefault(p => p.type == "externalDevice");
-                    if (attribute1 != null)
+                    var externalDevice = recorders.FirstOrDefault(p => p.type == "externalDevice");
+                    if (externalDevice != null)
                     {
                         // Device audio comes from audioSessions, not sessions.
-                        result = (T)(object)(attribute1.audioSessions[0]);
+                        result = (T)(object)(externalDevice.audioSessions[0]);
                     }
                     break;
             }
