@@ -191,8 +191,8 @@ namespace Service.GPUImage
             RenderTask oldTask;
             RenderTask _newTask;
 
-            int index1 = -1;
-            int index2 = -1;
+            int videoIndex = -1;
+            int imageIndex = -1;
 
             lock (_cachedTaskLock)
             {
@@ -201,15 +201,15 @@ namespace Service.GPUImage
 
                 for (int i = 0; i < oldTask.Commands.Length; i++)
                 {
-                    if (oldTask.Commands[i].type == D2DCommandType.Video) { index1 = i; }
-                    else if (oldTask.Commands[i].type == D2DCommandType.Image) { index2 = i; }
+                    if (oldTask.Commands[i].type == D2DCommandType.Video) { videoIndex = i; }
+                    else if (oldTask.Commands[i].type == D2DCommandType.Image) { imageIndex = i; }
                 }
 
                 _newTask = oldTask.CloneShallow();
             }
 
             var commands = _newTask.Commands;
-            RefreshCommand(ref commands, index1, index2);
+            RefreshCommand(ref commands, videoIndex, imageIndex);
             _newTask.Commands = commands;
 
             // The edited commands are copied back into the cached task so later ForceRender calls
