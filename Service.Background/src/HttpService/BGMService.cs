@@ -40,14 +40,14 @@ namespace Service.Background.HttpService
                 {
                     // The remote version compared here comes from the music version call.
                     BGMData updateData = HttpBK.BGMUpdate();
-                    DateTime v1 = DateTime.ParseExact(version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+                    DateTime localVersion = DateTime.ParseExact(version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
     
                     if(updateData!=null)
                     {
-                        DateTime v2 = DateTime.ParseExact(updateData.data.version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+                        DateTime remoteVersion = DateTime.ParseExact(updateData.data.version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
                         // A later remote date forces a download; an equal or older date downloads
                         // only when the table is empty.
-                        if(v2 >v1)
+                        if(remoteVersion >localVersion)
                         {        
                             result = RequestBackground();
                         }

@@ -41,14 +41,14 @@ namespace Service.Background.HttpService
                     BackgroundData updateData = HttpBK.BackgroundUpdate();
                     // A stored value in another format throws, skips the sync, and reports no
                     // change.
-                    DateTime v1 = DateTime.ParseExact(version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+                    DateTime localVersion = DateTime.ParseExact(version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
     
                     if(updateData!=null)
                     {
-                        DateTime v2 = DateTime.ParseExact(updateData.data.version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+                        DateTime remoteVersion = DateTime.ParseExact(updateData.data.version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
                         // For example, remote "20240301" against stored "20240215" is newer and
                         // forces a full download; equal dates download only if the table is empty.
-                        if(v2 >v1)
+                        if(remoteVersion >localVersion)
                         {        
                             result = RequestBackground();
                         }

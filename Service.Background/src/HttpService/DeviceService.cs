@@ -32,14 +32,14 @@ namespace Service.Background.HttpService
         if (!string.IsNullOrEmpty(version))
         {
           var updateData = HttpDevice.DeviceUpdate();
-          DateTime v1 = DateTime.ParseExact(version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+          DateTime localVersion = DateTime.ParseExact(version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
 
           if (updateData != null)
           {
-            DateTime v2 = DateTime.ParseExact(updateData.data.version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+            DateTime remoteVersion = DateTime.ParseExact(updateData.data.version, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
             // A newer "yyyyMMdd" remote date triggers a full replace; otherwise only an empty
             // table does.
-            if (v2 > v1)
+            if (remoteVersion > localVersion)
             {
               result = RequestDevice();
             }
