@@ -136,14 +136,14 @@ namespace Module.AnyQuestionnaire.ViewModels
             questionsendmodel questionsendmodel = new questionsendmodel();
             // Converts to 1-based: the third option sends "3". A value missing from the list would
             // send "0", since IndexOf returns -1.
-            var a1 = questionOneList.IndexOf(QuestionOneSelect)+1;
-            var a2 = questionTwoList.IndexOf(QuestionTwoSelect) + 1;
+            var answerOne = questionOneList.IndexOf(QuestionOneSelect)+1;
+            var answerTwo = questionTwoList.IndexOf(QuestionTwoSelect) + 1;
 
             // Keys are the question numbers and values are the chosen option numbers.
             var answer = new Dictionary<string, string>
             {
-                { "1", a1.ToString() },
-                { "2", a2.ToString() }
+                { "1", answerOne.ToString() },
+                { "2", answerTwo.ToString() }
             };
             questionsendmodel.answer = Core.Json.calriVioJsonConvert.SerializeObject(answer);
             questionsendmodel.lang = UITool.ConvertLanguage(LanguageSwitchTool.Instance.LanguageSortHandName);
