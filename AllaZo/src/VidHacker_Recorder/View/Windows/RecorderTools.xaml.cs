@@ -103,7 +103,7 @@ namespace VidHacker_Recorder.View.Windows
         public bool PreEnding { get; private set; }
         public bool CountingDown { get; private set; }
         public event Action RecorderStart = () => { };
-        private System.Timers.Timer timer1;
+        private System.Timers.Timer clockTimer;
         private Stopwatch _sw;
         internal Core.Contracts.JsonContracts.DisplayInitial displayInitial;
         internal Core.Contracts.JsonContracts.DeviceInitial deviceInitial;
@@ -315,8 +315,8 @@ namespace VidHacker_Recorder.View.Windows
 
             _sw = Stopwatch.StartNew();
 
-            timer1 = new System.Timers.Timer(100);
-            timer1.Elapsed += new ElapsedEventHandler((object s, ElapsedEventArgs e1) =>
+            clockTimer = new System.Timers.Timer(100);
+            clockTimer.Elapsed += new ElapsedEventHandler((object s, ElapsedEventArgs e1) =>
             {
                 if (_sw != null)
                 {
@@ -327,7 +327,7 @@ namespace VidHacker_Recorder.View.Windows
                     }));
                 }
             });
-            timer1.Start();
+            clockTimer.Start();
         }
 
         internal void B_CounterCancel_Click(object sender, RoutedEventArgs e)
@@ -1023,8 +1023,8 @@ namespace VidHacker_Recorder.View.Windows
                 WindowCache.ResetDesktop();
                 lable = lable.Replace("Resolution:0*0", $"Resolution:{deviceWidth}*{deviceHeight}");
                 gA.Tracing("Create_Video", "CV_Delete", lable + ";Time:" + (_sw != null ? _sw.Elapsed.ToStringEX("m") : "0m0s"), false, lable1);
-                timer1?.Stop();
-                timer1 = null;
+                clockTimer?.Stop();
+                clockTimer = null;
                 _sw?.Stop();
                 _sw = null;
                 Recording = false;
@@ -1232,8 +1232,8 @@ namespace VidHacker_Recorder.View.Windows
 
             _sw?.Stop();
             _sw = null;
-            timer1?.Stop();
-            timer1 = null;
+            clockTimer?.Stop();
+            clockTimer = null;
             _mainWindow.CloseSelectMicphone();
             DeviceManager.Instance.HideCamara();
             MainVM.CheckAutocue();
