@@ -624,16 +624,16 @@ namespace AllaZo.View.Windows
                 return;
             }
 
-            POINT mousePos2 = new POINT();
-            NativeSharedMethods.GetCursorPos(out mousePos2);
+            POINT cursorPos = new POINT();
+            NativeSharedMethods.GetCursorPos(out cursorPos);
 
             // Deltas are taken from screen cursor positions against the point where the press
             // happened. This keeps them stable while the window itself moves under the cursor.
             PresentationSource source = PresentationSource.FromVisual(this);
             double dpiScaleX = source?.CompositionTarget != null ? source.CompositionTarget.TransformToDevice.M11 : 1.0;
             double dpiScaleY = source?.CompositionTarget != null ? source.CompositionTarget.TransformToDevice.M22 : 1.0;
-            double deltaX = (mousePos2.X - initialMousePosition.X) / dpiScaleX;
-            double deltaY = (mousePos2.Y - initialMousePosition.Y) / dpiScaleY;
+            double deltaX = (cursorPos.X - initialMousePosition.X) / dpiScaleX;
+            double deltaY = (cursorPos.Y - initialMousePosition.Y) / dpiScaleY;
             Console.WriteLine($"DX :<{deltaX}>");
             double newWidth = this.Width;
             double newHeight = this.Height;
