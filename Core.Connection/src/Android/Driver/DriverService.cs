@@ -127,36 +127,36 @@ namespace Core.Connection.Android.Driver
         /// </summary>
         private string GetQueryPNPString(ushort vendorID, ushort productID, Guid classGuid)
         {
-            string text = "";
+            string likePattern = "";
             if (vendorID == 0)
             {
                 if (productID == 0)
                 {
                     // [_] escapes the underscore, which LIKE would otherwise treat as a
                     // single-character wildcard.
-                    text = "'%VID[_]____&PID[_]____%'";
+                    likePattern = "'%VID[_]____&PID[_]____%'";
                 }
                 else
                 {
-                    text = "'%VID[_]____&PID[_]" + productID.ToString("X4") + "%'";
+                    likePattern = "'%VID[_]____&PID[_]" + productID.ToString("X4") + "%'";
                 }
             }
             else if (productID == 0)
             {
-                text = "'%VID[_]" + vendorID.ToString("X4") + "&PID[_]____%'";
+                likePattern = "'%VID[_]" + vendorID.ToString("X4") + "&PID[_]____%'";
             }
             else
             {
-                text = "'%VID[_]" + vendorID.ToString("X4") + "&PID[_]" + productID.ToString("X4") + "%'";
+                likePattern = "'%VID[_]" + vendorID.ToString("X4") + "&PID[_]" + productID.ToString("X4") + "%'";
             }
             string query;
             if (classGuid == Guid.Empty)
             {
-                query = "SELECT * FROM Win32_PnPEntity WHERE PNPDeviceID LIKE" + text;
+                query = "SELECT * FROM Win32_PnPEntity WHERE PNPDeviceID LIKE" + likePattern;
             }
             else
             {
-                query = "SELECT * FROM Win32_PnPEntity WHERE PNPDeviceID LIKE" + text + " AND ClassGuid='" + classGuid.ToString("B") + "'";
+                query = "SELECT * FROM Win32_PnPEntity WHERE PNPDeviceID LIKE" + likePattern + " AND ClassGuid='" + classGuid.ToString("B") + "'";
             }
             return query;
         }
