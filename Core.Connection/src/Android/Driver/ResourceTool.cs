@@ -41,14 +41,14 @@ namespace Core.Connection.Android.Driver
             {
                 return null;
             }
-            int num = (int)manifestResourceStream.Length;
-            byte[] array = new byte[num];
+            int length = (int)manifestResourceStream.Length;
+            byte[] bytes = new byte[length];
             // A single Read may return fewer bytes than requested, leaving the rest of the array
             // zero-filled.
-            manifestResourceStream.Read(array, 0, num);
+            manifestResourceStream.Read(bytes, 0, length);
             manifestResourceStream.Close();
             manifestResourceStream.Dispose();
-            return array;
+            return bytes;
         }
     }
 }
