@@ -82,8 +82,8 @@ namespace Utilities.MonitorTool
             this.Width += width;
             if (this.AspectRatio.HasValue)
             {
-                double num = width / this.AspectRatio.Value;
-                this.Height += num;
+                double heightChange = width / this.AspectRatio.Value;
+                this.Height += heightChange;
             }
             this.OnSizeChanged();
         }
@@ -93,8 +93,8 @@ namespace Utilities.MonitorTool
             this.Height += height;
             if (this.AspectRatio.HasValue)
             {
-                double num = height * this.AspectRatio.Value;
-                this.Width += num;
+                double widthChange = height * this.AspectRatio.Value;
+                this.Width += widthChange;
             }
             this.OnSizeChanged();
         }
