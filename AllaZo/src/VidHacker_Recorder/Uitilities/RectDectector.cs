@@ -62,7 +62,7 @@ namespace VidHacker_Recorder.Uitilities
                 }
                 StringBuilder stringBuilder = new StringBuilder(1024);
                 NativeSharedMethods.GetWindowText(hwnd, stringBuilder, stringBuilder.Capacity);
-                string text = stringBuilder.ToString();
+                string windowName = stringBuilder.ToString();
                 if (!NativeSharedMethods.IsWindowVisible(hwnd))
                 {
                     return true;
@@ -84,7 +84,7 @@ namespace VidHacker_Recorder.Uitilities
                     {
                         return true;
                     }
-                    rect.Add(new InRECT { rECT = lpRect, hwnd = hwnd, Name = text });
+                    rect.Add(new InRECT { rECT = lpRect, hwnd = hwnd, Name = windowName });
                 }
 
 
@@ -133,22 +133,22 @@ namespace VidHacker_Recorder.Uitilities
                                 Marshal.SizeOf(typeof(DWM.MARGINS)));
                             StringBuilder stringBuilder = new StringBuilder(1024);
                             NativeSharedMethods.GetWindowText(hwnd, stringBuilder, stringBuilder.Capacity);
-                            string text = stringBuilder.ToString();
-                            Console.WriteLine($"Enumtor Window Name :{text}");
+                            string windowName = stringBuilder.ToString();
+                            Console.WriteLine($"Enumtor Window Name :{windowName}");
 
                             // Untitled windows fall back to the owning process name so every entry
                             // has a label.
-                            if (text.IsNullOrEmpty())
+                            if (windowName.IsNullOrEmpty())
                             {
-                                text = NativeSharedMethods.GetProcessByWindowHandle(hwnd).ProcessName;
+                                windowName = NativeSharedMethods.GetProcessByWindowHandle(hwnd).ProcessName;
                             }
                             // A zero result means the frame was read; that window then gets two
                             // entries, frame bounds first and the GetWindowRect rectangle second.
                             if (nRet == 0) //获取边框成功
                             {
-                                rect.Add(new InRECT { rECT = new Native.RECT(margins.left, margins.top, margins.right, margins.bottom), hwnd = hwnd, Name = text });
+                                rect.Add(new InRECT { rECT = new Native.RECT(margins.left, margins.top, margins.right, margins.bottom), hwnd = hwnd, Name = windowName });
                             }
-                            rect.Add(new InRECT { rECT = lpRect, hwnd = hwnd, Name = text });
+                            rect.Add(new InRECT { rECT = lpRect, hwnd = hwnd, Name = windowName });
                         }
                     }
                 }
