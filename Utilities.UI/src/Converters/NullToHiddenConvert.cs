@@ -18,7 +18,7 @@ namespace Utilities.UI.Converters
 			Visibility val = Visibility.Hidden;
 			bool parameterResult = false;
 			 bool.TryParse(parameter?.ToString(),out parameterResult);
-			bool flag = false;
+			bool hasValue = false;
 			if (value != null)
 			{
 				string text = value as string;
@@ -26,21 +26,21 @@ namespace Utilities.UI.Converters
 				{
 					if (!string.IsNullOrEmpty(text))
 					{
-						flag = true;
+						hasValue = true;
 					}
 				}
 				else
 				{
-					flag = true;
+					hasValue = true;
 				}
 			}
 			if (!parameterResult)
 			{
-				val = (flag ? Visibility.Visible : Visibility.Hidden);
+				val = (hasValue ? Visibility.Visible : Visibility.Hidden);
 			}
 			else
 			{
-				val = (flag ? Visibility.Hidden : Visibility.Visible);
+				val = (hasValue ? Visibility.Hidden : Visibility.Visible);
 			}
 			return val;
 		}
