@@ -93,7 +93,7 @@ namespace Utilities.Disk
 
         public static long GetHardDiskFreeSpace(string str_HardDiskName)
         {
-            bool flag = false;
+            bool driveFound = false;
             long _long_FreeSpace = 0;
             str_HardDiskName = str_HardDiskName.Split('\\')[0] + "\\";
             // 获取本地计算机上所有逻辑驱动器的名称。
@@ -102,10 +102,10 @@ namespace Utilities.Disk
                 if (drive.Name == str_HardDiskName)
                 {
                     _long_FreeSpace = drive.TotalFreeSpace;
-                    flag = true;
+                    driveFound = true;
                 }
             }
-            if (flag == false)
+            if (driveFound == false)
             {
                 _long_FreeSpace = -1;
             }
