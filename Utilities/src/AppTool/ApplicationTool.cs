@@ -328,19 +328,19 @@ namespace Utilities.AppTool
                 Trace.TraceInformation("Setting Path Not Exist.");
                 return null;
             }
-            object obj = null;
+            object plist = null;
             try
             {
-                obj = Utilities.Plist.PlistReadWrite.readPlist(settingPath);
+                plist = Utilities.Plist.PlistReadWrite.readPlist(settingPath);
             }
             catch
             {
                 Trace.TraceInformation("Read Setting Config Is Error");
             }
 
-            if (obj != null && obj is Dictionary<string, object>)
+            if (plist != null && plist is Dictionary<string, object>)
             {
-                result = obj as Dictionary<string, object>;
+                result = plist as Dictionary<string, object>;
             }
             return result;
         }
