@@ -43,19 +43,19 @@ namespace Resource.Utilities
 
         public static object GetResourceObject(string rescourceKey)
         {
-            object obj = null;
+            object resource = null;
             if (!string.IsNullOrEmpty(rescourceKey))
             {
                 try
                 {
-                    obj = Application.Current?.TryFindResource(rescourceKey);
+                    resource = Application.Current?.TryFindResource(rescourceKey);
                 }
                 catch (Exception e)
                 {
                     WriteError(rescourceKey, e.Message);
                 }
             }
-            return obj;
+            return resource;
         }
 
         /// <summary>
