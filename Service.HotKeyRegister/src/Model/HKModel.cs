@@ -99,33 +99,33 @@ namespace Service.HotKeyRegister.Model
                 return true;
             }
 
-            var array = value.Split(new string[] { "+" }, StringSplitOptions.None);
+            var parts = value.Split(new string[] { "+" }, StringSplitOptions.None);
 
-            if (array.Length == 0)
+            if (parts.Length == 0)
             {
                 return false;
             }
 
             bool isValide = false;
 
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < parts.Length; i++)
             {
-                var temp = array[i];
+                var part = parts[i];
                 // A bare digit as the last part becomes its Keys name, so "5" parses as D5, the
                 // name ToString writes for that key.
-                if (i == array.Length - 1 && Numbers.Any((c) => c.Equals(temp)))
+                if (i == parts.Length - 1 && Numbers.Any((c) => c.Equals(part)))
                 {
-                    temp = "D" + temp;
+                    part = "D" + part;
                 }
-                if (Enum.TryParse(temp, out KeyModifiers modifyKey))
+                if (Enum.TryParse(part, out KeyModifiers modifyKey))
                 {
                     model.KeyModify = model.KeyModify | modifyKey;
                 }
-                else if (i == array.Length - 1)
+                else if (i == parts.Length - 1)
                 {
                     if (model.KeyModify != KeyModifiers.None)
                     {
-                        if (Enum.TryParse(temp, out Key triggerKey))
+                        if (Enum.TryParse(part, out Key triggerKey))
                         {
                             model.Key = triggerKey;
                             isValide = true;
@@ -134,7 +134,7 @@ namespace Service.HotKeyRegister.Model
                     else
                     {
                         // With no modifier parsed, PrintScreen is the only trigger key accepted.
-                        if (Enum.TryParse(temp, out Key opKey) && opKey == Key.PrintScreen)
+                        if (Enum.TryParse(part, out Key opKey) && opKey == Key.PrintScreen)
                         {
                             model.Key = opKey;
                             isValide = true;
