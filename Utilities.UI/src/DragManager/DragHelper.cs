@@ -148,7 +148,7 @@ namespace Utilities.UI.DragManager
 
 			_dragWinWidth = dragWin_Width;
 			_dragWinHeigth = dragWin_Height;
-			_dragdropWindow.Content = (object)border;
+			_dragdropWindow.Content = border;
 		}
 
 		private void DestroyDragDropWindow()
