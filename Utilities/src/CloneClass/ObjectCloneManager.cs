@@ -23,8 +23,7 @@ namespace Utilities.CloneClass
             // options. T needs a usable constructor for deserialization, and the object graph must
             // not contain cycles, or serialization throws.
             var str = JsonSerializer.Serialize(source);
-            var d = JsonSerializer.Deserialize<T>(str);
-            return d;
+            return JsonSerializer.Deserialize<T>(str);
         }
     }
 }
