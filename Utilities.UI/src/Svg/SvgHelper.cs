@@ -43,8 +43,7 @@ namespace Utilities.UI.Svg
         public static DrawingImage getSvgImage(string filepath)
         {
             var drawing = SvgFileToWpfObject(filepath, null);
-            var drawingImage = new DrawingImage(drawing);
-            return drawingImage;
+            return new DrawingImage(drawing);
         }
 
         internal static System.Windows.Media.DrawingGroup SvgFileToWpfObject(string filepath, SharpVectors.Renderers.Wpf.WpfDrawingSettings wpfDrawingSettings)
