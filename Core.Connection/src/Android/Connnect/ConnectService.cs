@@ -528,8 +528,7 @@ namespace Core.Connection.Android.Connnect
         public string ExecuteCmd(string cmd, bool writeLog = true, int timeout = 30)
         {
             ADBServer aDBServer = new ADBServer();
-            var res = aDBServer.ExcuteWidthResult(cmd, writeLog, timeout);
-            return res;
+            return aDBServer.ExcuteWidthResult(cmd, writeLog, timeout);
         }
     }
 
