@@ -51,11 +51,9 @@ namespace Utilities.FFmpeg {
 		public void ConvertMp4ToTs(string args, Action<string> outPut) {
 			System.Diagnostics.Process p = new System.Diagnostics.Process { StartInfo = { FileName = ffmpegtool } };
 
-			string argument = args;
-
 			// Arguments is passed as one raw string, so the caller must quote paths containing
 			// spaces.
-			p.StartInfo.Arguments = argument;
+			p.StartInfo.Arguments = args;
 			p.StartInfo.UseShellExecute = false;
 			p.StartInfo.RedirectStandardError = true;   //重定向标准错误输出
 			p.StartInfo.CreateNoWindow = true;
@@ -79,9 +77,8 @@ namespace Utilities.FFmpeg {
 			Process p = new Process();
 
 			p.StartInfo.FileName = ffmpegtool;
-			string argument = args;
 
-			p.StartInfo.Arguments = argument;
+			p.StartInfo.Arguments = args;
 			p.StartInfo.UseShellExecute = false;
 			p.StartInfo.RedirectStandardError = true;   //重定向标准错误输出
 			p.StartInfo.CreateNoWindow = true;
@@ -250,9 +247,8 @@ namespace Utilities.FFmpeg {
 			// here.
 			ffmpegProcess = new Process();
 			ffmpegProcess.StartInfo.FileName = ffmpegtool;
-			string argument = args;
 			this.ProgressEvent = Event;
-			ffmpegProcess.StartInfo.Arguments = argument;
+			ffmpegProcess.StartInfo.Arguments = args;
 			ffmpegProcess.StartInfo.UseShellExecute = false;
 			ffmpegProcess.StartInfo.RedirectStandardError = true;
 			ffmpegProcess.StartInfo.CreateNoWindow = true;
