@@ -159,7 +159,7 @@ namespace Utilities.Converts
                 //转为1970年1月1日以来的UTC时间
                 dateTime = dateTime.ToUniversalTime();
                 //1970-01-01T00:00:00
-                var timeStamp = (dateTime.Ticks - 621355968000000000) / 10000000;
+                var timeStamp = (dateTime.Ticks - 621355968000000000) / TimeSpan.TicksPerSecond;
 
                 return timeStamp;
             }
@@ -173,7 +173,7 @@ namespace Utilities.Converts
                 //转为1970年1月1日以来的UTC时间
                 dateTime = dateTime.ToUniversalTime();
                 //1970-01-01T00:00:00
-                var timeStamp = (dateTime.Ticks - 621355968000000000) / 10000;
+                var timeStamp = (dateTime.Ticks - 621355968000000000) / TimeSpan.TicksPerMillisecond;
 
                 return timeStamp;
             }
@@ -183,7 +183,7 @@ namespace Utilities.Converts
             //转为1970年1月1日以来的UTC时间
             dateTime = dateTime.ToUniversalTime();
             //1970-01-01T00:00:00
-            var timeStamp = (dateTime.Ticks - 621355968000000000) / 10000000;
+            var timeStamp = (dateTime.Ticks - 621355968000000000) / TimeSpan.TicksPerSecond;
 
             return timeStamp;
         }
