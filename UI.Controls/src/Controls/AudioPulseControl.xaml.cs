@@ -48,7 +48,7 @@ new PropertyMetadata(FlowDirection.LeftToRight));
         private void AudioPulseControl_Loaded(object sender, RoutedEventArgs e) {
             // Time for the row to advance one bar pitch, in 100-ns ticks: at the defaults (2 + 2)
             // / 24 s gives 1,666,666.
-            interval = (int)((SampleInterval + SampleWitdh) / Speed * 10000000);
+            interval = (int)((SampleInterval + SampleWitdh) / Speed * TimeSpan.TicksPerSecond);
             // Each load builds a new TimeBar on the grid, with the baseline brush as it is at this
             // moment.
             timeBar = new TimeBar(Main_P, BaseLineStroke);
