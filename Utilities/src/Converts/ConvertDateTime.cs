@@ -159,9 +159,7 @@ namespace Utilities.Converts
                 //转为1970年1月1日以来的UTC时间
                 dateTime = dateTime.ToUniversalTime();
                 //1970-01-01T00:00:00
-                var timeStamp = (dateTime.Ticks - 621355968000000000) / TimeSpan.TicksPerSecond;
-
-                return timeStamp;
+                return (dateTime.Ticks - 621355968000000000) / TimeSpan.TicksPerSecond;
             }
         }
 
@@ -173,9 +171,7 @@ namespace Utilities.Converts
                 //转为1970年1月1日以来的UTC时间
                 dateTime = dateTime.ToUniversalTime();
                 //1970-01-01T00:00:00
-                var timeStamp = (dateTime.Ticks - 621355968000000000) / TimeSpan.TicksPerMillisecond;
-
-                return timeStamp;
+                return (dateTime.Ticks - 621355968000000000) / TimeSpan.TicksPerMillisecond;
             }
         }
         public static long GetDateTimeStamp(DateTime dateTime)
@@ -183,9 +179,7 @@ namespace Utilities.Converts
             //转为1970年1月1日以来的UTC时间
             dateTime = dateTime.ToUniversalTime();
             //1970-01-01T00:00:00
-            var timeStamp = (dateTime.Ticks - 621355968000000000) / TimeSpan.TicksPerSecond;
-
-            return timeStamp;
+            return (dateTime.Ticks - 621355968000000000) / TimeSpan.TicksPerSecond;
         }
     }
 }
