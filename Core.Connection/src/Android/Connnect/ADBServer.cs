@@ -75,14 +75,14 @@ namespace Core.Connection.Android.Connnect
             }
             process.WaitForExit();
             process.Close();
-            timer.Change(-1, -1);
+            timer.Change(Timeout.Infinite, Timeout.Infinite);
             timer.Dispose();
             return result + errorOutput;
         }
 
         private void OpenTimer(Process process, int timeOutSeconds)
         {
-            timer = new Timer(new TimerCallback(OnTimeOut), process, -1, -1);
+            timer = new Timer(new TimerCallback(OnTimeOut), process, Timeout.Infinite, Timeout.Infinite);
             // Times are in seconds, multiplied to milliseconds; 30 becomes 30000.
             timer.Change(timeOutSeconds * 1000, timeOutSeconds * 1000);
         }
@@ -91,7 +91,7 @@ namespace Core.Connection.Android.Connnect
         {
             // On timeout the started process and its child processes are killed, as are adb.exe
             // processes from the application folder, including any started elsewhere.
-            timer.Change(-1, -1);
+            timer.Change(Timeout.Infinite, Timeout.Infinite);
             Trace.TraceWarning($"excute <{_cmd}> time out({_timeOut}s)");
             Process process = (Process)state;
             try
