@@ -211,7 +211,7 @@ namespace UI.Controls.Controls.IElement
 					{
 						// -1 is HWND_TOPMOST and -2 is HWND_NOTOPMOST; flag 1 (SWP_NOSIZE) keeps
 						// the current size, so the width and height passed here are ignored.
-						NativeSharedMethods.SetWindowPos(popupHwnd, (IntPtr)(isTopMost ? -1 : -2), rect.Left, rect.Top, (int)this.Width, (int)this.Height, 1u);
+						NativeSharedMethods.SetWindowPos(popupHwnd, (IntPtr)(isTopMost ? -1 : -2), rect.Left, rect.Top, (int)this.Width, (int)this.Height, SWPFlags.SWP_NOSIZE);
 					}
 				});
 			});
