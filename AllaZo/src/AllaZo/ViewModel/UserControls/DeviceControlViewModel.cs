@@ -416,7 +416,7 @@ namespace AllaZo.ViewModel.UserControls
                     {
                         initialJson.AudioContaxt.Speaker = new AudioDeviceInitial();
                         initialJson.AudioContaxt.Speaker.Id = _selectedAudio.ID;
-                        initialJson.AudioContaxt.Speaker.Appids = appModels.Select(p => (uint)p.Pid).ToArray();
+                        initialJson.AudioContaxt.Speaker.Appids = appModels.Select(p => p.Pid).ToArray();
 
                         // With several apps the default output device is captured, and this
                         // process's own sound is excluded from it.

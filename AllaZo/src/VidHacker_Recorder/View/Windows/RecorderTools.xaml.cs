@@ -1302,7 +1302,7 @@ namespace VidHacker_Recorder.View.Windows
                 if (!ConfigTool.Instance.GetValueOfNode<bool>(CRootKey.StatisticKey, CSecondNodeKey.NoviceGuides))
                 {
                     var data = ConfigTool.Instance.GetValueOfNode<long>(CRootKey.BaseSetting, CSecondNodeKey.CancelClickNewMarkLast);
-                    if (data < (long)1)
+                    if (data < 1)
                     {
                         FunctionInvoke.InvokeByMainThread(new Action(() =>
                         {
@@ -1933,7 +1933,7 @@ namespace VidHacker_Recorder.View.Windows
             }
             else
             {
-                minutes = (int)_sw.Elapsed.Minutes;
+                minutes = _sw.Elapsed.Minutes;
                 seconds = _sw.Elapsed.Seconds;
             }
             return $"{minutes:D2}m{seconds:D2}s";
