@@ -566,13 +566,12 @@ namespace VidHacker_Recorder
                     var children = rootDir.GetDirectories();
                     foreach (var child in children)
                     {
-                        var dir = child;
                         ProjectModel document = new ProjectModel();
                         document.Filename = Path.GetFileName(child.FullName);
                         document.FilePath = child.FullName;
-                        document.CreateData = ConvertDateTime.GetDateTimeStamp(dir.CreationTime);
+                        document.CreateData = ConvertDateTime.GetDateTimeStamp(child.CreationTime);
                         // The modify time is taken from the creation time as well.
-                        document.ModifyData = ConvertDateTime.GetDateTimeStamp(dir.CreationTime);
+                        document.ModifyData = ConvertDateTime.GetDateTimeStamp(child.CreationTime);
                         document.IsShared = false;
                         document.IsDelete = false;
                         _projectManager.InsertNotFoundFile(document);

@@ -1037,8 +1037,7 @@ namespace VidHacker_Recorder
                 // at once and never reaches the system-command handling below. Any exception is
                 // swallowed so that nothing can be thrown out of the Win32 message hook.
                 var m = Project.Structure.SPrism.ServiceLocator.GetInstance<VidHacker_Common.Utilities.InterProcessCommunicate.IDataSyncIPCManager>();
-                var hd = Handle;
-                if (m.HandleMessage(hd.ToInt32(), msg, lParam, wParam))
+                if (m.HandleMessage(Handle.ToInt32(), msg, lParam, wParam))
                 {
                     return IntPtr.Zero;
                 }
