@@ -186,7 +186,7 @@ namespace AllaZo.View.Windows
             {
                 // Only applied on builds 19041 and later, where this affinity value is accepted;
                 // it keeps the window out of screen captures.
-                Win32API.SetWindowDisplayAffinity(this.Handle, 0x00000011);
+                Win32API.SetWindowDisplayAffinity(this.Handle, Win32API.WindowDisplayAffinity.WDA_EXCLUDEFROMCAPTURE);
             }
 
             // The mask fades the top 20 percent of the text during playback. It is looked up once

@@ -34,7 +34,7 @@ namespace AllaZo.View.Windows
             // only on build 19041 or later.
             if (OSVersionHelper.IsWindowsVersionOrGreater1(10, 0, 0, 19041))
             {
-                Win32API.SetWindowDisplayAffinity(_Handle, 17);
+                Win32API.SetWindowDisplayAffinity(_Handle, Win32API.WindowDisplayAffinity.WDA_EXCLUDEFROMCAPTURE);
             }
         }
 
@@ -49,7 +49,7 @@ namespace AllaZo.View.Windows
             _Handle = windowInteropHelper.Handle;
             if (OSVersionHelper.IsWindowsVersionOrGreater1(10, 0, 0, 19041))
             {
-                Win32API.SetWindowDisplayAffinity(_Handle, 17);
+                Win32API.SetWindowDisplayAffinity(_Handle, Win32API.WindowDisplayAffinity.WDA_EXCLUDEFROMCAPTURE);
             }
         }
 

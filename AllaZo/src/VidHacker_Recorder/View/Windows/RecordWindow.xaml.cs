@@ -62,7 +62,7 @@ namespace VidHacker_Recorder.View.Windows
                 NativeSharedMethods.SetWindowPos(Handle, new IntPtr(-1), b.X, b.Y, b.Width, b.Height, SWPFlags.SHOWWINDOW);
                 if (OSVersionHelper.IsWindowsVersionOrGreater1(10, 0, 0, 19041))
                 {
-                    Win32API.SetWindowDisplayAffinity(Handle, 0x00000011); //WDA_EXCLUDEFROMCAPTURE
+                    Win32API.SetWindowDisplayAffinity(Handle, Win32API.WindowDisplayAffinity.WDA_EXCLUDEFROMCAPTURE);
                 }
             };
         }

@@ -938,7 +938,7 @@ namespace VidHacker_Recorder.View.Windows
 
             if (OSVersionHelper.IsWindowsVersionOrGreater1(10, 0, 0, 19041))
             {
-                Win32API.SetWindowDisplayAffinity(hwnd, 0x00000011); //WDA_EXCLUDEFROMCAPTURE
+                Win32API.SetWindowDisplayAffinity(hwnd, Win32API.WindowDisplayAffinity.WDA_EXCLUDEFROMCAPTURE);
             }
 
             // The hotkeys are hooked before the capture starts, and stay hooked if it fails.
@@ -1272,7 +1272,7 @@ namespace VidHacker_Recorder.View.Windows
 
             if (OSVersionHelper.IsWindowsVersionOrGreater1(10, 0, 0, 19041))
             {
-                Win32API.SetWindowDisplayAffinity(hwnd, 0x00000011); //WDA_EXCLUDEFROMCAPTURE
+                Win32API.SetWindowDisplayAffinity(hwnd, Win32API.WindowDisplayAffinity.WDA_EXCLUDEFROMCAPTURE);
             }
 
             // guide
@@ -1862,7 +1862,7 @@ namespace VidHacker_Recorder.View.Windows
             if (OSVersionHelper.IsWindowsVersionOrGreater1(10, 0, 0, 19041))
             {
                 Win32API.SetWindowDisplayAffinity(hwnd, 0x00000000);             //WDA_NONE                 
-                Win32API.SetWindowDisplayAffinity(hwnd, 0x00000011); //WDA_EXCLUDEFROMCAPTURE
+                Win32API.SetWindowDisplayAffinity(hwnd, Win32API.WindowDisplayAffinity.WDA_EXCLUDEFROMCAPTURE);
             }
 
             // The scale comes from the window's device DPI against the 96 DPI baseline. For

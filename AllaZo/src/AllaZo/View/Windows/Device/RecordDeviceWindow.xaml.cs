@@ -611,7 +611,7 @@ namespace AllaZo.View.Windows.Device
             if (OSVersionHelper.IsWindowsVersionOrGreater1(10, 0, 0, 19041))
             {
                 Win32API.SetWindowDisplayAffinity(recorderTool.Handle, 0);
-                Win32API.SetWindowDisplayAffinity(recorderTool.Handle, 0x11);
+                Win32API.SetWindowDisplayAffinity(recorderTool.Handle, Win32API.WindowDisplayAffinity.WDA_EXCLUDEFROMCAPTURE);
             }
 
 
