@@ -1105,7 +1105,7 @@ namespace VidHacker_Recorder
             var message = Utilities.Win32.Win32API.GetMessage(msg, lParam);
             // changeDatas (0x9164) is a private window message. Receiving it only publishes
             // EventQuestionStateChange.
-            if (msg != 74 && msg == changeDatas)
+            if (msg != Utilities.Win32.Win32API.WM_COPYDATA && msg == changeDatas)
             {
                 EventTool.GetEvent<EventQuestionStateChange>().Publish();
             }

@@ -175,7 +175,7 @@ public partial class AutocueWindow : UI.Controls.Controls.CustomWindow
         // -1 is HWND_TOPMOST. Flag 1 is SWP_NOSIZE, so the 0,0 size is ignored and only the
         // position is applied, in device pixels.
         NativeSharedMethods.SetWindowPos(Handle, new IntPtr(-1), (int)_targetleft, (int)_targettop,
-              0, 0, 1u);
+              0, 0, SWPFlags.SWP_NOSIZE);
         // WDA_EXCLUDEFROMCAPTURE is only accepted from Windows 10 build 19041 on, so older systems
         // skip it and the window stays visible in captures there.
         if (OSVersionHelper.IsWindowsVersionOrGreater1(10, 0, 0, 19041))

@@ -180,7 +180,7 @@ namespace AllaZo.View.Windows
             // HWND_TOPMOST (-1) keeps the window above others; the final flag is SWP_NOSIZE, so
             // only the position is applied and the 0,0 size is ignored. The target position was
             // fixed in the constructor from the monitor bounds.
-            NativeSharedMethods.SetWindowPos(this.Handle, new IntPtr(-1), (int)(_targetleft), (int)(_targettop), 0, 0, 1);
+            NativeSharedMethods.SetWindowPos(this.Handle, new IntPtr(-1), (int)(_targetleft), (int)(_targettop), 0, 0, SWPFlags.SWP_NOSIZE);
 
             if (OSVersionHelper.IsWindowsVersionOrGreater1(10, 0, 0, 19041))
             {

@@ -1552,7 +1552,7 @@ namespace VidHacker_Recorder.View.Windows
                         // the high word is the mouse message. 2 matches HT_CAPTION, so this
                         // records the cursor when a left press starts on a caption-type area.
                         int value = lParam.ToInt32();
-                        if ((value & 0xffff) == 2 && ((value >> 16) & 0xffff) == Constants.WM_LBUTTONDOWN)
+                        if ((value & 0xffff) == HT_CAPTION && ((value >> 16) & 0xffff) == Constants.WM_LBUTTONDOWN)
                         {
                             Win32API.GetCursorPos(out _mouseDownPos);
                             _move = true;
