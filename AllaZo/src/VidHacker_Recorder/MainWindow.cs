@@ -315,7 +315,7 @@ namespace VidHacker_Recorder
         private async void CustomWindow_Loaded(object sender, RoutedEventArgs e)
         {
             Self = this;
-            UpdateTaskbarMenu(1);
+            UpdateTaskbarMenu((int)TaskbarMode.TaskbarHomeMenu);
             var chrome = WindowChrome.GetWindowChrome(this);
             if (chrome != null)
             {
@@ -1259,13 +1259,13 @@ namespace VidHacker_Recorder
                 // Status 3 means recording, and opening the main window is ignored in that state.
                 // In the other locked states, the record window gets a chance to return to idle
                 // (status 1), and any device-recording window is closed.
-                if ((_cacheTaskbarStatus == 3))//录屏状态无法启动
+                if ((_cacheTaskbarStatus == (int)TaskbarMode.TaskbarRecordMenu))//录屏状态无法启动
                 {
                     return;
                 }
                 if ((_recordWindow != null && _recordWindow.IfExit()))//恢复到初始状态
                 {
-                    UpdateTaskbarMenu(1);
+                    UpdateTaskbarMenu((int)TaskbarMode.TaskbarHomeMenu);
                 }
                 _deviceWindow?.Close();
                 return;

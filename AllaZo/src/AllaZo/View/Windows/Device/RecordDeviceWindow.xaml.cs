@@ -502,7 +502,7 @@ namespace AllaZo.View.Windows.Device
                 // and count 0, so count drops to -1 and the start branch runs.
                 await Task.Delay(100);
                 Timer_Elapsed(null, null);               
-                SPrism.ServiceLocator.GetInstance<MainWindow>().UpdateTaskbarMenu(3);
+                SPrism.ServiceLocator.GetInstance<MainWindow>().UpdateTaskbarMenu((int)TaskbarMode.TaskbarRecordMenu);
                 recorderTool.PreStartRecord(quality, Data.GetDeviceName(), false);
                 SetRecoderStatus();
             }
@@ -526,7 +526,7 @@ namespace AllaZo.View.Windows.Device
         private void DP_CountDonw_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             DP_CountDonw.IsVisibleChanged -= DP_CountDonw_IsVisibleChanged;
-            SPrism.ServiceLocator.GetInstance<MainWindow>().UpdateTaskbarMenu(3);
+            SPrism.ServiceLocator.GetInstance<MainWindow>().UpdateTaskbarMenu((int)TaskbarMode.TaskbarRecordMenu);
 
             recorderTool.PreStartRecord(quality, Data.GetDeviceName(), true);
             SetRecoderStatus();
@@ -690,7 +690,7 @@ namespace AllaZo.View.Windows.Device
             {
                 try
                 {
-                    mainWindow.UpdateTaskbarMenu(1);
+                    mainWindow.UpdateTaskbarMenu((int)TaskbarMode.TaskbarHomeMenu);
                     mainWindow.Showfrom = 4;
                     mainWindow.WindowState = WindowState.Normal;
                     mainWindow.Show();
