@@ -91,10 +91,10 @@ namespace VidHacker_Common.Utilities.EventClass
         {
             // The parameter docs say only a true flag keeps a reference to the action's target.
             // With false, the caller has to hold that target for as long as events are wanted.
-            VidHacker_Common.Utilities.Event.IDelegateReference actionReference = (VidHacker_Common.Utilities.Event.IDelegateReference)new VidHacker_Common.Utilities.Event.DelegateReference((Delegate)action, keepSubscriberReferenceAlive);
+            VidHacker_Common.Utilities.Event.IDelegateReference actionReference = new VidHacker_Common.Utilities.Event.DelegateReference(action, keepSubscriberReferenceAlive);
             // When no filter is given, an accept-all predicate is stored and held alive, so every
             // subscription has a filter to evaluate.
-            VidHacker_Common.Utilities.Event.IDelegateReference filterReference = filter != null ? new VidHacker_Common.Utilities.Event.DelegateReference((Delegate)filter, keepSubscriberReferenceAlive) : new VidHacker_Common.Utilities.Event.DelegateReference((Delegate)new Predicate<TPayload>((p) => true), true);
+            VidHacker_Common.Utilities.Event.IDelegateReference filterReference = filter != null ? new VidHacker_Common.Utilities.Event.DelegateReference(filter, keepSubscriberReferenceAlive) : new VidHacker_Common.Utilities.Event.DelegateReference(new Predicate<TPayload>((p) => true), true);
             VidHacker_Common.Utilities.Event.EventSubscription<TPayload> eventSubscription;
             // The thread option selects the subscription type, and that type decides where the
             // action runs: inline on the publisher, through Task.Run, or posted to the captured
@@ -133,7 +133,7 @@ namespace VidHacker_Common.Utilities.EventClass
         {
             // The payload is always wrapped as a single argument; a null payload is passed as that
             // one null element.
-            this.InternalPublish(new object[1] { (object)payload });
+            this.InternalPublish(new object[1] { payload });
         }
         /// <summary>
         /// Unsubscribes the subscriber from the event.
