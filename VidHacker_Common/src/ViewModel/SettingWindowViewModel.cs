@@ -390,7 +390,7 @@ class SettingWindowViewModel : ModuleBase
         }
 
         int countSetting = (int)ConfigTool.Instance.GetValueOfNode<long>(CRootKey.BaseSetting, CSecondNodeKey.CountDownType);
-        _selectedCountdown = _countdownList.FirstOrDefault(j => (int)j.Countdown == (int)countSetting);
+        _selectedCountdown = _countdownList.FirstOrDefault(j => (int)j.Countdown == countSetting);
         if (_selectedCountdown == null && _countdownList.Any())
         {
             _selectedCountdown = _countdownList[0];
