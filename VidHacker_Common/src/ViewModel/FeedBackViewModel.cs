@@ -704,20 +704,20 @@ namespace VidHacker_Common.ViewModel
                                 // follows as a separate bold run.
                                 run.Text = this.GetResourceStringValue("Feedback_Repeat_Tip").Replace("{0}", "");
                                 run.FontSize = 12.0;
-                                textBlock.Inlines.Add((Inline)run);
+                                textBlock.Inlines.Add(run);
                                 Run newChild = new Run();
                                 newChild.Text = this.GetResourceStringValue("Feedback_Repeat_Tip_Highlight");
                                 newChild.FontWeight = FontWeights.SemiBold;
-                                textBlock.Inlines.Add((Inline)newChild);
-                                stackPanel.Children.Add((UIElement)textBlock);
+                                textBlock.Inlines.Add(newChild);
+                                stackPanel.Children.Add(textBlock);
                                 Button element = UITool.CreateReviewBtn("StyleFontButton");
-                                element.Content = (object)this.GetResourceStringValue("URL_Feedback_Account");
+                                element.Content = this.GetResourceStringValue("URL_Feedback_Account");
                                 element.HorizontalAlignment = HorizontalAlignment.Left;
-                                element.Command = (ICommand)new RelayCommand(new Action(this.OpenWebURL));
-                                stackPanel.Children.Add((UIElement)element);
+                                element.Command = new RelayCommand(new Action(this.OpenWebURL));
+                                stackPanel.Children.Add(element);
                                 // Choosing the close-ticket button opens the same page as the link
                                 // button inside the dialog.
-                                if (ModuleBase.OpenConfirm(title, (object)stackPanel, DialogWindowButtonType.OkCancel, this.GetResourceStringValue("Feedback_Button_CloseTicket"), this.GetResourceStringValue("FeedBack_Btn_Cancel")).GetValueOrDefault())
+                                if (ModuleBase.OpenConfirm(title, stackPanel, DialogWindowButtonType.OkCancel, this.GetResourceStringValue("Feedback_Button_CloseTicket"), this.GetResourceStringValue("FeedBack_Btn_Cancel")).GetValueOrDefault())
                                     this.OpenWebURL();
                             });
                             item.IsUploadSuccess = false;
