@@ -30,8 +30,7 @@ namespace VidHacker_Common.Utilities
 
                 // Blocks until the dialog closes; Closed detaches both handlers so the static
                 // handlers don't keep the window alive.
-                bool? result = window.ShowDialog();
-                return result;
+                return window.ShowDialog();
             }
             // A null window is never shown, and null is also what a dialog closed without a result
             // returns.
