@@ -338,9 +338,8 @@ namespace VidHacker_Common.Utilities
             using (var searcher = new ManagementObjectSearcher("root\\WMI", "SELECT * FROM WmiMonitorID"))
             {
                 //获取显示信息
-                foreach (ManagementObject o in searcher.Get())
+                foreach (ManagementObject wmi in searcher.Get())
                 {
-                    ManagementObject wmi = o;
                     string manufacturer = GetStringFromUInt16Array((UInt16[])wmi["ManufacturerName"]);
                     string productCode = GetStringFromUInt16Array((UInt16[])wmi["ProductCodeID"]);
                     string serial = GetStringFromUInt16Array((UInt16[])wmi["SerialNumberID"]);
