@@ -73,7 +73,7 @@ namespace Project.Structure.SModel
         /// <returns></returns>
         public object GetResourceObjectValue(string rescourceKey)
         {
-            object result = (object)null;
+            object result = null;
             // Null or empty keys skip the lookup and return null.
             if (!string.IsNullOrEmpty(rescourceKey))
             {
