@@ -37,7 +37,7 @@ namespace Service.Encoding
             {
                 // Each frame is written before the stop check, so the last frame still reaches the
                 // encoder.
-                Mp3LameApi.writeAudioDataEx(pcm, (int)pcm.Length);
+                Mp3LameApi.writeAudioDataEx(pcm, pcm.Length);
                 if (_stop)
                 {
                     _AudioFinished?.Invoke(true);
