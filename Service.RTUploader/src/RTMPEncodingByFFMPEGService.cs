@@ -728,8 +728,7 @@ namespace Service.RTUploader
                 {
                     var closespan = FFMPEGTSApi.mediamuxer_stop(mediamuxer, 0);
                     // The native close span is divided by 1000, so 5000 becomes 5.0.
-                    var duration = closespan / 1000.0d;
-                    return duration;
+                    return closespan / 1000.0d;
                 }
                 return 0;
             }
