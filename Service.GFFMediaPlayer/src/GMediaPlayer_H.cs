@@ -323,7 +323,7 @@ namespace Service.GFFMediaPlayer
             {
                 return;
             }
-            if (success != 0)
+            if (success != AVError.error_COMMON_SUCCESS)
             {
                 Task.Run(() =>
                 {
@@ -340,7 +340,7 @@ namespace Service.GFFMediaPlayer
             MediaWidth = mediaInfo.videoWidth;
             MediaHeight = mediaInfo.videoHeight;
             // Type 1 is treated as audio-only media.
-            _isAudio = mediaInfo.type == 1;
+            _isAudio = mediaInfo.type == AVMediaType.Audio;
             HasBFrame = mediaInfo.has_b_frames == 1;
             Gop = mediaInfo.gop_size;
             if (log)
