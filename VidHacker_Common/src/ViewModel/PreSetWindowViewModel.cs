@@ -59,7 +59,7 @@ namespace VidHacker_Common.ViewModel
 
         public ICommand CreateTemplateCommand { get; set; }
         public ICommand AboutPresetCommand { get; set; }
-        private List<string> IllegalChar = new List<string>() { @"\", "/", ":", "*", "?", "<", ">", "|" };
+        internal static List<string> IllegalChar = new List<string>() { @"\", "/", ":", "*", "?", "<", ">", "|" };
         private string _ResultTip;
 
         public string ResultTip
@@ -505,7 +505,7 @@ namespace VidHacker_Common.ViewModel
             }
             var folderPath = Directory.GetParent(TemplateDicPath).FullName;
             var Path = System.IO.Path.Combine(folderPath, TemplateName);
-            var result = !TemplateName.Any(c => @"\/:*?<>|".Contains(c)) && UpdateDirectoryName(TemplateDicPath, Path + ".template");
+            var result = !PreSetWindowViewModel.IllegalChar.Any(c => TemplateName.Contains(c)) && UpdateDirectoryName(TemplateDicPath, Path + ".template");
             // If the name holds an illegal character, or the move fails because the target exists
             // or the source is missing, the display falls back to the old name.
             if (!result)
