@@ -520,7 +520,7 @@ namespace Utilities.MonitorTool
 
         /// <summary>
         /// The larger of the two deltas, measured in width units, sets the other one to keep the
-        /// ratio. Only the position moves; the size is unchanged.
+        /// ratio. Positive values shrink the rectangle from the top-left corner.
         /// </summary>
         public void ChangeLeftTop(double left, double top)
         {
@@ -535,6 +535,8 @@ namespace Utilities.MonitorTool
                     top = left / this.AspectRatio.Value;
                 }
             }
+            this.Width -= left;
+            this.Height -= top;
             this.X += left;
             this.Y += top;
             this.OnRectChanged();
