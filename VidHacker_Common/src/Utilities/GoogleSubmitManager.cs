@@ -84,14 +84,15 @@ namespace VidHacker_Common.Utilities
                                                 Settings.Default.TrackUrlSourcce = urlArgument;
                                                 Settings.Default.Save();
                                             }
-                                            line = sr.ReadLine();
-                                            if (!string.IsNullOrEmpty(line))
+                                        }
+                                        // The ad id is not saved, so it is read on every start.
+                                        line = sr.ReadLine();
+                                        if (!string.IsNullOrEmpty(line))
+                                        {
+                                            line = line.Replace("\r", "").Replace("\n", "");
+                                            if (line.StartsWith("u:"))
                                             {
-                                                line = line.Replace("\r", "").Replace("\n", "");
-                                                if (line.StartsWith("u:"))
-                                                {
-                                                    optimize_Ad_id = line.Replace("u:", "");
-                                                }
+                                                optimize_Ad_id = line.Replace("u:", "");
                                             }
                                         }
                                     }
