@@ -193,7 +193,7 @@ namespace Resource.Utilities
 
         /// <summary>
         /// An empty languageKey falls back to the saved config value; the saved value is only
-        /// written when the key matches a loaded pack and differs from it.
+        /// written when saveConfig is set and the key matches a loaded pack and differs from it.
         /// </summary>
         public void SetLanguage(string languageKey = "", bool saveConfig = true)
         {
@@ -228,7 +228,7 @@ namespace Resource.Utilities
                 this.RemoveCurrentLanguage();
                 Application.Current.Resources.MergedDictionaries.Add(currentLanguage.LResource);
 
-                if (configLanguage != currentLanguage.LKey)
+                if (saveConfig && configLanguage != currentLanguage.LKey)
                 {
                     ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Config, CSecondNodeKey.Language, currentLanguage.LKey, true);
                 }
@@ -464,6 +464,9 @@ namespace Resource.Utilities
                     break;
                 case "ja-jp":
                     language = LanguageType.ja;
+                    break;
+                case "it-it":
+                    language = LanguageType.it;
                     break;
                 case "fr-fr":
                     language = LanguageType.fr;
