@@ -16,7 +16,7 @@ namespace Core.GFFmpegLib
         /// completes or is cancelled.
         /// </summary>
         public delegate void ProgressCallback(float level , bool finished);
-        public delegate void ErrorCallback(byte[] error);
+        public delegate void ErrorCallback(string error);
 
         const string dll = "FFmpeg\\VideoFrameTool.dll";
 
