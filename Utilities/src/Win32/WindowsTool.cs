@@ -146,6 +146,8 @@ namespace Utilities.Win32
                 {
                     return newComputerID;
                 }
+                // An old-way ID already in ProcessID is not a new-way result.
+                ProcessID = null;
                 try
                 {
                     string machineCode = GetMachineCodeNew();
@@ -183,12 +185,9 @@ namespace Utilities.Win32
                 {
                     return oldComputerID;
                 }
-                // The old way keeps any ProcessID already set, so after a new-way call this
-                // returns the hashed or UUID value rather than the C: volume serial.
-                if (string.IsNullOrEmpty(ProcessID))
-                {
-                    ProcessID = GetMachineCode();
-                }
+                // Read afresh, so a new-way ID already in ProcessID is not taken for the C:
+                // volume serial.
+                ProcessID = GetMachineCode();
                 oldComputerID = ProcessID;
             }
             return ProcessID;
