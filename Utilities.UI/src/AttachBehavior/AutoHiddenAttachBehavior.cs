@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
@@ -13,10 +14,9 @@ namespace Utilities.UI.AttachBehavior;
 /// </summary>
 public class AutoHiddenAttachBehavior:DependencyObject{
     /// <summary>
-    /// One shared instance serves every element, so the timer, stopwatch and hover handlers below
-    /// are shared state across all attached elements.
+    /// One instance per element, so each element has its own timer, stopwatch and hover handlers.
     /// </summary>
-    private static AutoHiddenAttachBehavior _instance;
+    private static readonly ConditionalWeakTable<DependencyObject, AutoHiddenAttachBehavior> _instances = new();
     private Stopwatch _stopwatch;
     private System.Timers.Timer _timer1;
     private DispatcherTimer _timer;
@@ -56,8 +56,7 @@ public class AutoHiddenAttachBehavior:DependencyObject{
         // Ignores anything that is not a bool, such as a cleared value.
         if (newValue is not true and not false) return;
         var rel=(bool)newValue;
-        _instance??=new AutoHiddenAttachBehavior();
-        _instance.AttachHoverStay(d as UIElement,rel);
+        _instances.GetOrCreateValue(d).AttachHoverStay(d as UIElement,rel);
     }
 
     private static void OnIntervalChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -65,8 +64,7 @@ public class AutoHiddenAttachBehavior:DependencyObject{
         var newValue = e.NewValue;
         // Only a double starts the behaviour; other values leave the element untouched.
         if (newValue is not double target) return;
-        _instance??=new AutoHiddenAttachBehavior();
-        _instance.AttachInterval(d as UIElement,target);
+        _instances.GetOrCreateValue(d).AttachInterval(d as UIElement,target);
     }
 
     private void AttachInterval(UIElement uIElement, double rel)
