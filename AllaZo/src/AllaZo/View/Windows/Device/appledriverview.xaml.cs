@@ -86,7 +86,7 @@ namespace AllaZo.View.Windows.Device
 
         internal void SkiptoSuccess()
         {
-            _rotationStoryboard.Stop();
+            _rotationStoryboard.Stop(BoxGearImage);
             _rotationStoryboard = null;
             StopIndependentDots();
         }
