@@ -48,13 +48,10 @@ namespace Core.MirroringConnection.Connection {
             if (!_sessions.TryGetValue(uuid, out var session) || session.IsFreed) return;
             session.RotateLevel = 0; 
             
-            // The callback and active flag are set on a background task, so IsRecordingActive may
-            // still be false just after this returns.
-            _ = Task.Run(() => {
-                session.OnRotate = rotate;
-                session.IsRecordingActive = true;
-                Trace.TraceInformation($"[{uuid}] BeginRecord called. Recording active.");
-            });
+            // Set before returning, so a StopRecord right after this call finds the recording active.
+            session.OnRotate = rotate;
+            session.IsRecordingActive = true;
+            Trace.TraceInformation($"[{uuid}] BeginRecord called. Recording active.");
         }
 
         public void PauseRecord(string uuid) {
