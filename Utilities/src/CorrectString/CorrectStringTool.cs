@@ -123,15 +123,12 @@ namespace Utilities.CorrectString
             if (!string.IsNullOrEmpty(cleanValue))
             {
 
-                // Only these six casings are removed, and anywhere in the name, so "AUX", "aux"
-                // and mixed forms inside longer words disappear while "AUx"-style casings not
-                // listed stay.
-                cleanValue = cleanValue.Replace("AUX", "");
-                cleanValue = cleanValue.Replace("AUx", "");
-                cleanValue = cleanValue.Replace("AuX", "");
-                cleanValue = cleanValue.Replace("aUX", "");
-                cleanValue = cleanValue.Replace("aUx", "");
-                cleanValue = cleanValue.Replace("aux", "");
+                // AUX is a reserved device name in any casing, also before an extension; the same
+                // letters inside a longer name stay.
+                if (cleanValue.Split('.')[0].Equals("AUX", StringComparison.OrdinalIgnoreCase))
+                {
+                    cleanValue = cleanValue.Substring(3);
+                }
             }
             // Everything stripped means an empty result is never returned; a fixed name stands in.
             if (string.IsNullOrEmpty(cleanValue))
