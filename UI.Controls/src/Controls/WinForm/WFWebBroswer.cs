@@ -193,11 +193,13 @@ namespace UI.Controls.Controls.WinForm
         }
         private void _webBrowser_NewWindow(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // The pop-up address is read from StatusText. Cancel is never set here.
+            // The pop-up address is read from StatusText. A pop-up handed to a handler is
+            // cancelled, so the browser does not open its own window as well.
             if(string.IsNullOrEmpty(_webBrowser.StatusText))
             {
                 return;
             }
+            e.Cancel = NewWindowEvent != null;
             NewWindowEvent?.Invoke(this, new EventArgs.WFWebBroswerNewWindowArgs() { Uri = _webBrowser.StatusText});
         }
         /// <summary>
