@@ -3,7 +3,6 @@ using Core.MD.Render;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using System.Threading.Tasks;
 using Utilities;
 using Utilities.ThreadInvoke;
 
